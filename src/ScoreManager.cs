@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ScoreManager : WonderSingletonLazy<ScoreManager>
+{
+	public ScoreManager()
+	{
+	}
+}

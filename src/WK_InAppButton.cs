@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class WK_InAppButton : MonoBehaviour
+{
+	void Update()
+	{
+	}
+}
