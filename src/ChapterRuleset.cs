@@ -384,7 +384,7 @@ public class ChapterRuleset : MonoBehaviour {
             bool tempBigAll = true;
             bool tempSmall = true;
             foreach(Element e in stageElements) {
-                if(e.size == PuzzleElementSetup.ElementSize.big) {
+                if(e.size == PuzzleElementSetup.ElementSize.casual) {
                     //if even one element is different from enother, set flag to false, cause it is unballanced
                     tempBigAll = false;
                 }
@@ -925,7 +925,7 @@ public class ChapterRuleset : MonoBehaviour {
 
     private PuzzleElementSetup.ElementSize GetOtherSize(PuzzleElementSetup.ElementSize sizeToExclude) {
         // Big maps to small and every other size maps to casual.
-        if(sizeToExclude == PuzzleElementSetup.ElementSize.big) {
+        if(sizeToExclude == PuzzleElementSetup.ElementSize.casual) {
             return PuzzleElementSetup.ElementSize.small;
         } else {
             return PuzzleElementSetup.ElementSize.casual;

@@ -141,11 +141,10 @@ public class LevelManager : WonderSingletonLazy<LevelManager> {
 			lastChapterFormsToLoad = ChapterLoadManager.Instance.FirstChapterForms();
 			chapternStage = 0;
 		}
-		// The swap happens unless both full and logic versions are bought, so buying only one of
-		// them still redirects.
+		// The swap happens unless the full or the logic version is bought.
 		if(this.lockedChapters.Contains(lastChapterFormsToLoad))
 		{
-			if(!IAPController.Instance.IsFullVersionPurchased() || !IAPController.Instance.IsLogicVersionPurchased() )
+			if(!IAPController.Instance.IsFullVersionPurchased() && !IAPController.Instance.IsLogicVersionPurchased() )
 				lastChapterFormsToLoad = GetNextFreeChapterOfSameType(lastChapterFormsToLoad);
 		}
 
@@ -176,7 +175,7 @@ public class LevelManager : WonderSingletonLazy<LevelManager> {
 		}
 		if(this.lockedChapters.Contains(lastChapterColorsToLoad))
 		{
-			if(!IAPController.Instance.IsFullVersionPurchased() || !IAPController.Instance.IsLogicVersionPurchased())
+			if(!IAPController.Instance.IsFullVersionPurchased() && !IAPController.Instance.IsLogicVersionPurchased())
 				lastChapterColorsToLoad = GetNextFreeChapterOfSameType(lastChapterColorsToLoad);
 		}
 
@@ -205,7 +204,7 @@ public class LevelManager : WonderSingletonLazy<LevelManager> {
 		}
 		if(this.lockedChapters.Contains(lastChapterNumbersToLoad))
 		{
-			if(!IAPController.Instance.IsFullVersionPurchased() || !IAPController.Instance.IsLogicVersionPurchased())
+			if(!IAPController.Instance.IsFullVersionPurchased() && !IAPController.Instance.IsLogicVersionPurchased())
 				lastChapterNumbersToLoad = GetNextFreeChapterOfSameType(lastChapterNumbersToLoad);
 		}
 
@@ -237,7 +236,7 @@ public class LevelManager : WonderSingletonLazy<LevelManager> {
 		// purchase.
 		if(this.lockedChapters.Contains(lastChapterRebuildToLoad))
 		{
-			if(!IAPController.Instance.IsFullVersionPurchased() || !IAPController.Instance.IsRecreationVersionPurchased())
+			if(!IAPController.Instance.IsFullVersionPurchased() && !IAPController.Instance.IsRecreationVersionPurchased())
 				lastChapterRebuildToLoad = GetNextFreeChapterOfSameType(lastChapterRebuildToLoad);
 		}
 

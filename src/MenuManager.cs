@@ -308,8 +308,8 @@ public class MenuManager : WonderSingleton<MenuManager>
     public void ClearHintAtPosition(GameObject hintObject, int pos)
     {
         // pos is the drag-object index stored in the struct, not an array index. After a shuffle
-        // these differ, so this indexes whatever entry now sits at that position.
-        posChecks[pos].free = true;
+        // these differ, so the slot holding that index is found by scanning.
+        posChecks[Array.FindIndex(posChecks, check => check.pos == pos)].free = true;
         currentHintObjects.Remove(hintObject);
     }
 
@@ -317,7 +317,7 @@ public class MenuManager : WonderSingleton<MenuManager>
     {
         // Hints still alive are destroyed explicitly. Entries that were already destroyed compare
         // equal to null in Unity and are skipped.
-        for (int i = 0; i < currentHintObjects.Count; i++)
+        for (int i = currentHintObjects.Count - 1; i >= 0; i--)
         {
             if (currentHintObjects[i] != null)
                 currentHintObjects[i].GetComponent<TouchHint>().DestroyMe();

@@ -26,7 +26,7 @@ public class RebuildStage : ChapterRuleset
     {
         foreach (var item in objects)
         {
-            if (item.rebuildObject != null && item.color != PuzzleElementSetup.ElementColor.none)
+            if (item.rebuildObject != null && item.color != PuzzleElementSetup.ElementColor.random)
             {
                 PuzzleElementSetup ps = new PuzzleElementSetup(item.rebuildObject.GetComponent<PuzzleElement>().ElementSetup);
                 item.rebuildObject.GetComponent<PuzzleElement>().ElementSetup.color = item.color;

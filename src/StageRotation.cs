@@ -107,7 +107,7 @@ public class StageRotation : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
         // Runs when either the x or z position is nonzero and the stage is turnable, or when both
         // are nonzero whatever the turnable state.
         if ((tappedObject.position.x != 0 && tappedObject.position.z != 0)
-            || (tappedObject.position.x != 0 || tappedObject.position.z != 0
+            || ((tappedObject.position.x != 0 || tappedObject.position.z != 0)
             && WonderSingleton<PuzzleSceneManager>.Instance != null && WonderSingleton<PuzzleSceneManager>.Instance.StageTurnable))
         {
             Vector3 stagePos = tappedObject.position.normalized;

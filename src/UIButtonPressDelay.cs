@@ -85,7 +85,8 @@ public class UIButtonPressDelay : MonoBehaviour, IPointerDownHandler, IPointerUp
             setted = false;
             MakeInvisible();
             // When a MenuManager exists and allows it, this button is registered with it before
-            // the action fires. Otherwise the action fires without registering.
+            // the action fires. Without a MenuManager the action fires without registering; when
+            // one exists and refuses, it does not fire.
             if (WonderSingleton<MenuManager>.Instance != null && WonderSingleton<MenuManager>.Instance.AllowedToTrigger() == true)
             {
                 WonderSingleton<MenuManager>.Instance.SetLastDelayButton(gameObject);
@@ -94,7 +95,7 @@ public class UIButtonPressDelay : MonoBehaviour, IPointerDownHandler, IPointerUp
             }
             else
             {
-                TMinusZero();
+                if (WonderSingleton<MenuManager>.Instance == null) TMinusZero();
                 StopCoroutine(soundinterval);
             }
 

@@ -1,0 +1,457 @@
+// The LevelSelection scene as the Unity editor would have serialized it: title, play and parents' screens,
+// the menu stage with its play button, the rope drawer, the paywall and the chapter table (blank placeholder art).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using SOLLETIX.MoreApps;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using B = global::Build;
+
+public static class MenuScene
+{
+    public const string Name = "LevelSelection";
+    const string ChapterButtonPath = "Host/ChapterButton";
+    const string HintPath = "Host/TouchHint";
+    const string TrailPath = "Host/HintTrail";
+    const string PackagePath = "Host/PackageCard";
+
+    // Prefab assets that only the scene references (Unity keeps them as assets beside the scene).
+    public static void RegisterAssets()
+    {
+        Host.RegisterPrefab(ChapterButtonPath, ChapterButton);
+        Host.RegisterPrefab(HintPath, Hint);
+        Host.RegisterPrefab(TrailPath, () => B.Obj("HintTrail", null, typeof(ParticleSystem)));
+        Host.RegisterPrefab(PackagePath, PackageCard);
+    }
+
+    public static void Build()
+    {
+        B.Obj("AppSetup", null, typeof(WK_AppSetup));
+        Sounds();
+        Camera stageCam = Cameras(out Camera puzzleCam);
+        B.Obj("EventSystem", null, typeof(EventSystem));
+
+        // Stage: the play button lives in the menu puzzle set's template; PuzzleSceneManager copies it under StageParent.
+        GameObject shadowPlane = B.Obj("ShadowPlane", null, typeof(ShadowPlaneBehaviour));
+        shadowPlane.transform.position = new Vector3(0, -0.6f, 0);
+        GameObject stageParent = B.Obj("StageParent");
+        // PuzzleSceneManager wakes before the drawer, which asks it for the dragging mode.
+        GameObject psmObject = B.Obj("PuzzleSceneManager");
+        GameObject template = MenuStageTemplate();
+        PuzzleElementDrawer drawer = Drawer();
+        var psm = psmObject.AddComponent<PuzzleSceneManager>();
+        psm.draggingMode = PuzzleSceneManager.DraggingMode.menu;
+        psm.elementDrawer = drawer;
+        psm.puzzleTemplateParent = stageParent.transform;
+        B.Set(psm, "shadowPlane", shadowPlane);
+        B.Set(psm, "puzzleSets", PuzzleSets(template));
+
+        // UI: a camera-space canvas in front of the puzzle camera, 1080 pixels to 10 world units.
+        var canvas = B.Ui("Canvas", null, typeof(Canvas)).transform;
+        var c = canvas.GetComponent<Canvas>();
+        c.renderMode = RenderMode.ScreenSpaceCamera;
+        c.worldCamera = puzzleCam;
+        canvas.localScale = Vector3.one * (10f / 1080f);
+        canvas.gameObject.layer = 5;
+
+        var menu = B.Obj("MenuManager").AddComponent<MenuManager>();
+        B.Set(menu, "timeBeforeShowHints", 3f);
+        B.Set(menu, "minHintIntervalTime", 2f);
+        B.Set(menu, "maxHintIntervalTime", 4f);
+        menu.shadowPlane = shadowPlane;
+        menu.doSprite_01 = B.Sprite("FormsIcon");
+        menu.doSprite_02 = B.Sprite("ColorsIcon");
+        menu.doSprite_03 = B.Sprite("NumbersIcon");
+        menu.doSprite_04 = B.Sprite("RebuildIcon");
+
+        TitleScreen(canvas, menu);
+        PlayScreen(canvas, menu);
+        ParentsScreen(canvas, menu);
+        Overlays(canvas, menu);
+        menu.paywall = Paywall();
+
+        B.Obj("FreeIAP", null, typeof(WK_FreeIAP));
+        stageCam.gameObject.AddComponent<WK_BlurController>();
+    }
+
+    static void Sounds()
+    {
+        var scene = B.Obj("SoundsScene", null, typeof(WK_Sounds_Scene)).GetComponent<WK_Sounds_Scene>();
+        B.Set(scene, "clips", Clips<WK_Sounds_Scene.PuzzleElement>());
+        var menu = B.Obj("SoundsMenu", null, typeof(WK_Sounds_Menu)).GetComponent<WK_Sounds_Menu>();
+        B.Set(menu, "menuClips", Clips<WK_Sounds_Menu.Menu>());
+        B.Set(menu, "notificationClips", Clips<WK_Sounds_Menu.Notifications>());
+    }
+
+    static AudioClip[] Clips<T>() where T : struct, Enum
+    {
+        return Enum.GetNames(typeof(T)).Select(B.Clip).ToArray();
+    }
+
+    static Camera Cameras(out Camera puzzleCam)
+    {
+        var stage = B.Obj("StageCamera", null, typeof(Camera)).GetComponent<Camera>();
+        stage.orthographic = false;
+        stage.fieldOfView = 40f;
+        stage.transform.position = new Vector3(0, 1.5f, -7f);
+        stage.transform.LookAt(new Vector3(0, 0.2f, 0));
+        puzzleCam = B.Obj("PuzzleCamera", null, typeof(Camera)).GetComponent<Camera>();
+        puzzleCam.orthographic = true;
+        puzzleCam.orthographicSize = 5f;
+        puzzleCam.transform.position = new Vector3(0, 0, -10f);
+        return stage;
+    }
+
+    // The menu stage: a template holding the 3D play button (PlayButton3D), tappable and the target of rope pieces.
+    static GameObject MenuStageTemplate()
+    {
+        var root = B.Obj("MenuStage");
+        var button = B.Obj("PlayButton3D", root.transform, typeof(BoxCollider));
+        button.layer = LayerMask.NameToLayer("RaycastPerspective");
+        button.GetComponent<BoxCollider>().size = new Vector3(1f, 1f, 0.3f);
+        var element = button.AddComponent<PuzzleElement>();
+        element.ElementSetup = new PuzzleElementSetup { shape = PuzzleElementSetup.ElementShape.circle, color = PuzzleElementSetup.ElementColor.blue };
+        var mesh = B.Obj("Mesh", button.transform, typeof(MeshRenderer));
+        mesh.GetComponent<MeshRenderer>().material = new Material(Shader.Find("Standard")) { name = "PlayButtonMaterial" };
+        var spriteParent = B.Obj("SpriteParent", button.transform);
+        B.Obj("Sprite", spriteParent.transform, typeof(SpriteRenderer));
+        var start = button.AddComponent<RebuildElementStartPlaying>();
+        start._camSourceType = CamSourceType.perspective;
+        start.titleSprite = B.Sprite("TitlePlaySprite");
+        start.playSprite = B.Sprite("PlaySprite");
+        start.animDurationToPlay = 0.8f;
+        start.animDurationToTitle = 0.8f;
+        return root;
+    }
+
+    static IList PuzzleSets(GameObject template)
+    {
+        Type setType = typeof(PuzzleSceneManager).GetNestedType("PuzzleSet", BindingFlags.NonPublic);
+        object set = Activator.CreateInstance(setType, true);
+        setType.GetField("puzzleTemplatePrefab").SetValue(set, template);
+        setType.GetField("winConditionCount").SetValue(set, 1);
+        // One piece per game type; MenuManager.RegisterMe gives each its chapter sprite and colour.
+        var pieces = new List<PuzzleElementSetup>();
+        foreach (var shape in new[] { PuzzleElementSetup.ElementShape.square, PuzzleElementSetup.ElementShape.triangle, PuzzleElementSetup.ElementShape.circle, PuzzleElementSetup.ElementShape.star })
+        {
+            pieces.Add(new PuzzleElementSetup { shape = shape, color = PuzzleElementSetup.ElementColor.blue, size = PuzzleElementSetup.ElementSize.casual });
+        }
+        setType.GetField("elementsToSpawn").SetValue(set, pieces);
+        var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(setType));
+        list.Add(set);
+        return list;
+    }
+
+    static PuzzleElementDrawer Drawer()
+    {
+        var go = B.Obj("ElementDrawer");
+        go.transform.position = new Vector3(0, 3.2f, 0);
+        var left = B.Obj("DrawerLeft", go.transform);
+        left.transform.localPosition = new Vector3(-5f, 0, 0);
+        var right = B.Obj("DrawerRight", go.transform);
+        right.transform.localPosition = new Vector3(5f, 0, 0);
+        var drawer = go.AddComponent<PuzzleElementDrawer>();
+        B.Set(drawer, "ropeHolderPrefab", Prefabs.RopeHolder());
+        B.Set(drawer, "leftMaxPosition", left.transform);
+        B.Set(drawer, "rightMaxPosition", right.transform);
+        B.Set(drawer, "elementsInDrawer", 4);
+        B.Set(drawer, "preferredDistanceBetweenElements", 2f);
+        return drawer;
+    }
+
+    static GameObject At(GameObject go, float x, float y)
+    {
+        go.transform.localPosition = new Vector3(x, y, 0);
+        return go;
+    }
+
+    static Text Label(string name, Transform parent, string key)
+    {
+        var t = B.Text(name, parent, key);
+        t.gameObject.AddComponent<TextLabelLocalization>();
+        return t;
+    }
+
+    static GameObject Hidden(GameObject go)
+    {
+        go.SetActive(false);
+        return go;
+    }
+
+    static void TitleScreen(Transform canvas, MenuManager menu)
+    {
+        var clouds = Hidden(At(B.Image("Clouds", canvas).gameObject, 0, 350));
+        var title = At(B.Ui("Title", canvas), 0, 300);
+        string letters = "SHAPEPUZZLE";
+        for (int i = 0; i < letters.Length; i++)
+        {
+            var letter = At(B.Text("Letter" + (i + 1), title.transform, letters[i].ToString()).gameObject, (i - 5) * 90f, 0);
+            letter.AddComponent<InitialRectVals>();
+        }
+        title.AddComponent<InitialRectVals>();
+        title.AddComponent<TitleAppearance>().clouds = clouds;
+        menu.title = title;
+
+        var play = At(B.Button("PlayButton", canvas, () => { menu.FromTitleScreen(); menu.ToPlayScreen(); }).gameObject, 0, -300);
+        play.AddComponent<InitialRectVals>();
+        menu.playButton_InvisibleUI = Hidden(play);
+
+        var moreApps = At(B.Ui("MoreAppsButton", canvas), -800, -420);
+        moreApps.AddComponent<InitialRectVals>();
+        menu.moreAppsButton = Hidden(moreApps).AddComponent<MoreAppsButtonController>();
+
+        // For parents: WK_HelpButton moves its 2D visuals (the clickable button) in from the right.
+        var forParents = At(B.Ui("ForParents", canvas), 780, -420);
+        var visuals = B.Button("ForParentsButton", forParents.transform);
+        B.Text("ForParentsLabel", visuals.transform, "screen.start.item.for_parents");
+        var visuals3D = Hidden(B.Obj("ForParentsVisuals3D", forParents.transform, typeof(TextMesh)));
+        var help = forParents.AddComponent<WK_HelpButton>();
+        visuals.onClick.AddListener(help.OnClick);
+        B.Set(help, "visuals2D", visuals.transform);
+        B.Set(help, "visuals3D", visuals3D.transform);
+        B.Set(help, "moveInDirection", new Vector3(-1, 0, 0));
+        menu.forParentsButton = help;
+    }
+
+    static void PlayScreen(Transform canvas, MenuManager menu)
+    {
+        var screen = B.Ui("PlayScreen", canvas);
+        menu.playScreenParent = screen;
+        menu.backToStartScreen = PlayScreenButton("BackButton", screen.transform, -800, 420, () => { menu.FromPlayScreen(); menu.ToTitleScreen(); });
+        menu.buyFullVersion = PlayScreenButton("UnlockButton", screen.transform, 0, -440, menu.OpenPaywall);
+        B.Text("UnlockLabel", menu.buyFullVersion.transform, "iap.button.unlock");
+        menu.toParentGate = PlayScreenButton("ParentsButton", screen.transform, 800, 420, () => { menu.FromPlayScreen(); menu.ToParentGate(); });
+        B.Set(menu, "hintTemplate", Resources.Load<GameObject>(HintPath));
+    }
+
+    static GameObject PlayScreenButton(string name, Transform parent, float x, float y, UnityEngine.Events.UnityAction onClick)
+    {
+        var go = At(B.Button(name, parent, onClick).gameObject, x, y);
+        go.AddComponent<InitialRectVals>();
+        return Hidden(go);
+    }
+
+    static ChapterLoadManager ParentsScreen(Transform canvas, MenuManager menu)
+    {
+        var parents = B.Ui("ParentsScreen", canvas);
+        menu.parentGateParent = parents;
+        menu.maskBG = Hidden(B.Image("MaskBackground", parents.transform).gameObject);
+        menu.windowTopBar = Hidden(At(B.Image("WindowTopBar", parents.transform).gameObject, 0, 380));
+        Label("WindowTitle", menu.windowTopBar.transform, "screen.parents.title");
+        menu.windowTopBarWhite = Hidden(At(B.Image("WindowTopBarWhite", parents.transform).gameObject, 0, 370));
+        menu.backToPlayButton = At(B.Button("BackToPlayButton", parents.transform, () => { menu.FromParentScreen(); menu.ToPlayScreen(); }).gameObject, -800, 420);
+        menu.backToPlayButton.AddComponent<InitialRectVals>();
+        Hidden(menu.backToPlayButton);
+
+        // Game type tabs, each showing its chapters.
+        var types = At(B.Ui("GameTypeButtons", parents.transform, typeof(HorizontalLayoutGroup), typeof(GameTypeButtonsParent)), 0, 250);
+        types.AddComponent<InitialRectVals>();
+        foreach (ChapterButtonsType type in new[] { ChapterButtonsType.forms, ChapterButtonsType.colors, ChapterButtonsType.numbers, ChapterButtonsType.rebuild })
+        {
+            string typeName = type.ToString().Substring(0, 1).ToUpper() + type.ToString().Substring(1);
+            var tab = B.Button(typeName + "Tab", types.transform);
+            var gameType = tab.gameObject.AddComponent<GameTypeButton>();
+            tab.onClick.AddListener(gameType.LoadMyChapterButtons);
+            B.Set(gameType, "type", type);
+            B.Set(gameType, "activeMark", Hidden(B.Image(typeName + "ActiveMark", tab.transform).gameObject));
+            Label(typeName + "Label", tab.transform, "screen.parents.type." + type);
+        }
+        menu.gametypeButtons = Hidden(types);
+
+        // The chapter window: a scroll view whose content grid receives the chapter buttons.
+        var window = B.Ui("ChapterWindow", parents.transform);
+        var scroll = At(B.Ui("ChapterScroll", window.transform, typeof(ScrollRect)), 0, -80);
+        var grid = B.Ui("ChapterGrid", scroll.transform, typeof(GridLayoutGroup));
+        var scrollRect = scroll.GetComponent<ScrollRect>();
+        scrollRect.content = (RectTransform)grid.transform;
+        scrollRect.horizontal = false;
+        var bar = At(B.Ui("ChapterScrollbar", window.transform, typeof(Scrollbar), typeof(ScrollBarSizeOverride)), 860, -80);
+        scrollRect.verticalScrollbar = bar.GetComponent<Scrollbar>();
+        menu.scrollBar = Hidden(bar);
+        menu.chapterButtons = Hidden(window);
+
+        var manager = B.Obj("ChapterLoadManager").AddComponent<ChapterLoadManager>();
+        Chapters(manager.forms, "Forms");
+        Chapters(manager.colors, "Colors");
+        Chapters(manager.numbers, "Numbers");
+        Chapters(manager.rebuild, "Rebuild");
+        B.Set(manager, "gridElementsParent", grid);
+        B.Set(manager, "chapterButtonPrefab", Resources.Load<GameObject>(ChapterButtonPath));
+
+        var reset = At(B.Button("ResetButton", window.transform, manager.DeleteAllPlayerPrefsLevelKeys).gameObject, 700, -440);
+        Label("ResetLabel", reset.transform, "screen.parents.reset");
+        return manager;
+    }
+
+    // Two chapters per game type; the second one is in the full version only.
+    static void Chapters(List<ChapterLoadManager.Chapters> list, string type)
+    {
+        for (int i = 1; i <= 2; i++)
+        {
+            list.Add(new ChapterLoadManager.Chapters
+            {
+                name = type + "_" + i,
+                logoSprite = B.Sprite(type + "_" + i + "_Logo"),
+                fullVersionOnly = i == 2,
+                difficulty = i,
+                stagesCount = 5 * i
+            });
+        }
+    }
+
+    static GameObject ChapterButton()
+    {
+        var go = B.Ui("ChapterButton");
+        var image = go.AddComponent<Image>();
+        var content = go.AddComponent<ChapterContent>();
+        content.images = new[] { image };
+        content.overlays = new Image[0];
+        content.progressBar = B.Image("HoldProgress", go.transform);
+        content.hint = B.Text("HoldHint", go.transform, "");
+        Set(content, "holdTime", 1.5f);
+        Set(content, "logoImage", B.Image("Logo", go.transform));
+        Set(content, "progressFill", B.Image("Progress", go.transform));
+        Set(content, "finishedMark", B.Image("Finished", go.transform).gameObject);
+        Set(content, "onceFinishedMark", B.Image("OnceFinished", go.transform).gameObject);
+        Set(content, "lockIcon", B.Image("Lock", go.transform).gameObject);
+        Set(content, "difficultyMarks", Enumerable.Range(1, 3).Select(i => B.Image("Difficulty" + i, go.transform).gameObject).ToArray());
+        return go;
+    }
+
+    static void Set(object component, string field, object value)
+    {
+        B.Set(component, field, value);
+    }
+
+    static GameObject Hint()
+    {
+        var go = B.Ui("TouchHint");
+        go.AddComponent<Image>().sprite = B.Sprite("HintFinger");
+        Set(go.AddComponent<TouchHint>(), "trailObjectPrefab", Resources.Load<GameObject>(TrailPath));
+        return go;
+    }
+
+    static void Overlays(Transform canvas, MenuManager menu)
+    {
+        menu.adWall = Overlay(canvas, "AdWall", "screen.adwall.title", menu.CloseRalrenixAds);
+        menu.unlockHint = Overlay(canvas, "UnlockHint", "screen.unlock.hint", menu.CloseUnlockHint);
+        menu.buyGameScreen = Overlay(canvas, "BuyGameScreen", "screen.buygame.title", menu.CloseBuyGame);
+        var buy = At(B.Button("BuyGameBuyButton", menu.buyGameScreen.transform, () => { menu.CloseBuyGame(); menu.OpenPaywall(); }).gameObject, 0, -200);
+        Label("BuyGameBuyLabel", buy.transform, "iap.button.unlock");
+    }
+
+    static GameObject Overlay(Transform canvas, string name, string key, UnityEngine.Events.UnityAction close)
+    {
+        var go = B.Image(name, canvas).gameObject;
+        Label(name + "Text", go.transform, key);
+        var closeButton = At(B.Button(name + "CloseButton", go.transform, close).gameObject, 700, 400);
+        Label(name + "CloseLabel", closeButton.transform, "button.close");
+        return Hidden(go);
+    }
+
+    // The paywall on its own overlay canvas: main bundle offer, sub-package cards, restore and exit.
+    static PaywallManager Paywall()
+    {
+        var canvas = B.Ui("PaywallCanvas", null, typeof(Canvas));
+        canvas.GetComponent<Canvas>().sortingOrder = 10;
+        var paywall = B.Ui("Paywall", canvas.transform, typeof(CanvasGroup));
+        var t = paywall.transform;
+        var blur = B.Image("PaywallBlurBackground", t).gameObject;
+        var plain = B.Image("PaywallBackground", t).gameObject;
+        var main = B.Ui("PaywallMainPanel", t);
+        var mt = main.transform;
+
+        var titleGo = B.Ui("PaywallTitle", mt);
+        B.Text("PaywallTitleText", titleGo.transform, "");
+        var description = B.Ui("PaywallDescription", mt);
+        B.Text("PaywallDescriptionText", description.transform, "");
+        var buy = B.Button("PaywallBuyButton", mt);
+        buy.gameObject.AddComponent<WK_InAppButton>();
+        B.Text("PaywallBuyLabel", buy.transform, "");
+        var teaser = B.Text("PaywallTeaser", mt, "");
+        var promo = B.Button("PaywallPromoButton", mt);
+        promo.gameObject.AddComponent<WK_InAppButton>();
+        var priceTag = B.Image("PromoPriceTag", promo.transform);
+        var promoTitle = B.Text("PromoTitle", promo.transform, "");
+        var promoDesc = B.Text("PromoDescription", promo.transform, "");
+
+        var salePanel = B.Ui("SalePanel", mt);
+        var st = salePanel.transform;
+        var saleTag = B.Image("SaleTag", st).gameObject;
+        saleTag.AddComponent<InitialRectVals>();
+        var packages = B.Ui("Packages", mt, typeof(HorizontalLayoutGroup));
+        var bottom = B.Ui("PaywallBottom", t);
+        var restore = B.Button("PaywallRestoreButton", bottom.transform);
+        B.Text("PaywallRestoreLabel", restore.transform, "");
+        var exit = B.Button("PaywallExitButton", t);
+        exit.gameObject.AddComponent<PaywallExitButtonAnim>();
+        var loading = Hidden(B.Image("IAPLoadingScreen", t).gameObject).AddComponent<IAPLoadingScreen>();
+
+        var manager = paywall.AddComponent<PaywallManager>();
+        buy.onClick.AddListener(manager.OnClickBuy);
+        promo.onClick.AddListener(manager.OnClickBuy);
+        restore.onClick.AddListener(manager.OnClickRestore);
+        exit.onClick.AddListener(manager.Hide);
+
+        var view = paywall.AddComponent<PaywallViewSetup>();
+        Set(view, "paywallDescription", description);
+        Set(view, "paywallTitle", titleGo);
+        Set(view, "purchaseButton", buy.gameObject);
+        Set(view, "purchaseButtonSelectable", buy);
+        Set(view, "restoreButton", restore.gameObject);
+        Set(view, "leftTeaserText", teaser);
+        Set(view, "promoButton", promo.gameObject);
+        Set(view, "promoButtonSelectable", promo);
+        Set(view, "promoPriceTag", priceTag);
+        Set(view, "promoTitleText", promoTitle);
+        Set(view, "promoDescriptionText", promoDesc);
+
+        var addon = paywall.AddComponent<PaywallViewSetup_Addon>();
+        addon.logicVisuals = B.Sprite("LogicPackage");
+        addon.rebuildVisuals = B.Sprite("RebuildPackage");
+        addon.saleDescription = B.Text("SaleDescription", st, "");
+        addon.saleValue = B.Text("SaleValue", st, "");
+        addon.mainPkgTitle = B.Text("MainPackageTitle", st, "");
+        addon.mainPkgSubtitle = B.Text("MainPackageSubtitle", st, "");
+        addon.invalidPrice = B.Text("InvalidPrice", st, "");
+        addon.validPrice = B.Text("ValidPrice", st, "");
+        var bundleBuy = B.Button("BundleBuyButton", st, manager.OnClickBuy);
+        bundleBuy.gameObject.AddComponent<WK_InAppButton>();
+        addon.buyButtonDesc = B.Text("BundleBuyLabel", bundleBuy.transform, "");
+        addon.recoverSales = B.Text("RecoverSales", bottom.transform, "");
+        addon.saletag = saleTag;
+        addon.exitButton = exit.gameObject;
+        addon.pkgPrefab = Resources.Load<GameObject>(PackagePath);
+        addon.pkgParent = packages;
+        addon.addonLoadingScreen = loading;
+        addon.bottom = bottom;
+        addon.salePanel = salePanel;
+        addon.mainPanel = (RectTransform)mt;
+
+        var blurAlternative = paywall.AddComponent<PayWall_BlurAlternative>();
+        Set(blurAlternative, "blurBackground", blur);
+        Set(blurAlternative, "alternativeBackground", plain);
+        return manager;
+    }
+
+    static GameObject PackageCard()
+    {
+        var go = B.Ui("PackageCard");
+        go.AddComponent<Image>();
+        var card = go.AddComponent<Package_Appearance>();
+        Set(card, "visualContent", B.Image("PackageVisual", go.transform));
+        Set(card, "title", B.Text("PackageTitle", go.transform, ""));
+        Set(card, "subtitle", B.Text("PackageSubtitle", go.transform, ""));
+        Set(card, "priceValue", B.Text("PackagePrice", go.transform, ""));
+        var button = B.Button("PackageBuyButton", go.transform);
+        Set(card, "buttonText", B.Text("PackageBuyLabel", button.transform, ""));
+        var action = button.gameObject.AddComponent<PaywallClickAction>();
+        button.onClick.AddListener(action.OnClick);
+        Set(card, "clickAction", action);
+        return go;
+    }
+}

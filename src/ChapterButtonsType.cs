@@ -1,0 +1,8 @@
+public enum ChapterButtonsType
+{
+    none,
+    forms,
+    colors,
+    numbers,
+    rebuild
+}

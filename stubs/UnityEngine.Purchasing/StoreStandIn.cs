@@ -1,0 +1,149 @@
+// Stand-in for the app store behind Unity IAP (no store is available here). Product metadata comes from
+// catalog.json beside this assembly. Every purchase answers unpaid, a restore restores nothing; only a
+// test's own MarkOwnedForTest call makes a product owned, at the next initialise.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+
+namespace UnityEngine.Purchasing
+{
+    public static class StoreStandIn
+    {
+        private static readonly HashSet<string> ownedForTest = new HashSet<string>();
+        private static readonly List<Action> pending = new List<Action>();
+
+        static StoreStandIn()
+        {
+            Host.FrameTick += RunPending;
+            Host.Resetting += ResetForTest;
+        }
+
+        // Tests only: the product counts as bought (hasReceipt) from the next initialise on.
+        public static void MarkOwnedForTest(string productId)
+        {
+            ownedForTest.Add(productId);
+        }
+
+        // Tests only: forgets the marks and drops unanswered store calls (also done by Host.Reset).
+        public static void ResetForTest()
+        {
+            ownedForTest.Clear();
+            pending.Clear();
+        }
+
+        public static string CatalogPath
+        {
+            get { return Path.Combine(Path.GetDirectoryName(typeof(StoreStandIn).Assembly.Location), "UnityEngine.Purchasing", "catalog.json"); }
+        }
+
+        internal static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+        {
+            Dictionary<string, JsonElement> catalog = LoadCatalog();
+            Product[] products = builder.products.Select(d => CreateProduct(d, catalog)).ToArray();
+            Debug.Log("Store: initialising " + products.Length + " products");
+            Later(() =>
+            {
+                if (products.Any(p => p.availableToPurchase))
+                {
+                    Store store = new Store(listener, new ProductCollection(products));
+                    listener.OnInitialized(store, store);
+                }
+                else
+                {
+                    listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
+                }
+            });
+        }
+
+        private static Dictionary<string, JsonElement> LoadCatalog()
+        {
+            Dictionary<string, JsonElement> catalog = new Dictionary<string, JsonElement>();
+            if (!File.Exists(CatalogPath))
+            {
+                Debug.LogWarning("Store: no catalog at " + CatalogPath);
+                return catalog;
+            }
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(CatalogPath)))
+            {
+                foreach (JsonElement entry in doc.RootElement.GetProperty("products").EnumerateArray())
+                {
+                    catalog[entry.GetProperty("id").GetString()] = entry.Clone();
+                }
+            }
+            return catalog;
+        }
+
+        private static Product CreateProduct(ProductDefinition definition, Dictionary<string, JsonElement> catalog)
+        {
+            Product product = new Product { definition = definition };
+            if (catalog.TryGetValue(definition.id, out JsonElement entry))
+            {
+                product.availableToPurchase = true;
+                product.metadata.localizedTitle = entry.GetProperty("title").GetString();
+                product.metadata.localizedDescription = entry.GetProperty("description").GetString();
+                product.metadata.localizedPrice = entry.GetProperty("price").GetDecimal();
+                product.metadata.localizedPriceString = entry.GetProperty("priceString").GetString();
+                product.metadata.isoCurrencyCode = entry.GetProperty("currency").GetString();
+            }
+            if (ownedForTest.Contains(definition.id))
+            {
+                product.hasReceipt = true;
+                product.transactionID = "test-" + definition.id;
+                product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\"}";
+            }
+            return product;
+        }
+
+        private static void Later(Action action)
+        {
+            pending.Add(action);
+        }
+
+        private static void RunPending()
+        {
+            Action[] due = pending.ToArray();
+            pending.Clear();
+            foreach (Action action in due)
+            {
+                action();
+            }
+        }
+
+        private class Store : IStoreController, IExtensionProvider, IAppleExtensions, IGooglePlayStoreExtensions
+        {
+            private readonly IStoreListener listener;
+
+            public ProductCollection products { get; }
+
+            public Store(IStoreListener listener, ProductCollection products)
+            {
+                this.listener = listener;
+                this.products = products;
+            }
+
+            public void InitiatePurchase(string productId)
+            {
+                InitiatePurchase(products.WithID(productId));
+            }
+
+            public void InitiatePurchase(Product product)
+            {
+                Debug.Log("Store: purchase of " + (product == null ? "unknown product" : product.definition.id) + " declined, nothing is paid here");
+                Later(() => listener.OnPurchaseFailed(product, product == null ? PurchaseFailureReason.ProductUnavailable : PurchaseFailureReason.PaymentDeclined));
+            }
+
+            public T GetExtension<T>() where T : IStoreExtension
+            {
+                return (T)(object)this;
+            }
+
+            public void RestoreTransactions(Action<bool> callback)
+            {
+                Debug.Log("Store: restore finished, nothing to restore");
+                Later(() => callback(true));
+            }
+        }
+    }
+}
