@@ -53,9 +53,12 @@ namespace UnityEngine
         private static readonly List<string> sceneOrder = new List<string>();
         private static readonly Dictionary<string, Func<GameObject>> prefabBuilders = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
         private static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
+        private static readonly Dictionary<string, Func<Object>> assetBuilders = new Dictionary<string, Func<Object>>(StringComparer.OrdinalIgnoreCase);
+        private static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         private static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         private static readonly string[] dispatchFrames = { "InvokeStub_", "System.Reflection.", "Host.Send(", "Host.Advance(", "Host.Step(" };
         private static int assetDepth, suspendDepth;
+        private static bool quitPending, quitSent;
         private static string pendingScene;
         internal static Scene activeScene;
 
@@ -68,6 +71,7 @@ namespace UnityEngine
             Resetting?.Invoke();
             foreach (GameObject g in objects) MarkDestroyed(g);
             foreach (GameObject g in prefabs.Values) MarkDestroyed(g);
+            foreach (Object o in assets.Values) o.destroyed = true;
             objects.Clear();
             components.Clear();
             coroutines.Clear();
@@ -77,11 +81,13 @@ namespace UnityEngine
             sceneOrder.Clear();
             prefabBuilders.Clear();
             prefabs.Clear();
+            assetBuilders.Clear();
+            assets.Clear();
             Exceptions.Clear();
             assetDepth = suspendDepth = 0;
             pendingScene = null;
             activeScene = default(Scene);
-            QuitRequested = false;
+            QuitRequested = quitPending = quitSent = false;
             Time.ResetClock();
             Input.Clear(true);
             PlayerPrefs.Unload();
@@ -98,6 +104,13 @@ namespace UnityEngine
         {
             prefabBuilders[path] = build;
             prefabs.Remove(path);
+        }
+
+        // Any other asset that Resources.Load finds under its path (e.g. a font), built lazily once.
+        public static void RegisterAsset(string path, Func<Object> build)
+        {
+            assetBuilders[path] = build;
+            assets.Remove(path);
         }
 
         public static void SetLayerName(int layer, string name) { LayerMask.SetName(layer, name); }
@@ -155,9 +168,18 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
             invokes.RemoveAll(t => t.cancelled);
             Input.Clear();
+            if (quitPending) Quit();
         }
 
-        public static void Quit() { SendToAll("OnApplicationQuit", null); }
+        // Ends the game once: sets QuitRequested and sends OnApplicationQuit (Application.Quit does it at the end of the frame).
+        public static void Quit()
+        {
+            quitPending = false;
+            if (quitSent) return;
+            quitSent = QuitRequested = true;
+            SendToAll("OnApplicationQuit", null);
+        }
+        internal static void RequestQuit() { quitPending = true; }
         public static void SendFocus(bool hasFocus) { SendToAll("OnApplicationFocus", hasFocus); }
 
         public static void AddTouch(Vector2 position, TouchPhase phase, int fingerId = 0) { Input.AddTouch(position, phase, fingerId); }
@@ -527,17 +549,17 @@ namespace UnityEngine
         {
             string name = pendingScene;
             pendingScene = null;
+            if (!scenes.TryGetValue(name, out Action build))
+            {
+                Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+                return;
+            }
             foreach (GameObject g in objects.ToArray())
             {
                 if (!g.destroyed && g.transform.parentTr is null && !g.keepOnLoad) DestroyNow(g);
             }
             objects.RemoveAll(g => g.destroyed);
             components.RemoveAll(c => c.destroyed);
-            if (!scenes.TryGetValue(name, out Action build))
-            {
-                Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
-                return;
-            }
             activeScene = new Scene(name, SceneIndex(name));
             suspendDepth++;
             try
@@ -573,6 +595,23 @@ namespace UnityEngine
                 assetDepth--;
             }
             prefabs[path] = built;
+            return built;
+        }
+
+        internal static Object Asset(string path)
+        {
+            if (assets.TryGetValue(path, out Object built)) return built;
+            if (!assetBuilders.TryGetValue(path, out Func<Object> build)) return null;
+            assetDepth++;
+            try
+            {
+                built = build();
+            }
+            finally
+            {
+                assetDepth--;
+            }
+            assets[path] = built;
             return built;
         }
 

@@ -186,7 +186,7 @@ namespace UnityEngine
 
         private void Descendants(List<GameObject> list, bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy) return;
+            if (!includeInactive && !activeSelf && list.Count > 0) return;
             list.Add(this);
             foreach (Transform c in tr.children) c.go.Descendants(list, includeInactive);
         }

@@ -146,7 +146,7 @@ namespace UnityEngine
         {
             Vector3 a = from.normalized, b = to.normalized;
             float d = Vector3.Dot(a, b);
-            if (d > 0.999999f) return identity;
+            if (d > 0.999999f || a.sqrMagnitude < 0.5f || b.sqrMagnitude < 0.5f) return identity;
             if (d < -0.999999f)
             {
                 Vector3 axis = Vector3.Cross(Vector3.right, a);

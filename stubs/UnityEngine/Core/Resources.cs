@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.Resources and TextAsset (engine not available here): prefabs come from the host's
-// builders, text assets from the Resources folder (Host.Settings.ResourcesPath).
+// Stand-in for Unity's UnityEngine.Resources and TextAsset (engine not available here): prefabs and other assets (fonts) come from
+// the host's builders, text assets from the Resources folder (Host.Settings.ResourcesPath).
 using System;
 using System.IO;
 using System.Linq;
@@ -35,6 +35,8 @@ namespace UnityEngine
                 if (type.IsInstanceOfType(prefab)) return prefab;
                 if (typeof(Component).IsAssignableFrom(type)) return prefab.GetComponent(type);
             }
+            Object found = Host.Asset(path);
+            if (found != null && type.IsInstanceOfType(found)) return found;
             if (!type.IsAssignableFrom(typeof(TextAsset))) return null;
             string file = FindFile(path);
             if (file == null) return null;

@@ -104,8 +104,7 @@ namespace UnityEngine
 
         public static void Quit()
         {
-            Host.QuitRequested = true;
-            Host.Quit();
+            Host.RequestQuit();
         }
     }
 
