@@ -13,7 +13,13 @@ public static class HostSetup
         Host.RegisterScene(MenuScene.Name, MenuScene.Build);
         MenuScene.RegisterAssets();
         // Chapter scenes (one per ChapterLoadManager entry, e.g. "Forms_1") are registered here.
+        ChapterScenes.RegisterAll();
 
         Prefabs.RegisterAll();
+        // Blank placeholder fonts for TextLabelLocalization.
+        foreach (string font in new[] { "KGEmpireofDirt", "MarkerFelt-Thin" })
+        {
+            Host.RegisterAsset("Fonts/" + font, () => new Font(font));
+        }
     }
 }
