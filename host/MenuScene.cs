@@ -58,6 +58,8 @@ public static class MenuScene
         canvas.localScale = Vector3.one * (10f / 1080f);
         canvas.gameObject.layer = 5;
 
+        // The paywall starts (hidden) before MenuManager, which may show it at its own start.
+        PaywallManager paywall = Paywall();
         var menu = B.Obj("MenuManager").AddComponent<MenuManager>();
         B.Set(menu, "timeBeforeShowHints", 3f);
         B.Set(menu, "minHintIntervalTime", 2f);
@@ -72,10 +74,11 @@ public static class MenuScene
         PlayScreen(canvas, menu);
         ParentsScreen(canvas, menu);
         Overlays(canvas, menu);
-        menu.paywall = Paywall();
+        menu.paywall = paywall;
 
         B.Obj("FreeIAP", null, typeof(WK_FreeIAP));
-        stageCam.gameObject.AddComponent<WK_BlurController>();
+        // The blur effect stays off until WK_BlurController is asked for it.
+        stageCam.gameObject.AddComponent<WK_BlurController>().GetComponent<UnityStandardAssets.ImageEffects.BlurOptimized>().enabled = false;
     }
 
     static void Sounds()
@@ -282,9 +285,28 @@ public static class MenuScene
         B.Set(manager, "gridElementsParent", grid);
         B.Set(manager, "chapterButtonPrefab", Resources.Load<GameObject>(ChapterButtonPath));
 
-        var reset = At(B.Button("ResetButton", window.transform, manager.DeleteAllPlayerPrefsLevelKeys).gameObject, 700, -440);
+        // The reset is hold-to-confirm: a press delay button whose countdown end is wired to the reset.
+        var reset = At(B.Image("ResetButton", window.transform).gameObject, 700, -440);
         Label("ResetLabel", reset.transform, "screen.parents.reset");
+        var hold = reset.AddComponent<HoldToConfirm>();
+        hold.images = new Image[0];
+        hold.overlays = new Image[0];
+        hold.progressBar = B.Image("ResetProgress", reset.transform);
+        hold.hint = B.Text("ResetHint", reset.transform, "");
+        Set(hold, "holdTime", 1.5f);
+        hold.confirmed.AddListener(manager.DeleteAllPlayerPrefsLevelKeys);
         return manager;
+    }
+
+    // What the editor wires to a press delay button's countdown end (its TMinusZero) as a persistent call.
+    class HoldToConfirm : UIButtonPressDelay
+    {
+        public UnityEngine.Events.UnityEvent confirmed = new UnityEngine.Events.UnityEvent();
+
+        protected override void TMinusZero()
+        {
+            confirmed.Invoke();
+        }
     }
 
     // Two chapters per game type; the second one is in the full version only.
@@ -377,7 +399,6 @@ public static class MenuScene
         promo.gameObject.AddComponent<WK_InAppButton>();
         var priceTag = B.Image("PromoPriceTag", promo.transform);
         var promoTitle = B.Text("PromoTitle", promo.transform, "");
-        var promoDesc = B.Text("PromoDescription", promo.transform, "");
 
         var salePanel = B.Ui("SalePanel", mt);
         var st = salePanel.transform;
@@ -408,7 +429,6 @@ public static class MenuScene
         Set(view, "promoButtonSelectable", promo);
         Set(view, "promoPriceTag", priceTag);
         Set(view, "promoTitleText", promoTitle);
-        Set(view, "promoDescriptionText", promoDesc);
 
         var addon = paywall.AddComponent<PaywallViewSetup_Addon>();
         addon.logicVisuals = B.Sprite("LogicPackage");
@@ -422,7 +442,7 @@ public static class MenuScene
         var bundleBuy = B.Button("BundleBuyButton", st, manager.OnClickBuy);
         bundleBuy.gameObject.AddComponent<WK_InAppButton>();
         addon.buyButtonDesc = B.Text("BundleBuyLabel", bundleBuy.transform, "");
-        addon.recoverSales = B.Text("RecoverSales", bottom.transform, "");
+        addon.recoverSales = restore.GetComponentInChildren<Text>();
         addon.saletag = saleTag;
         addon.exitButton = exit.gameObject;
         addon.pkgPrefab = Resources.Load<GameObject>(PackagePath);

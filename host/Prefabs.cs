@@ -307,7 +307,7 @@ public static class Prefabs
     }
 
     // The parental gate: a dimming background, the sliding container with its three titles and a grid of four rows
-    // of three buttons (GateButton1..12), each with a Text child.
+    // of three buttons (GateButton1..12, 10 hidden), each with a Text child.
     static GameObject BuildParentalGate()
     {
         var go = OverlayCanvas("WKParentalGate", 100);
@@ -340,6 +340,8 @@ public static class Prefabs
                 {
                     B.Set(gate, "firstButton", button);
                 }
+                // The keypad's blank key: no test labels or uses button 10 (index 9).
+                button.gameObject.SetActive(n != 10);
             }
         }
         return go;

@@ -134,7 +134,7 @@ public class PaywallViewSetup_Addon : MonoBehaviour
         // Check current UI visibility and act accordingly.
         if (pkgParent.transform.childCount == 1)
         { SetupOnePkgAppearance(); }
-        else { ResetPkgAppearance(); }
+        else if (pkgParent.transform.childCount > 1) { ResetPkgAppearance(); }
     }
 
     private void CheckAspectRatio()

@@ -215,6 +215,9 @@ public class WKParentalGate : MonoBehaviour
     /// A wrong answer closes the gate instead of offering another try.
     /// </summary>
     public void checkResult(bool success) {
+        if (!isVisible) {
+            return;
+        }
         if (success) {
             moveOutParentalGate(true);
         } else {

@@ -43,7 +43,21 @@ public class UniWebView : MonoBehaviour
 
     public void Show(bool fade, UniWebViewTransitionEdge edge, float duration)
     {
+        shown.Remove(this);
+        shown.Add(this);
         Debug.Log("UniWebView show");
+    }
+
+    // A shown, active view is in front of the game: the device's back key (Escape) reaches the topmost one as key
+    // code 4, and the game does not see it.
+    private static readonly List<UniWebView> shown = new List<UniWebView>();
+
+    internal static bool TakeBackKey()
+    {
+        shown.RemoveAll(v => v == null);
+        UniWebView front = shown.FindLast(v => v.isActiveAndEnabled);
+        if (front != null) front.SimulateKeyCode(4);
+        return front != null;
     }
 
     public void EvaluateJavaScript(string jsString)

@@ -1,6 +1,7 @@
 // Stand-in for the app store behind Unity IAP (no store is available here). Product metadata comes from
-// catalog.json beside this assembly. Every purchase answers unpaid, a restore restores nothing; only a
-// test's own MarkOwnedForTest call makes a product owned, at the next initialise.
+// catalog.json beside this assembly. Every purchase answers unpaid; only a test's own MarkOwnedForTest call
+// makes a product owned, at the next initialise, which (as Google Play does) and a restore hand each owned
+// product to ProcessPurchase. The store answers after a short round trip (Latency seconds of unscaled time).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,7 +13,8 @@ namespace UnityEngine.Purchasing
     public static class StoreStandIn
     {
         private static readonly HashSet<string> ownedForTest = new HashSet<string>();
-        private static readonly List<Action> pending = new List<Action>();
+        private static readonly List<KeyValuePair<float, Action>> pending = new List<KeyValuePair<float, Action>>();
+        public const float Latency = 0.25f;
 
         static StoreStandIn()
         {
@@ -49,6 +51,7 @@ namespace UnityEngine.Purchasing
                 {
                     Store store = new Store(listener, new ProductCollection(products));
                     listener.OnInitialized(store, store);
+                    store.DeliverOwned();
                 }
                 else
                 {
@@ -98,16 +101,16 @@ namespace UnityEngine.Purchasing
 
         private static void Later(Action action)
         {
-            pending.Add(action);
+            pending.Add(new KeyValuePair<float, Action>(Time.unscaledTime + Latency, action));
         }
 
         private static void RunPending()
         {
-            Action[] due = pending.ToArray();
-            pending.Clear();
-            foreach (Action action in due)
+            KeyValuePair<float, Action>[] due = pending.Where(p => p.Key <= Time.unscaledTime).ToArray();
+            pending.RemoveAll(p => p.Key <= Time.unscaledTime);
+            foreach (KeyValuePair<float, Action> p in due)
             {
-                action();
+                p.Value();
             }
         }
 
@@ -141,8 +144,20 @@ namespace UnityEngine.Purchasing
 
             public void RestoreTransactions(Action<bool> callback)
             {
-                Debug.Log("Store: restore finished, nothing to restore");
-                Later(() => callback(true));
+                Debug.Log("Store: restoring " + products.all.Count(p => p.hasReceipt) + " owned products");
+                Later(() =>
+                {
+                    DeliverOwned();
+                    callback(true);
+                });
+            }
+
+            public void DeliverOwned()
+            {
+                foreach (Product product in products.all.Where(p => p.hasReceipt))
+                {
+                    listener.ProcessPurchase(new PurchaseEventArgs(product));
+                }
             }
         }
     }

@@ -184,7 +184,7 @@ namespace UnityEngine
 
         public static void AddTouch(Vector2 position, TouchPhase phase, int fingerId = 0) { Input.AddTouch(position, phase, fingerId); }
         public static void SetMouse(Vector2 position, bool down) { Input.SetMouse(position, down); }
-        public static void PressKey(KeyCode key) { Input.PressKey(key); }
+        public static void PressKey(KeyCode key) { if (key != KeyCode.Escape || !UniWebView.TakeBackKey()) Input.PressKey(key); }
 
         // The active scene objects (roots first, then their children in order), for a host's listing.
         public static IEnumerable<GameObject> AllActive()

@@ -106,9 +106,8 @@ namespace UnityEngine
             return Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2);
         }
 
-        // Hits sorted by distance. A swept box is handled as a ray against each collider's box
-        // grown by the swept box's extent along that box's axes. A ray starting inside a collider
-        // does not hit it.
+        // Hits sorted by distance. A swept box is tested exactly against each collider's box
+        // (separating axes, SweepBox). A ray starting inside a collider does not hit it.
         private static List<RaycastHit> Cast(Vector3 origin, Vector3 dir, Vector3 castHalf, Quaternion castRotation, float maxDistance, int layerMask, QueryTriggerInteraction query, bool sweep)
         {
             bool hitTriggers = query == QueryTriggerInteraction.Collide || (query == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
@@ -128,20 +127,11 @@ namespace UnityEngine
                 float[] half;
                 collider.GetWorldBox(out boxCenter, out axes, out half);
 
-                float[] grown = new float[3];
-                for (int i = 0; i < 3; i++)
-                {
-                    grown[i] = half[i];
-                    if (sweep)
-                    {
-                        for (int j = 0; j < 3; j++)
-                            grown[i] += Mathf.Abs(Vector3.Dot(axes[i], castAxes[j])) * castExtents[j];
-                    }
-                }
-
                 float enter, exit;
                 Vector3 normal;
-                if (!RayBox(origin - boxCenter, dir, axes, grown, out enter, out exit, out normal) || exit < 0f || enter > maxDistance)
+                bool met = sweep ? SweepBox(origin - boxCenter, dir, axes, half, castAxes, castExtents, out enter, out exit, out normal)
+                    : RayBox(origin - boxCenter, dir, axes, half, out enter, out exit, out normal);
+                if (!met || exit < 0f || enter > maxDistance)
                     continue;
 
                 RaycastHit hit = new RaycastHit();
@@ -195,6 +185,52 @@ namespace UnityEngine
                 {
                     enter = t1;
                     normal = d > 0f ? -axes[i] : axes[i];
+                }
+                exit = Mathf.Min(exit, t2);
+                if (enter > exit)
+                    return false;
+            }
+            return true;
+        }
+
+        // The cast box at distance t overlaps the collider's box unless one of the 15 separating
+        // axes parts them; along each axis that bounds t to an interval, and the hit is where all
+        // intervals meet. (Growing the collider's box instead is far too wide for a long, thin cast.)
+        private static bool SweepBox(Vector3 relOrigin, Vector3 dir, Vector3[] axes, float[] half, Vector3[] castAxes, float[] castHalf, out float enter, out float exit, out Vector3 normal)
+        {
+            enter = float.NegativeInfinity;
+            exit = float.PositiveInfinity;
+            normal = Vector3.zero;
+            List<Vector3> tests = new List<Vector3>(axes);
+            tests.AddRange(castAxes);
+            foreach (Vector3 a in axes)
+            {
+                foreach (Vector3 b in castAxes)
+                {
+                    Vector3 c = Vector3.Cross(a, b);
+                    if (c.sqrMagnitude > 1e-6f)
+                        tests.Add(c.normalized);
+                }
+            }
+            foreach (Vector3 l in tests)
+            {
+                float r = 0f;
+                for (int i = 0; i < 3; i++)
+                    r += half[i] * Mathf.Abs(Vector3.Dot(axes[i], l)) + castHalf[i] * Mathf.Abs(Vector3.Dot(castAxes[i], l));
+                float o = Vector3.Dot(relOrigin, l);
+                float d = Vector3.Dot(dir, l);
+                if (Mathf.Abs(d) < 1e-8f)
+                {
+                    if (Mathf.Abs(o) > r)
+                        return false;
+                    continue;
+                }
+                float t1 = Mathf.Min((-r - o) / d, (r - o) / d);
+                float t2 = Mathf.Max((-r - o) / d, (r - o) / d);
+                if (t1 > enter)
+                {
+                    enter = t1;
+                    normal = d > 0f ? -l : l;
                 }
                 exit = Mathf.Min(exit, t2);
                 if (enter > exit)

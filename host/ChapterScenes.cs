@@ -1,0 +1,201 @@
+// The chapter scenes as the Unity editor would have serialized them (blank placeholder art): the stack chapters
+// (forms, colors, numbers) whose stages ChapterRuleset generates, and the rebuild chapters whose model is one puzzle
+// set (a RebuildStage template prefab). Geometry as in the menu scene (Prefabs.cs).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using DynamicShadowProjector;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.PostProcessing;
+using UnityEngine.UI;
+using B = global::Build;
+using Shape = PuzzleElementSetup.ElementShape;
+using Col = PuzzleElementSetup.ElementColor;
+
+public static class ChapterScenes
+{
+    public static void RegisterAll()
+    {
+        foreach (var type in new[] { ChapterButtonsType.forms, ChapterButtonsType.colors, ChapterButtonsType.numbers })
+        {
+            for (int i = 1; i <= 2; i++)
+            {
+                int difficulty = i;
+                Host.RegisterScene(char.ToUpper(type.ToString()[0]) + type.ToString().Substring(1) + "_" + i, () => Stack(type, difficulty));
+            }
+        }
+        for (int i = 1; i <= 2; i++)
+        {
+            int n = i;
+            Host.RegisterPrefab("Host/Rebuild_" + n + "_Model", () => Model(n));
+            Host.RegisterScene("Rebuild_" + n, () => Rebuild(n));
+        }
+    }
+
+    // Chapter difficulty 1 is Easy, 2 Medium; stage counts as the chapter table has them (5 per difficulty level).
+    static void Stack(ChapterButtonsType type, int difficulty)
+    {
+        var psm = Common(PuzzleSceneManager.DraggingMode.stack, difficulty > 1, ruleset =>
+        {
+            B.Set(ruleset, "gameType", type);
+            B.Set(ruleset, "difficulty", Enum.ToObject(typeof(ChapterRuleset).GetNestedType("Difficulty", BindingFlags.NonPublic), difficulty - 1));
+            B.Set(ruleset, "wrongAmount", 1);
+            B.Set(ruleset, "forceStageSize", 5 * difficulty);
+            B.Set(ruleset, "allFormsEqual", type != ChapterButtonsType.forms);
+            B.Set(ruleset, "allColorsEqual", type != ChapterButtonsType.colors);
+            B.Set(ruleset, "differentSizesPossible", type != ChapterButtonsType.numbers);
+            B.Set(ruleset, "maxCountTo", 3 + 2 * difficulty);
+            ruleset.wallsChance = difficulty > 1 ? 3 : 0;
+        });
+        B.Set(psm, "puzzleSets", Sets(null));
+    }
+
+    static void Rebuild(int n)
+    {
+        var psm = Common(PuzzleSceneManager.DraggingMode.rebuild, true, null);
+        B.Set(psm, "puzzleSets", Sets(Resources.Load<GameObject>("Host/Rebuild_" + n + "_Model")));
+    }
+
+    // Cameras, sounds, event system, stage parent and shadow, the UI (the UICanvas prefab with the stage swipe area),
+    // PuzzleSceneManager (woken after the cameras, before the drawer that asks it for the dragging mode) and the drawer.
+    static PuzzleSceneManager Common(PuzzleSceneManager.DraggingMode mode, bool turnable, Action<ChapterRuleset> ruleset)
+    {
+        var stageCam = B.Obj("StageCamera", null, typeof(Camera), typeof(PostProcessingBehaviour), typeof(PPSettings_Android)).GetComponent<Camera>();
+        stageCam.fieldOfView = 40f;
+        stageCam.transform.position = new Vector3(0, 1.5f, -7f);
+        stageCam.transform.LookAt(new Vector3(0, 0.2f, 0));
+        B.Set(stageCam.gameObject.AddComponent<CameraBehaviour>(), "konfettiPrefab", Prefabs.Konfetti());
+        var puzzleCam = B.Obj("PuzzleCamera", null, typeof(Camera)).GetComponent<Camera>();
+        puzzleCam.orthographic = true;
+        puzzleCam.orthographicSize = 5f;
+        puzzleCam.transform.position = new Vector3(0, 0, -10f);
+
+        var sounds = B.Obj("SoundsScene", null, typeof(WK_Sounds_Scene)).GetComponent<WK_Sounds_Scene>();
+        B.Set(sounds, "clips", Enum.GetNames(typeof(WK_Sounds_Scene.PuzzleElement)).Select(B.Clip).ToArray());
+        B.Obj("EventSystem", null, typeof(EventSystem));
+
+        var shadowPlane = B.Obj("ShadowPlane", null, typeof(ShadowPlaneBehaviour));
+        shadowPlane.transform.position = new Vector3(0, -0.6f, 0);
+        var shadowCam = B.Obj("ShadowProjector", null, typeof(DrawTargetObject), typeof(ShadowTextureRenderer), typeof(ShadowCamSettings_Android));
+        var stageParent = B.Obj("StageParent");
+        var confetti = UnityEngine.Object.Instantiate(Prefabs.ConfettiTrail(), new Vector3(0, 2f, -2f), Quaternion.identity);
+        confetti.name = "WellDoneConfetti";
+
+        var ui = UnityEngine.Object.Instantiate(Resources.Load<UICanvasHandler>("Singletons/UICanvas"));
+        ui.name = "UICanvas";
+        var swipe = B.Image("StageSwipeArea", ui.transform);
+        swipe.color = Color.clear;
+        swipe.transform.SetAsFirstSibling();
+        var rotation = swipe.gameObject.AddComponent<StageRotation>();
+        var metric = B.Image("RotMetric", swipe.transform).gameObject;
+        B.Set(rotation, "rotMetric", metric);
+        B.Set(rotation, "rotIndicator", B.Image("RotIndicator", metric.transform).gameObject);
+        metric.SetActive(false);
+        B.Set(ui, "stageRotation", rotation);
+
+        var psmObject = B.Obj("PuzzleSceneManager");
+        if (ruleset != null)
+        {
+            ruleset(psmObject.AddComponent<ChapterRuleset>());
+        }
+        var psm = psmObject.AddComponent<PuzzleSceneManager>();
+        psm.draggingMode = mode;
+        psm.puzzleTemplateParent = stageParent.transform;
+        psm.UI = ui;
+        psm.shadowCam = shadowCam.GetComponent<DrawTargetObject>();
+        B.Set(psm, "shadowPlane", shadowPlane);
+        B.Set(psm, "wellDoneConfetti", confetti);
+        B.Set(psm, "stageTurnable", turnable);
+        B.Set(psm, "objectTurnsStage", turnable);
+
+        var drawer = B.Obj("ElementDrawer");
+        drawer.transform.position = new Vector3(0, 3.2f, 0);
+        var left = B.Obj("DrawerLeft", drawer.transform);
+        left.transform.localPosition = new Vector3(-5f, 0, 0);
+        var right = B.Obj("DrawerRight", drawer.transform);
+        right.transform.localPosition = new Vector3(5f, 0, 0);
+        psm.elementDrawer = drawer.AddComponent<PuzzleElementDrawer>();
+        B.Set(psm.elementDrawer, "ropeHolderPrefab", Prefabs.RopeHolder());
+        B.Set(psm.elementDrawer, "leftMaxPosition", left.transform);
+        B.Set(psm.elementDrawer, "rightMaxPosition", right.transform);
+        B.Set(psm.elementDrawer, "elementsInDrawer", 4);
+        B.Set(psm.elementDrawer, "preferredDistanceBetweenElements", 2f);
+        // Each correct match hangs the next piece on the freed rope (wrong pieces stay hanging, so the drawer never empties).
+        B.Set(psm.elementDrawer, "spawnInSets", false);
+        return psm;
+    }
+
+    // PuzzleSceneManager's private PuzzleSet list: empty for stack chapters, the model's set for rebuild ones.
+    static IList Sets(GameObject template)
+    {
+        Type setType = typeof(PuzzleSceneManager).GetNestedType("PuzzleSet", BindingFlags.NonPublic);
+        var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(setType));
+        if (template != null)
+        {
+            object set = Activator.CreateInstance(setType, true);
+            setType.GetField("puzzleTemplatePrefab").SetValue(set, template);
+            setType.GetField("winConditionCount").SetValue(set, 1);
+            setType.GetField("elementsToSpawn").SetValue(set, new List<PuzzleElementSetup>());
+            list.Add(set);
+        }
+        return list;
+    }
+
+    // One part of a model: mini stage, name, shape, colour, position, scale and turn of its parent.
+    struct Part
+    {
+        public int mini; public string name; public Shape shape; public Col color; public Vector3 pos, scale; public float turn;
+        public Part(int mini, string name, Shape shape, Col color, float x, float y, float s, float turn = 0f)
+        {
+            this.mini = mini; this.name = name; this.shape = shape; this.color = color; pos = new Vector3(x, y, 0); scale = Vector3.one * s; this.turn = turn;
+        }
+    }
+
+    // Rebuild_1 a house in two mini stages, Rebuild_2 a robot in three.
+    static readonly Part[][] Models =
+    {
+        new[]
+        {
+            new Part(0, "WallLeft", Shape.cube, Col.red, -0.8f, -0.1f, 0.9f), new Part(0, "WallRight", Shape.cube, Col.red, 0.8f, -0.1f, 0.9f),
+            new Part(0, "Door", Shape.quader, Col.brown, 0f, -0.2f, 0.6f),
+            new Part(1, "Roof", Shape.pyramide, Col.blue, 0f, 0.9f, 1.3f), new Part(1, "Chimney", Shape.cylinder, Col.black, 0.9f, 1.0f, 0.4f),
+        },
+        new[]
+        {
+            new Part(0, "LegLeft", Shape.cylinder, Col.blue, -0.5f, -0.3f, 0.6f), new Part(0, "LegRight", Shape.cylinder, Col.blue, 0.5f, -0.3f, 0.6f),
+            new Part(1, "Body", Shape.cube, Col.orange, 0f, 0.5f, 1f), new Part(1, "ArmLeft", Shape.quader, Col.green, -0.9f, 0.5f, 0.5f, 90f),
+            new Part(1, "ArmRight", Shape.quader, Col.green, 0.9f, 0.5f, 0.5f, 90f),
+            new Part(2, "Head", Shape.cube, Col.toast, 0f, 1.25f, 0.6f), new Part(2, "Hat", Shape.cone, Col.violet, 0f, 1.7f, 0.4f),
+        },
+    };
+
+    // The model prefab: a RebuildStage on the root, a grey ground piece (no rebuild object), and each part: a parent
+    // giving scale and turn holding a stage piece marked isRebuild (its colour set by the RebuildStage entry).
+    static GameObject Model(int n)
+    {
+        var root = B.Obj("Rebuild_" + n + "_Model");
+        var stage = root.AddComponent<RebuildStage>();
+        var ground = UnityEngine.Object.Instantiate(Prefabs.Piece(Shape.quader, true), root.transform);
+        ground.name = "ModelGround";
+        ground.transform.localPosition = new Vector3(0, -0.75f, 0);
+        ground.transform.localScale = new Vector3(3f, 0.2f, 1.5f);
+        ground.GetComponent<PuzzleElement>().ElementSetup = new PuzzleElementSetup { shape = Shape.quader, color = Col.white, size = PuzzleElementSetup.ElementSize.rebuild };
+        stage.objects = Models[n - 1].Select(p =>
+        {
+            var parent = B.Obj(p.name + "Part", root.transform);
+            parent.transform.localPosition = p.pos;
+            parent.transform.localScale = p.scale;
+            parent.transform.localRotation = Quaternion.Euler(0, 0, p.turn);
+            var piece = UnityEngine.Object.Instantiate(Prefabs.Piece(p.shape, true), parent.transform);
+            piece.name = p.name;
+            var element = piece.GetComponent<PuzzleElement>();
+            element.isRebuild = true;
+            element.ElementSetup = new PuzzleElementSetup { shape = p.shape, size = PuzzleElementSetup.ElementSize.rebuild };
+            return new RebuildStage.RebuildObject { miniStageIndex = p.mini, rebuildObject = piece, color = p.color };
+        }).ToArray();
+        return root;
+    }
+}
