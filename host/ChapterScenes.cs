@@ -44,9 +44,10 @@ public static class ChapterScenes
             B.Set(ruleset, "difficulty", Enum.ToObject(typeof(ChapterRuleset).GetNestedType("Difficulty", BindingFlags.NonPublic), difficulty - 1));
             B.Set(ruleset, "wrongAmount", 1);
             B.Set(ruleset, "forceStageSize", 5 * difficulty);
+            // Forms vary the shape, colors and numbers the colour, numbers also the count; sizes vary in all (the
+            // numbers ruleset makes its wrong pieces by size).
             B.Set(ruleset, "allFormsEqual", type != ChapterButtonsType.forms);
-            B.Set(ruleset, "allColorsEqual", type != ChapterButtonsType.colors);
-            B.Set(ruleset, "differentSizesPossible", type != ChapterButtonsType.numbers);
+            B.Set(ruleset, "allColorsEqual", type == ChapterButtonsType.forms);
             B.Set(ruleset, "maxCountTo", 3 + 2 * difficulty);
             ruleset.wallsChance = difficulty > 1 ? 3 : 0;
         });

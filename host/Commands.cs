@@ -90,7 +90,7 @@ public static class Commands
         return v;
     }
 
-    // The active object so named (a clone matches its original's name too).
+    // The active object so named (a clone matches its original's name too); NAME#N the Nth of them in show's order.
     static GameObject Named(string[] a, int i)
     {
         if (a.Length <= i)
@@ -98,7 +98,16 @@ public static class Commands
             throw new ArgumentException(a[0] + ": object name expected as argument " + i);
         }
         GameObject[] active = Host.AllActive().ToArray();
-        GameObject go = active.FirstOrDefault(g => g.name == a[i]) ?? active.FirstOrDefault(g => g.name == a[i] + "(Clone)");
+        string name = a[i];
+        int hash = name.LastIndexOf('#'), n = 1;
+        if (hash > 0 && int.TryParse(name.Substring(hash + 1), out int k))
+        {
+            name = name.Substring(0, hash);
+            n = k;
+        }
+        GameObject[] same = active.Where(g => g.name == name).ToArray();
+        same = same.Length > 0 ? same : active.Where(g => g.name == name + "(Clone)").ToArray();
+        GameObject go = n >= 1 && n <= same.Length ? same[n - 1] : null;
         if (go == null)
         {
             throw new ArgumentException("no active object named " + a[i]);
@@ -161,7 +170,8 @@ public static class Commands
         Host.Step();
     }
 
-    // The active objects, indented by depth, with their texts; a faded-out canvas group is listed without its content.
+    // The active objects, indented by depth, with their texts and pieces' setups {shape colour size number}; a faded-out
+    // canvas group is listed without its content.
     static void Show()
     {
         Transform hidden = null;
@@ -186,6 +196,11 @@ public static class Commands
             if (g.GetComponent<Button>() != null)
             {
                 line += " [button]";
+            }
+            PuzzleElement piece = g.GetComponent<PuzzleElement>();
+            if (piece != null && piece.ElementSetup != null)
+            {
+                line += " {" + piece.Shape + " " + piece.Color + " " + piece.Size + (piece.Number > 0 ? " " + piece.Number : "") + "}";
             }
             Text text = g.GetComponent<Text>();
             TextMesh mesh = g.GetComponent<TextMesh>();

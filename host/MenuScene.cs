@@ -38,9 +38,10 @@ public static class MenuScene
         // Stage: the play button lives in the menu puzzle set's template; PuzzleSceneManager copies it under StageParent.
         GameObject shadowPlane = B.Obj("ShadowPlane", null, typeof(ShadowPlaneBehaviour));
         shadowPlane.transform.position = new Vector3(0, -0.6f, 0);
+        UnityEngine.Object.Instantiate(Prefabs.Decorations(), shadowPlane.transform).name = "MenuDecorations";
         GameObject stageParent = B.Obj("StageParent");
         // PuzzleSceneManager wakes before the drawer, which asks it for the dragging mode.
-        GameObject psmObject = B.Obj("PuzzleSceneManager");
+        GameObject psmObject = B.Obj("PuzzleSceneManager", null, typeof(AutoSelectPuzzleManager));
         GameObject template = MenuStageTemplate();
         PuzzleElementDrawer drawer = Drawer();
         var psm = psmObject.AddComponent<PuzzleSceneManager>();
@@ -194,6 +195,9 @@ public static class MenuScene
         {
             var letter = At(B.Text("Letter" + (i + 1), title.transform, letters[i].ToString()).gameObject, (i - 5) * 90f, 0);
             letter.AddComponent<InitialRectVals>();
+            // A tap on a letter makes it grow with a plop.
+            var anims = letter.AddComponent<UI_Anims>();
+            letter.AddComponent<Button>().onClick.AddListener(() => anims.GrowPunch(0.3f));
         }
         title.AddComponent<InitialRectVals>();
         title.AddComponent<TitleAppearance>().clouds = clouds;
@@ -235,6 +239,8 @@ public static class MenuScene
     {
         var go = At(B.Button(name, parent, onClick).gameObject, x, y);
         go.AddComponent<InitialRectVals>();
+        // On 18:9 screens the button moves 60 pixels inwards, clear of the rounded corners.
+        B.Set(go.AddComponent<PositionAdjustment>(), "iPhoneX_Adjustment", new Vector3(-Math.Sign(x), -Math.Sign(y), 0) * 60f);
         return Hidden(go);
     }
 
@@ -320,7 +326,8 @@ public static class MenuScene
                 logoSprite = B.Sprite(type + "_" + i + "_Logo"),
                 fullVersionOnly = i == 2,
                 difficulty = i,
-                stagesCount = 5 * i
+                // A rebuild chapter is one stage: its model (PuzzleSceneManager counts it done as stage 1).
+                stagesCount = type == "Rebuild" ? 1 : 5 * i
             });
         }
     }

@@ -1,6 +1,7 @@
 // The prefabs the game loads from Resources, and those the scenes reference, as the Unity editor would have
 // serialized them (blank placeholder art). Built lazily as assets: they get no messages until instantiated.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,6 +14,7 @@ public static class Prefabs
     const string ConfettiPath = "Host/ConfettiTrail";
     const string KonfettiPath = "Host/Konfetti";
     const string GroundPath = "Host/Ground";
+    const string DecorationsPath = "Host/MenuDecorations";
 
     // The chapter scenes' geometry (the menu scene's): the puzzle camera looks along +z from (0, 0, -10), the stage
     // camera from (0, 1.5, -7) at (0, 0.2, 0); the stage stands at the origin, the drawer at y 3.2.
@@ -31,6 +33,7 @@ public static class Prefabs
         Host.RegisterPrefab(ConfettiPath, () => Particles("ConfettiTrail", 20f));
         Host.RegisterPrefab(KonfettiPath, () => Particles("Konfetti", 0f));
         Host.RegisterPrefab(GroundPath, () => Visual("Ground", null, "Ground"));
+        Host.RegisterPrefab(DecorationsPath, BuildDecorations);
     }
 
     // PuzzleElementDrawer.ropeHolderPrefab.
@@ -41,6 +44,9 @@ public static class Prefabs
 
     // CameraBehaviour.konfettiPrefab.
     public static GameObject Konfetti() { return Resources.Load<GameObject>(KonfettiPath); }
+
+    // The menu scene's decorations, placed on its ShadowPlane (the ground beside the stage).
+    public static GameObject Decorations() { return Resources.Load<GameObject>(DecorationsPath); }
 
     // The factory's drag or stage piece prefab of a shape, e.g. for a rebuild chapter's template.
     public static GameObject Piece(Shape shape, bool stage)
@@ -131,7 +137,8 @@ public static class Prefabs
     // A piece: PuzzleElement and ElementNumbers on the root; child 0 the visual (the first MeshRenderer) holding the
     // number dots and the menu sprite; child 1 the leg the rope hangs from. Drag pieces (orthographic layer) hang on a
     // ConfigurableJoint and are hit on their visual's BoxCollider, the leg's collider being the rope anchor target;
-    // stage pieces (perspective layer) are hit on their own BoxCollider.
+    // stage pieces (perspective layer) are hit on their own BoxCollider, and a tap turns the stage to bring them to
+    // the front (RotateObjectToFront).
     static GameObject BuildPiece(Shape shape, bool stage, Material material, bool flat)
     {
         string name = char.ToUpper(shape.ToString()[0]) + shape.ToString().Substring(1) + (stage ? "Stage" : "");
@@ -153,6 +160,7 @@ public static class Prefabs
         if (stage)
         {
             go.AddComponent<BoxCollider>().size = size;
+            go.AddComponent<RotateObjectToFront>()._camSourceType = CamSourceType.perspective;
             Layer(go, "RaycastPerspective");
             return go;
         }
@@ -261,6 +269,51 @@ public static class Prefabs
             B.Set(arranger, p + "_UI_backButtonPosX", 120f);
         }
         return arranger.gameObject;
+    }
+
+    // ---- Decorations: tappable (perspective layer), tweened, and the sky ----
+
+    // Flower: wobbles and toggles its sparkles (with a sound) on a tap. Tree: a tap on its crown jiggles it. Sun: pulses,
+    // its rays turn, its light flashes the rays; its glow light is off on Android. Sky: the backdrop's colour gradient.
+    static GameObject BuildDecorations()
+    {
+        var go = B.Obj("MenuDecorations");
+        var flower = At(Visual("Flower", go.transform, "Flower"), -3.3f, 1f);
+        flower.AddComponent<BoxCollider>().size = new Vector3(0.6f, 1.2f, 0.6f);
+        flower.AddComponent<Wobble>()._camSourceType = CamSourceType.perspective;
+        var sound = flower.AddComponent<AudioSource>();
+        sound.clip = B.Clip("Sparkle");
+        var effects = flower.AddComponent<OnTap_ParticleEffects>();
+        effects._camSourceType = CamSourceType.perspective;
+        var sparkles = B.Obj("Sparkles", flower.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        effects.particles = new[] { new OnTap_ParticleEffects.Effect { activationType = ActivationType.toggle, particlePrefab = sparkles, audioClip = sound } };
+        var tree = At(Visual("Tree", go.transform, "Tree"), 3.3f, 1f);
+        At(B.Obj("Crown", tree.transform, typeof(BoxCollider), typeof(Jiggering)), 0, 0.5f).GetComponent<Jiggering>()._camSourceType = CamSourceType.perspective;
+        Layer(go, "RaycastPerspective");
+
+        var sun = At(Visual("Sun", go.transform, "Sun"), -2.5f, 3.6f, 4f);
+        Tweening(sun, WK_BasicTweening.TweenType.Pulse, null, null);
+        var rays = Visual("SunRays", sun.transform, "SunRays");
+        Tweening(rays, WK_BasicTweening.TweenType.Rotate, null, null).RotationSpeed = new Vector3(0, 0, 20f);
+        var light = B.Obj("SunLight", sun.transform, typeof(Light)).GetComponent<Light>();
+        Tweening(light.gameObject, WK_BasicTweening.TweenType.Flash_Simple, light, rays.GetComponent<MeshRenderer>());
+        B.Set(B.Obj("SunGlow", sun.transform, typeof(Light), typeof(DisableUnderCondition)).GetComponent<DisableUnderCondition>(), "ANDROID", true);
+        var sky = At(Visual("Sky", go.transform, "Sky"), 0, 3f, 8f);
+        sky.transform.localScale = new Vector3(30f, 12f, 1f);
+        var gradient = sky.AddComponent<SpecialColrShaderSetup>();
+        B.Set(gradient, "gradientYStartPos", -0.6f);
+        B.Set(gradient, "gradientHeight", 8f);
+        return go;
+    }
+
+    static WK_BasicTweening Tweening(GameObject go, WK_BasicTweening.TweenType type, Light light, Renderer renderer)
+    {
+        var t = go.AddComponent<WK_BasicTweening>();
+        t.tweenType = type;
+        B.Set(t, "targetLights", light != null ? new List<Light> { light } : new List<Light>());
+        B.Set(t, "targetMaterials", renderer != null ? new List<Renderer> { renderer } : new List<Renderer>());
+        B.Set(t, "targetTransforms", new List<Transform>());
+        return t;
     }
 
     // ---- UI prefabs ----

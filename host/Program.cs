@@ -20,6 +20,7 @@ public static class Program
             }
         }
 
+        Host.SceneLoaded += name => Console.WriteLine("Scene loaded: " + name);
         HostSetup.RegisterAll();
         Host.LoadScene(MenuScene.Name);
 

@@ -60,12 +60,12 @@ public class PositionAdjustment : MonoBehaviour
 
         // Algorithm below might not be as accurate as we wanted, need for manual setup in prefab maybe.
         // Floats could be also used as divider
-        if (aspect >= 1.8) 
+        if (aspect >= 1.8f) 
         {
             // 18:9 Aspect.
             this.aspect = Aspects._18_9;
         } 
-        else if (aspect > 1.7 && aspect < 1.8)
+        else if (aspect > 1.7f && aspect < 1.8)
         {
             // 16:9 Aspect.
             this.aspect = Aspects._16_9;

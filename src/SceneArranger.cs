@@ -95,10 +95,10 @@ public class SceneArranger : MonoBehaviour {
 
 		// 1920x1080 gives about 1.78, which is 16:9. 1280x800 gives 1.6, which is 16:10. 1024x768
 		// gives about 1.33 and falls to 4:3. Exactly 1.7 also falls to 4:3.
-		if(aspectValue >= 1.8)
+		if(aspectValue >= 1.8f)
 		{
 			aspect = Aspects._189;
-		} else if (aspectValue > 1.7 && aspectValue < 1.8)
+		} else if (aspectValue > 1.7f && aspectValue < 1.8)
 		{
 			aspect = Aspects._169;
 		}

@@ -1,14 +1,12 @@
 // Issue 3: the menu scene LevelSelection (MenuManager's jobs 1-6) and the rules they rest on.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -134,8 +132,9 @@ public class MenuTests : GameTest
         StoreStandIn.MarkOwnedForTest("de.ralrenix.puzzle.full");
         StartMenu();
         Type("click PlayButton", "wait 1.5", "click ParentsButton", "wait 2.5");
-        EventSystem.PointerDown(Find("Forms_2_Button"));
-        EventSystem.PointerDown(Find("Forms_1_Button"));
+        // Two fingers (the EventSystem stand-in has one pointer).
+        Find("Forms_1_Button").GetComponent<ChapterContent>().OnPointerDown(null);
+        Find("Forms_2_Button").GetComponent<ChapterContent>().OnPointerDown(null);
         Type("wait 4");
         Assert.Single(Log, l => l.StartsWith("Setting CurrentStage At"));
         Assert.Equal("Forms_1", SceneManager.GetActiveScene().name);
@@ -206,12 +205,20 @@ public class MenuTests : GameTest
         Assert.False(PaywallManager.Instance.Visible);
     }
 
-    // GetNextFreeChapterOfSameType through AutoLoadLastFormsChapter: forward from the saved chapter, then from the start.
+    // GetNextFreeChapterOfSameType through AutoLoadLastFormsChapter: forward from the saved chapter, then from the
+    // start; the full version keeps the saved chapter.
     [Theory]
-    [InlineData("Forms_1", "Forms_1,Forms_2", "Forms_3")]
-    [InlineData("Forms_3", "Forms_3", "Forms_1")]
-    public void ALockedSavedChapterIsSwappedForTheNextFreeOneOfItsType(string saved, string locked, string loaded)
+    [InlineData(false, "Forms_1", "Forms_1,Forms_2", "Forms_3")]
+    [InlineData(false, "Forms_3", "Forms_3", "Forms_1")]
+    [InlineData(true, "Forms_1", "Forms_1,Forms_2", "Forms_1")]
+    public void ALockedSavedChapterIsSwappedForTheNextFreeOneOfItsType(bool full, string saved, string locked, string loaded)
     {
+        if (full)
+        {
+            StoreStandIn.MarkOwnedForTest("de.ralrenix.puzzle.full");
+        }
+        _ = IAPController.Instance;
+        Host.Run(0.5f);
         Chapters("Forms_1", "Forms_2", "Forms_3", "Colors_1");
         foreach (string name in locked.Split(','))
         {
