@@ -64,11 +64,20 @@ public static class ChapterScenes
     // PuzzleSceneManager (woken after the cameras, before the drawer that asks it for the dragging mode) and the drawer.
     static PuzzleSceneManager Common(PuzzleSceneManager.DraggingMode mode, bool turnable, Action<ChapterRuleset> ruleset)
     {
-        var stageCam = B.Obj("StageCamera", null, typeof(Camera), typeof(PostProcessingBehaviour), typeof(PPSettings_Android)).GetComponent<Camera>();
+        // The stage camera turns around the centre through its pivot (CameraBehaviour.RotateAroundCenter); its glow
+        // pre-pass camera is off as on Android.
+        var stageCam = B.Obj("StageCamera", B.Obj("StageCameraPivot").transform, typeof(Camera), typeof(PostProcessingBehaviour), typeof(PPSettings_Android)).GetComponent<Camera>();
         stageCam.fieldOfView = 40f;
         stageCam.transform.position = new Vector3(0, 1.5f, -7f);
         stageCam.transform.LookAt(new Vector3(0, 0.2f, 0));
-        B.Set(stageCam.gameObject.AddComponent<CameraBehaviour>(), "konfettiPrefab", Prefabs.Konfetti());
+        var profile = stageCam.GetComponent<PostProcessingBehaviour>().profile;
+        profile.antialiasing.enabled = profile.motionBlur.enabled = true;
+        var glow = B.Obj("GlowPrePassCamera", stageCam.transform, typeof(Camera), typeof(DisableUnderCondition));
+        glow.GetComponent<Camera>().fieldOfView = 40f;
+        B.Set(glow.GetComponent<DisableUnderCondition>(), "ANDROID", true);
+        var cameraBehaviour = stageCam.gameObject.AddComponent<CameraBehaviour>();
+        B.Set(cameraBehaviour, "konfettiPrefab", Prefabs.Konfetti());
+        B.Set(cameraBehaviour, "glowPrePassCamera", glow.GetComponent<Camera>());
         var puzzleCam = B.Obj("PuzzleCamera", null, typeof(Camera)).GetComponent<Camera>();
         puzzleCam.orthographic = true;
         puzzleCam.orthographicSize = 5f;
@@ -81,6 +90,9 @@ public static class ChapterScenes
         var shadowPlane = B.Obj("ShadowPlane", null, typeof(ShadowPlaneBehaviour));
         shadowPlane.transform.position = new Vector3(0, -0.6f, 0);
         var shadowCam = B.Obj("ShadowProjector", null, typeof(DrawTargetObject), typeof(ShadowTextureRenderer), typeof(ShadowCamSettings_Android));
+        shadowCam.GetComponent<ShadowTextureRenderer>().mipLevel = 2;
+        shadowCam.GetComponent<ShadowTextureRenderer>().blurSize = 3f;
+        B.Set(shadowCam.GetComponent<ShadowCamSettings_Android>(), "shadowColor", new Color(0, 0, 0, 0.5f));
         var stageParent = B.Obj("StageParent");
         var confetti = UnityEngine.Object.Instantiate(Prefabs.ConfettiTrail(), new Vector3(0, 2f, -2f), Quaternion.identity);
         confetti.name = "WellDoneConfetti";
@@ -97,7 +109,7 @@ public static class ChapterScenes
         metric.SetActive(false);
         B.Set(ui, "stageRotation", rotation);
 
-        var psmObject = B.Obj("PuzzleSceneManager");
+        var psmObject = B.Obj("PuzzleSceneManager", null, typeof(AutoSelectPuzzleManager));
         if (ruleset != null)
         {
             ruleset(psmObject.AddComponent<ChapterRuleset>());

@@ -2,9 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -171,7 +168,7 @@ public class MenuTests : GameTest
     [InlineData("yes", true)]
     public void RatePromptFollowsTheRemoteSettingAndMoreAppsWaitsForTheSecondLaunch(string rate, bool prompted)
     {
-        using (new SettingsServer(rate))
+        using (new ConfigServer(new Dictionary<string, string> { [ConfigServer.AppFile] = "{\"promo\": \"yes\", \"parental_gate_version\": \"birth\", \"rate_app_enabled\": \"" + rate + "\"}" }))
         {
             StartMenu();
             Assert.Equal(prompted, Logged("RateBox: Shape Puzzle"));
@@ -343,46 +340,6 @@ public class MenuTests : GameTest
         foreach (string name in names.Append("LevelSelection"))
         {
             Host.RegisterScene(name, () => { });
-        }
-    }
-
-    // Serves the remote child-protection settings on a loopback port with the given rate_app_enabled.
-    private sealed class SettingsServer : IDisposable
-    {
-        private readonly HttpListener listener = new HttpListener();
-
-        public SettingsServer(string rate)
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            Host.Settings.HostMap["appconfig.example"] = "127.0.0.1:" + port;
-            byte[] body = System.Text.Encoding.UTF8.GetBytes("{\"promo\": \"yes\", \"parental_gate_version\": \"birth\", \"rate_app_enabled\": \"" + rate + "\"}");
-            new Thread(() =>
-            {
-                while (listener.IsListening)
-                {
-                    try
-                    {
-                        HttpListenerContext context = listener.GetContext();
-                        context.Response.OutputStream.Write(body, 0, body.Length);
-                        context.Response.Close();
-                    }
-                    catch (Exception)
-                    {
-                        return;
-                    }
-                }
-            }) { IsBackground = true }.Start();
-        }
-
-        public void Dispose()
-        {
-            Host.Settings.HostMap.Clear();
-            listener.Close();
         }
     }
 }

@@ -2,10 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -57,7 +53,7 @@ public class StartTests : GameTest
     [Fact]
     public void ServedSettingsAreStoredUnderTheirKeys()
     {
-        using (var server = new ConfigServer("childprotection-config_YOUR_APP_ID.json", "childprotection-config.json"))
+        using (new ConfigServer(new Dictionary<string, string> { [ConfigServer.AppFile] = ConfigServer.Shipped(ConfigServer.AppFile), [ConfigServer.DefaultFile] = ConfigServer.Shipped(ConfigServer.DefaultFile) }))
         {
             StartSetup();
             Assert.Equal("multi", PlayerPrefs.GetString("CP_REMOTEparental_gate_version"));
@@ -69,24 +65,20 @@ public class StartTests : GameTest
     [Fact]
     public void TheDefaultFileIsUsedWhenTheAppFileIsMissing()
     {
-        using (var server = new ConfigServer("childprotection-config.json"))
+        using (var server = new ConfigServer(new Dictionary<string, string> { [ConfigServer.DefaultFile] = ConfigServer.Shipped(ConfigServer.DefaultFile) }))
         {
             StartSetup();
             Assert.Equal("yes", PlayerPrefs.GetString("CP_REMOTEothers"));
             Assert.Equal("birth", PlayerPrefs.GetString("CP_REMOTEparental_gate_version"));
             Assert.Equal("no", PlayerPrefs.GetString("CP_REMOTErate_app_enabled"));
-            Assert.Contains(server.Requests, path => path.EndsWith("childprotection-config_YOUR_APP_ID.json"));
+            Assert.Contains(server.Requests, path => path.EndsWith(ConfigServer.AppFile));
         }
     }
 
     [Fact]
     public void NoServerGivesTheDefaults()
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        Host.Settings.HostMap["appconfig.example"] = "127.0.0.1:" + port;
+        Host.Settings.HostMap["appconfig.example"] = "127.0.0.1:" + ConfigServer.FreePort();
 
         StartSetup();
         Assert.Equal("yes", PlayerPrefs.GetString("CP_REMOTEia"));
@@ -98,48 +90,5 @@ public class StartTests : GameTest
     {
         new GameObject("AppSetup").AddComponent<WK_AppSetup>();
         Host.Run(0.5f);
-    }
-
-    // Serves the named files of stubs/appconfig/childprotection on a loopback port that the host mapping points at.
-    private sealed class ConfigServer : IDisposable
-    {
-        public readonly List<string> Requests = new List<string>();
-        private readonly HttpListener listener = new HttpListener();
-        private readonly HashSet<string> served;
-
-        public ConfigServer(params string[] files)
-        {
-            served = new HashSet<string>(files);
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            Host.Settings.HostMap["appconfig.example"] = "127.0.0.1:" + port;
-            new Thread(Serve) { IsBackground = true }.Start();
-        }
-
-        private void Serve()
-        {
-            string root = Path.Combine(AppContext.BaseDirectory, "appconfig", "childprotection");
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = listener.GetContext(); } catch (Exception) { return; }
-                string name = Path.GetFileName(context.Request.Url.AbsolutePath);
-                lock (Requests) { Requests.Add(context.Request.Url.AbsolutePath); }
-                byte[] body = served.Contains(name) ? File.ReadAllBytes(Path.Combine(root, name)) : Encoding.UTF8.GetBytes("not found");
-                context.Response.StatusCode = served.Contains(name) ? 200 : 404;
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-            }
-        }
-
-        public void Dispose()
-        {
-            Host.Settings.HostMap.Clear();
-            listener.Close();
-        }
     }
 }
