@@ -1,8 +1,7 @@
 // The chapter scenes as the Unity editor would have serialized them (blank placeholder art): the stack chapters
 // (forms, colors, numbers) whose stages ChapterRuleset generates, and the rebuild chapters whose model is one puzzle
-// set (a RebuildStage template prefab). Geometry as in the menu scene (Prefabs.cs).
+// set (a RebuildStage template prefab). Geometry as in the menu scene (Build.cs).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -24,7 +23,7 @@ public static class ChapterScenes
             for (int i = 1; i <= 2; i++)
             {
                 int difficulty = i;
-                Host.RegisterScene(char.ToUpper(type.ToString()[0]) + type.ToString().Substring(1) + "_" + i, () => Stack(type, difficulty));
+                Host.RegisterScene(B.Capital(type) + "_" + i, () => Stack(type, difficulty));
             }
         }
         for (int i = 1; i <= 2; i++)
@@ -51,13 +50,13 @@ public static class ChapterScenes
             B.Set(ruleset, "maxCountTo", 3 + 2 * difficulty);
             ruleset.wallsChance = difficulty > 1 ? 3 : 0;
         });
-        B.Set(psm, "puzzleSets", Sets(null));
+        B.Set(psm, "puzzleSets", B.PuzzleSets(null, null));
     }
 
     static void Rebuild(int n)
     {
         var psm = Common(PuzzleSceneManager.DraggingMode.rebuild, true, null);
-        B.Set(psm, "puzzleSets", Sets(Resources.Load<GameObject>("Host/Rebuild_" + n + "_Model")));
+        B.Set(psm, "puzzleSets", B.PuzzleSets(Resources.Load<GameObject>("Host/Rebuild_" + n + "_Model"), new List<PuzzleElementSetup>()));
     }
 
     // Cameras, sounds, event system, stage parent and shadow, the UI (the UICanvas prefab with the stage swipe area),
@@ -66,11 +65,9 @@ public static class ChapterScenes
     {
         // The stage camera turns around the centre through its pivot (CameraBehaviour.RotateAroundCenter); its glow
         // pre-pass camera is off as on Android.
-        var stageCam = B.Obj("StageCamera", B.Obj("StageCameraPivot").transform, typeof(Camera), typeof(PostProcessingBehaviour), typeof(PPSettings_Android)).GetComponent<Camera>();
-        stageCam.fieldOfView = 40f;
-        stageCam.transform.position = new Vector3(0, 1.5f, -7f);
-        stageCam.transform.LookAt(new Vector3(0, 0.2f, 0));
-        var profile = stageCam.GetComponent<PostProcessingBehaviour>().profile;
+        var stageCam = B.Cameras(B.Obj("StageCameraPivot").transform, out _);
+        var profile = stageCam.gameObject.AddComponent<PostProcessingBehaviour>().profile;
+        stageCam.gameObject.AddComponent<PPSettings_Android>();
         profile.antialiasing.enabled = profile.motionBlur.enabled = true;
         var glow = B.Obj("GlowPrePassCamera", stageCam.transform, typeof(Camera), typeof(DisableUnderCondition));
         glow.GetComponent<Camera>().fieldOfView = 40f;
@@ -78,17 +75,11 @@ public static class ChapterScenes
         var cameraBehaviour = stageCam.gameObject.AddComponent<CameraBehaviour>();
         B.Set(cameraBehaviour, "konfettiPrefab", Prefabs.Konfetti());
         B.Set(cameraBehaviour, "glowPrePassCamera", glow.GetComponent<Camera>());
-        var puzzleCam = B.Obj("PuzzleCamera", null, typeof(Camera)).GetComponent<Camera>();
-        puzzleCam.orthographic = true;
-        puzzleCam.orthographicSize = 5f;
-        puzzleCam.transform.position = new Vector3(0, 0, -10f);
 
-        var sounds = B.Obj("SoundsScene", null, typeof(WK_Sounds_Scene)).GetComponent<WK_Sounds_Scene>();
-        B.Set(sounds, "clips", Enum.GetNames(typeof(WK_Sounds_Scene.PuzzleElement)).Select(B.Clip).ToArray());
+        B.SceneSounds();
         B.Obj("EventSystem", null, typeof(EventSystem));
 
-        var shadowPlane = B.Obj("ShadowPlane", null, typeof(ShadowPlaneBehaviour));
-        shadowPlane.transform.position = new Vector3(0, -0.6f, 0);
+        var shadowPlane = B.At(B.Obj("ShadowPlane", null, typeof(ShadowPlaneBehaviour)), 0, -0.6f);
         var shadowCam = B.Obj("ShadowProjector", null, typeof(DrawTargetObject), typeof(ShadowTextureRenderer), typeof(ShadowCamSettings_Android));
         shadowCam.GetComponent<ShadowTextureRenderer>().mipLevel = 2;
         shadowCam.GetComponent<ShadowTextureRenderer>().blurSize = 3f;
@@ -124,37 +115,10 @@ public static class ChapterScenes
         B.Set(psm, "stageTurnable", turnable);
         B.Set(psm, "objectTurnsStage", turnable);
 
-        var drawer = B.Obj("ElementDrawer");
-        drawer.transform.position = new Vector3(0, 3.2f, 0);
-        var left = B.Obj("DrawerLeft", drawer.transform);
-        left.transform.localPosition = new Vector3(-5f, 0, 0);
-        var right = B.Obj("DrawerRight", drawer.transform);
-        right.transform.localPosition = new Vector3(5f, 0, 0);
-        psm.elementDrawer = drawer.AddComponent<PuzzleElementDrawer>();
-        B.Set(psm.elementDrawer, "ropeHolderPrefab", Prefabs.RopeHolder());
-        B.Set(psm.elementDrawer, "leftMaxPosition", left.transform);
-        B.Set(psm.elementDrawer, "rightMaxPosition", right.transform);
-        B.Set(psm.elementDrawer, "elementsInDrawer", 4);
-        B.Set(psm.elementDrawer, "preferredDistanceBetweenElements", 2f);
+        psm.elementDrawer = B.Drawer();
         // Each correct match hangs the next piece on the freed rope (wrong pieces stay hanging, so the drawer never empties).
         B.Set(psm.elementDrawer, "spawnInSets", false);
         return psm;
-    }
-
-    // PuzzleSceneManager's private PuzzleSet list: empty for stack chapters, the model's set for rebuild ones.
-    static IList Sets(GameObject template)
-    {
-        Type setType = typeof(PuzzleSceneManager).GetNestedType("PuzzleSet", BindingFlags.NonPublic);
-        var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(setType));
-        if (template != null)
-        {
-            object set = Activator.CreateInstance(setType, true);
-            setType.GetField("puzzleTemplatePrefab").SetValue(set, template);
-            setType.GetField("winConditionCount").SetValue(set, 1);
-            setType.GetField("elementsToSpawn").SetValue(set, new List<PuzzleElementSetup>());
-            list.Add(set);
-        }
-        return list;
     }
 
     // One part of a model: mini stage, name, shape, colour, position, scale and turn of its parent.

@@ -1,15 +1,14 @@
 // The LevelSelection scene as the Unity editor would have serialized it: title, play and parents' screens,
 // the menu stage with its play button, the rope drawer, the paywall and the chapter table (blank placeholder art).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using SOLLETIX.MoreApps;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using B = global::Build;
+using Shape = PuzzleElementSetup.ElementShape;
 
 public static class MenuScene
 {
@@ -31,25 +30,29 @@ public static class MenuScene
     public static void Build()
     {
         B.Obj("AppSetup", null, typeof(WK_AppSetup));
-        Sounds();
-        Camera stageCam = Cameras(out Camera puzzleCam);
+        B.SceneSounds();
+        var menuSounds = B.Obj("SoundsMenu").AddComponent<WK_Sounds_Menu>();
+        B.Set(menuSounds, "menuClips", B.Clips<WK_Sounds_Menu.Menu>());
+        B.Set(menuSounds, "notificationClips", B.Clips<WK_Sounds_Menu.Notifications>());
+        Camera stageCam = B.Cameras(null, out Camera puzzleCam);
         B.Obj("EventSystem", null, typeof(EventSystem));
 
         // Stage: the play button lives in the menu puzzle set's template; PuzzleSceneManager copies it under StageParent.
-        GameObject shadowPlane = B.Obj("ShadowPlane", null, typeof(ShadowPlaneBehaviour));
-        shadowPlane.transform.position = new Vector3(0, -0.6f, 0);
+        GameObject shadowPlane = B.At(B.Obj("ShadowPlane", null, typeof(ShadowPlaneBehaviour)), 0, -0.6f);
         UnityEngine.Object.Instantiate(Prefabs.Decorations(), shadowPlane.transform).name = "MenuDecorations";
         GameObject stageParent = B.Obj("StageParent");
         // PuzzleSceneManager wakes before the drawer, which asks it for the dragging mode.
         GameObject psmObject = B.Obj("PuzzleSceneManager", null, typeof(AutoSelectPuzzleManager));
         GameObject template = MenuStageTemplate();
-        PuzzleElementDrawer drawer = Drawer();
+        PuzzleElementDrawer drawer = B.Drawer();
         var psm = psmObject.AddComponent<PuzzleSceneManager>();
         psm.draggingMode = PuzzleSceneManager.DraggingMode.menu;
         psm.elementDrawer = drawer;
         psm.puzzleTemplateParent = stageParent.transform;
         B.Set(psm, "shadowPlane", shadowPlane);
-        B.Set(psm, "puzzleSets", PuzzleSets(template));
+        // One piece per game type; MenuManager.RegisterMe gives each its chapter sprite and colour.
+        var pieces = new[] { Shape.square, Shape.triangle, Shape.circle, Shape.star }.Select(shape => new PuzzleElementSetup { shape = shape, color = PuzzleElementSetup.ElementColor.blue, size = PuzzleElementSetup.ElementSize.casual });
+        B.Set(psm, "puzzleSets", B.PuzzleSets(template, pieces.ToList()));
 
         // UI: a camera-space canvas in front of the puzzle camera, 1080 pixels to 10 world units.
         var canvas = B.Ui("Canvas", null, typeof(Canvas)).transform;
@@ -82,34 +85,6 @@ public static class MenuScene
         stageCam.gameObject.AddComponent<WK_BlurController>().GetComponent<UnityStandardAssets.ImageEffects.BlurOptimized>().enabled = false;
     }
 
-    static void Sounds()
-    {
-        var scene = B.Obj("SoundsScene", null, typeof(WK_Sounds_Scene)).GetComponent<WK_Sounds_Scene>();
-        B.Set(scene, "clips", Clips<WK_Sounds_Scene.PuzzleElement>());
-        var menu = B.Obj("SoundsMenu", null, typeof(WK_Sounds_Menu)).GetComponent<WK_Sounds_Menu>();
-        B.Set(menu, "menuClips", Clips<WK_Sounds_Menu.Menu>());
-        B.Set(menu, "notificationClips", Clips<WK_Sounds_Menu.Notifications>());
-    }
-
-    static AudioClip[] Clips<T>() where T : struct, Enum
-    {
-        return Enum.GetNames(typeof(T)).Select(B.Clip).ToArray();
-    }
-
-    static Camera Cameras(out Camera puzzleCam)
-    {
-        var stage = B.Obj("StageCamera", null, typeof(Camera)).GetComponent<Camera>();
-        stage.orthographic = false;
-        stage.fieldOfView = 40f;
-        stage.transform.position = new Vector3(0, 1.5f, -7f);
-        stage.transform.LookAt(new Vector3(0, 0.2f, 0));
-        puzzleCam = B.Obj("PuzzleCamera", null, typeof(Camera)).GetComponent<Camera>();
-        puzzleCam.orthographic = true;
-        puzzleCam.orthographicSize = 5f;
-        puzzleCam.transform.position = new Vector3(0, 0, -10f);
-        return stage;
-    }
-
     // The menu stage: a template holding the 3D play button (PlayButton3D), tappable and the target of rope pieces.
     static GameObject MenuStageTemplate()
     {
@@ -118,7 +93,7 @@ public static class MenuScene
         button.layer = LayerMask.NameToLayer("RaycastPerspective");
         button.GetComponent<BoxCollider>().size = new Vector3(1f, 1f, 0.3f);
         var element = button.AddComponent<PuzzleElement>();
-        element.ElementSetup = new PuzzleElementSetup { shape = PuzzleElementSetup.ElementShape.circle, color = PuzzleElementSetup.ElementColor.blue };
+        element.ElementSetup = new PuzzleElementSetup { shape = Shape.circle, color = PuzzleElementSetup.ElementColor.blue };
         var mesh = B.Obj("Mesh", button.transform, typeof(MeshRenderer));
         mesh.GetComponent<MeshRenderer>().material = new Material(Shader.Find("Standard")) { name = "PlayButtonMaterial" };
         var spriteParent = B.Obj("SpriteParent", button.transform);
@@ -130,47 +105,6 @@ public static class MenuScene
         start.animDurationToPlay = 0.8f;
         start.animDurationToTitle = 0.8f;
         return root;
-    }
-
-    static IList PuzzleSets(GameObject template)
-    {
-        Type setType = typeof(PuzzleSceneManager).GetNestedType("PuzzleSet", BindingFlags.NonPublic);
-        object set = Activator.CreateInstance(setType, true);
-        setType.GetField("puzzleTemplatePrefab").SetValue(set, template);
-        setType.GetField("winConditionCount").SetValue(set, 1);
-        // One piece per game type; MenuManager.RegisterMe gives each its chapter sprite and colour.
-        var pieces = new List<PuzzleElementSetup>();
-        foreach (var shape in new[] { PuzzleElementSetup.ElementShape.square, PuzzleElementSetup.ElementShape.triangle, PuzzleElementSetup.ElementShape.circle, PuzzleElementSetup.ElementShape.star })
-        {
-            pieces.Add(new PuzzleElementSetup { shape = shape, color = PuzzleElementSetup.ElementColor.blue, size = PuzzleElementSetup.ElementSize.casual });
-        }
-        setType.GetField("elementsToSpawn").SetValue(set, pieces);
-        var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(setType));
-        list.Add(set);
-        return list;
-    }
-
-    static PuzzleElementDrawer Drawer()
-    {
-        var go = B.Obj("ElementDrawer");
-        go.transform.position = new Vector3(0, 3.2f, 0);
-        var left = B.Obj("DrawerLeft", go.transform);
-        left.transform.localPosition = new Vector3(-5f, 0, 0);
-        var right = B.Obj("DrawerRight", go.transform);
-        right.transform.localPosition = new Vector3(5f, 0, 0);
-        var drawer = go.AddComponent<PuzzleElementDrawer>();
-        B.Set(drawer, "ropeHolderPrefab", Prefabs.RopeHolder());
-        B.Set(drawer, "leftMaxPosition", left.transform);
-        B.Set(drawer, "rightMaxPosition", right.transform);
-        B.Set(drawer, "elementsInDrawer", 4);
-        B.Set(drawer, "preferredDistanceBetweenElements", 2f);
-        return drawer;
-    }
-
-    static GameObject At(GameObject go, float x, float y)
-    {
-        go.transform.localPosition = new Vector3(x, y, 0);
-        return go;
     }
 
     static Text Label(string name, Transform parent, string key)
@@ -188,12 +122,12 @@ public static class MenuScene
 
     static void TitleScreen(Transform canvas, MenuManager menu)
     {
-        var clouds = Hidden(At(B.Image("Clouds", canvas).gameObject, 0, 350));
-        var title = At(B.Ui("Title", canvas), 0, 300);
+        var clouds = Hidden(B.At(B.Image("Clouds", canvas).gameObject, 0, 350));
+        var title = B.At(B.Ui("Title", canvas), 0, 300);
         string letters = "SHAPEPUZZLE";
         for (int i = 0; i < letters.Length; i++)
         {
-            var letter = At(B.Text("Letter" + (i + 1), title.transform, letters[i].ToString()).gameObject, (i - 5) * 90f, 0);
+            var letter = B.At(B.Text("Letter" + (i + 1), title.transform, letters[i].ToString()).gameObject, (i - 5) * 90f, 0);
             letter.AddComponent<InitialRectVals>();
             // A tap on a letter makes it grow with a plop.
             var anims = letter.AddComponent<UI_Anims>();
@@ -203,16 +137,16 @@ public static class MenuScene
         title.AddComponent<TitleAppearance>().clouds = clouds;
         menu.title = title;
 
-        var play = At(B.Button("PlayButton", canvas, () => { menu.FromTitleScreen(); menu.ToPlayScreen(); }).gameObject, 0, -300);
+        var play = B.At(B.Button("PlayButton", canvas, () => { menu.FromTitleScreen(); menu.ToPlayScreen(); }).gameObject, 0, -300);
         play.AddComponent<InitialRectVals>();
         menu.playButton_InvisibleUI = Hidden(play);
 
-        var moreApps = At(B.Ui("MoreAppsButton", canvas), -800, -420);
+        var moreApps = B.At(B.Ui("MoreAppsButton", canvas), -800, -420);
         moreApps.AddComponent<InitialRectVals>();
         menu.moreAppsButton = Hidden(moreApps).AddComponent<MoreAppsButtonController>();
 
         // For parents: WK_HelpButton moves its 2D visuals (the clickable button) in from the right.
-        var forParents = At(B.Ui("ForParents", canvas), 780, -420);
+        var forParents = B.At(B.Ui("ForParents", canvas), 780, -420);
         var visuals = B.Button("ForParentsButton", forParents.transform);
         B.Text("ForParentsLabel", visuals.transform, "screen.start.item.for_parents");
         var visuals3D = Hidden(B.Obj("ForParentsVisuals3D", forParents.transform, typeof(TextMesh)));
@@ -237,48 +171,47 @@ public static class MenuScene
 
     static GameObject PlayScreenButton(string name, Transform parent, float x, float y, UnityEngine.Events.UnityAction onClick)
     {
-        var go = At(B.Button(name, parent, onClick).gameObject, x, y);
+        var go = B.At(B.Button(name, parent, onClick).gameObject, x, y);
         go.AddComponent<InitialRectVals>();
         // On 18:9 screens the button moves 60 pixels inwards, clear of the rounded corners.
         B.Set(go.AddComponent<PositionAdjustment>(), "iPhoneX_Adjustment", new Vector3(-Math.Sign(x), -Math.Sign(y), 0) * 60f);
         return Hidden(go);
     }
 
-    static ChapterLoadManager ParentsScreen(Transform canvas, MenuManager menu)
+    static void ParentsScreen(Transform canvas, MenuManager menu)
     {
         var parents = B.Ui("ParentsScreen", canvas);
         menu.parentGateParent = parents;
         menu.maskBG = Hidden(B.Image("MaskBackground", parents.transform).gameObject);
-        menu.windowTopBar = Hidden(At(B.Image("WindowTopBar", parents.transform).gameObject, 0, 380));
+        menu.windowTopBar = Hidden(B.At(B.Image("WindowTopBar", parents.transform).gameObject, 0, 380));
         Label("WindowTitle", menu.windowTopBar.transform, "screen.parents.title");
-        menu.windowTopBarWhite = Hidden(At(B.Image("WindowTopBarWhite", parents.transform).gameObject, 0, 370));
-        menu.backToPlayButton = At(B.Button("BackToPlayButton", parents.transform, () => { menu.FromParentScreen(); menu.ToPlayScreen(); }).gameObject, -800, 420);
+        menu.windowTopBarWhite = Hidden(B.At(B.Image("WindowTopBarWhite", parents.transform).gameObject, 0, 370));
+        menu.backToPlayButton = B.At(B.Button("BackToPlayButton", parents.transform, () => { menu.FromParentScreen(); menu.ToPlayScreen(); }).gameObject, -800, 420);
         menu.backToPlayButton.AddComponent<InitialRectVals>();
         Hidden(menu.backToPlayButton);
 
         // Game type tabs, each showing its chapters.
-        var types = At(B.Ui("GameTypeButtons", parents.transform, typeof(HorizontalLayoutGroup), typeof(GameTypeButtonsParent)), 0, 250);
+        var types = B.At(B.Ui("GameTypeButtons", parents.transform, typeof(HorizontalLayoutGroup), typeof(GameTypeButtonsParent)), 0, 250);
         types.AddComponent<InitialRectVals>();
         foreach (ChapterButtonsType type in new[] { ChapterButtonsType.forms, ChapterButtonsType.colors, ChapterButtonsType.numbers, ChapterButtonsType.rebuild })
         {
-            string typeName = type.ToString().Substring(0, 1).ToUpper() + type.ToString().Substring(1);
+            string typeName = B.Capital(type);
             var tab = B.Button(typeName + "Tab", types.transform);
             var gameType = tab.gameObject.AddComponent<GameTypeButton>();
             tab.onClick.AddListener(gameType.LoadMyChapterButtons);
             B.Set(gameType, "type", type);
-            B.Set(gameType, "activeMark", Hidden(B.Image(typeName + "ActiveMark", tab.transform).gameObject));
             Label(typeName + "Label", tab.transform, "screen.parents.type." + type);
         }
         menu.gametypeButtons = Hidden(types);
 
         // The chapter window: a scroll view whose content grid receives the chapter buttons.
         var window = B.Ui("ChapterWindow", parents.transform);
-        var scroll = At(B.Ui("ChapterScroll", window.transform, typeof(ScrollRect)), 0, -80);
+        var scroll = B.At(B.Ui("ChapterScroll", window.transform, typeof(ScrollRect)), 0, -80);
         var grid = B.Ui("ChapterGrid", scroll.transform, typeof(GridLayoutGroup));
         var scrollRect = scroll.GetComponent<ScrollRect>();
         scrollRect.content = (RectTransform)grid.transform;
         scrollRect.horizontal = false;
-        var bar = At(B.Ui("ChapterScrollbar", window.transform, typeof(Scrollbar), typeof(ScrollBarSizeOverride)), 860, -80);
+        var bar = B.At(B.Ui("ChapterScrollbar", window.transform, typeof(Scrollbar), typeof(ScrollBarSizeOverride)), 860, -80);
         scrollRect.verticalScrollbar = bar.GetComponent<Scrollbar>();
         menu.scrollBar = Hidden(bar);
         menu.chapterButtons = Hidden(window);
@@ -292,16 +225,10 @@ public static class MenuScene
         B.Set(manager, "chapterButtonPrefab", Resources.Load<GameObject>(ChapterButtonPath));
 
         // The reset is hold-to-confirm: a press delay button whose countdown end is wired to the reset.
-        var reset = At(B.Image("ResetButton", window.transform).gameObject, 700, -440);
+        var reset = B.At(B.Image("ResetButton", window.transform).gameObject, 700, -440);
         Label("ResetLabel", reset.transform, "screen.parents.reset");
-        var hold = reset.AddComponent<HoldToConfirm>();
-        hold.images = new Image[0];
-        hold.overlays = new Image[0];
-        hold.progressBar = B.Image("ResetProgress", reset.transform);
-        hold.hint = B.Text("ResetHint", reset.transform, "");
-        Set(hold, "holdTime", 1.5f);
+        var hold = PressDelay(reset.AddComponent<HoldToConfirm>(), new Image[0], "Reset");
         hold.confirmed.AddListener(manager.DeleteAllPlayerPrefsLevelKeys);
-        return manager;
     }
 
     // What the editor wires to a press delay button's countdown end (its TMinusZero) as a persistent call.
@@ -313,6 +240,17 @@ public static class MenuScene
         {
             confirmed.Invoke();
         }
+    }
+
+    // A press delay button's parts: the images it fades in, its progress bar and countdown hint; held 1.5 seconds.
+    static T PressDelay<T>(T button, Image[] images, string prefix) where T : UIButtonPressDelay
+    {
+        button.images = images;
+        button.overlays = new Image[0];
+        button.progressBar = B.Image(prefix + "Progress", button.transform);
+        button.hint = B.Text(prefix + "Hint", button.transform, "");
+        B.Set(button, "holdTime", 1.5f);
+        return button;
     }
 
     // Two chapters per game type; the second one is in the full version only.
@@ -336,31 +274,21 @@ public static class MenuScene
     {
         var go = B.Ui("ChapterButton");
         var image = go.AddComponent<Image>();
-        var content = go.AddComponent<ChapterContent>();
-        content.images = new[] { image };
-        content.overlays = new Image[0];
-        content.progressBar = B.Image("HoldProgress", go.transform);
-        content.hint = B.Text("HoldHint", go.transform, "");
-        Set(content, "holdTime", 1.5f);
-        Set(content, "logoImage", B.Image("Logo", go.transform));
-        Set(content, "progressFill", B.Image("Progress", go.transform));
-        Set(content, "finishedMark", B.Image("Finished", go.transform).gameObject);
-        Set(content, "onceFinishedMark", B.Image("OnceFinished", go.transform).gameObject);
-        Set(content, "lockIcon", B.Image("Lock", go.transform).gameObject);
-        Set(content, "difficultyMarks", Enumerable.Range(1, 3).Select(i => B.Image("Difficulty" + i, go.transform).gameObject).ToArray());
+        var content = PressDelay(go.AddComponent<ChapterContent>(), new[] { image }, "Hold");
+        B.Set(content, "logoImage", B.Image("Logo", go.transform));
+        B.Set(content, "progressFill", B.Image("Progress", go.transform));
+        B.Set(content, "finishedMark", B.Image("Finished", go.transform).gameObject);
+        B.Set(content, "onceFinishedMark", B.Image("OnceFinished", go.transform).gameObject);
+        B.Set(content, "lockIcon", B.Image("Lock", go.transform).gameObject);
+        B.Set(content, "difficultyMarks", Enumerable.Range(1, 3).Select(i => B.Image("Difficulty" + i, go.transform).gameObject).ToArray());
         return go;
-    }
-
-    static void Set(object component, string field, object value)
-    {
-        B.Set(component, field, value);
     }
 
     static GameObject Hint()
     {
         var go = B.Ui("TouchHint");
         go.AddComponent<Image>().sprite = B.Sprite("HintFinger");
-        Set(go.AddComponent<TouchHint>(), "trailObjectPrefab", Resources.Load<GameObject>(TrailPath));
+        B.Set(go.AddComponent<TouchHint>(), "trailObjectPrefab", Resources.Load<GameObject>(TrailPath));
         return go;
     }
 
@@ -369,7 +297,7 @@ public static class MenuScene
         menu.adWall = Overlay(canvas, "AdWall", "screen.adwall.title", menu.CloseRalrenixAds);
         menu.unlockHint = Overlay(canvas, "UnlockHint", "screen.unlock.hint", menu.CloseUnlockHint);
         menu.buyGameScreen = Overlay(canvas, "BuyGameScreen", "screen.buygame.title", menu.CloseBuyGame);
-        var buy = At(B.Button("BuyGameBuyButton", menu.buyGameScreen.transform, () => { menu.CloseBuyGame(); menu.OpenPaywall(); }).gameObject, 0, -200);
+        var buy = B.At(B.Button("BuyGameBuyButton", menu.buyGameScreen.transform, () => { menu.CloseBuyGame(); menu.OpenPaywall(); }).gameObject, 0, -200);
         Label("BuyGameBuyLabel", buy.transform, "iap.button.unlock");
     }
 
@@ -377,7 +305,7 @@ public static class MenuScene
     {
         var go = B.Image(name, canvas).gameObject;
         Label(name + "Text", go.transform, key);
-        var closeButton = At(B.Button(name + "CloseButton", go.transform, close).gameObject, 700, 400);
+        var closeButton = B.At(B.Button(name + "CloseButton", go.transform, close).gameObject, 700, 400);
         Label(name + "CloseLabel", closeButton.transform, "button.close");
         return Hidden(go);
     }
@@ -385,8 +313,7 @@ public static class MenuScene
     // The paywall on its own overlay canvas: main bundle offer, sub-package cards, restore and exit.
     static PaywallManager Paywall()
     {
-        var canvas = B.Ui("PaywallCanvas", null, typeof(Canvas));
-        canvas.GetComponent<Canvas>().sortingOrder = 10;
+        var canvas = B.OverlayCanvas("PaywallCanvas", 10);
         var paywall = B.Ui("Paywall", canvas.transform, typeof(CanvasGroup));
         var t = paywall.transform;
         var blur = B.Image("PaywallBlurBackground", t).gameObject;
@@ -426,16 +353,16 @@ public static class MenuScene
         exit.onClick.AddListener(manager.Hide);
 
         var view = paywall.AddComponent<PaywallViewSetup>();
-        Set(view, "paywallDescription", description);
-        Set(view, "paywallTitle", titleGo);
-        Set(view, "purchaseButton", buy.gameObject);
-        Set(view, "purchaseButtonSelectable", buy);
-        Set(view, "restoreButton", restore.gameObject);
-        Set(view, "leftTeaserText", teaser);
-        Set(view, "promoButton", promo.gameObject);
-        Set(view, "promoButtonSelectable", promo);
-        Set(view, "promoPriceTag", priceTag);
-        Set(view, "promoTitleText", promoTitle);
+        B.Set(view, "paywallDescription", description);
+        B.Set(view, "paywallTitle", titleGo);
+        B.Set(view, "purchaseButton", buy.gameObject);
+        B.Set(view, "purchaseButtonSelectable", buy);
+        B.Set(view, "restoreButton", restore.gameObject);
+        B.Set(view, "leftTeaserText", teaser);
+        B.Set(view, "promoButton", promo.gameObject);
+        B.Set(view, "promoButtonSelectable", promo);
+        B.Set(view, "promoPriceTag", priceTag);
+        B.Set(view, "promoTitleText", promoTitle);
 
         var addon = paywall.AddComponent<PaywallViewSetup_Addon>();
         addon.logicVisuals = B.Sprite("LogicPackage");
@@ -460,8 +387,8 @@ public static class MenuScene
         addon.mainPanel = (RectTransform)mt;
 
         var blurAlternative = paywall.AddComponent<PayWall_BlurAlternative>();
-        Set(blurAlternative, "blurBackground", blur);
-        Set(blurAlternative, "alternativeBackground", plain);
+        B.Set(blurAlternative, "blurBackground", blur);
+        B.Set(blurAlternative, "alternativeBackground", plain);
         return manager;
     }
 
@@ -470,15 +397,15 @@ public static class MenuScene
         var go = B.Ui("PackageCard");
         go.AddComponent<Image>();
         var card = go.AddComponent<Package_Appearance>();
-        Set(card, "visualContent", B.Image("PackageVisual", go.transform));
-        Set(card, "title", B.Text("PackageTitle", go.transform, ""));
-        Set(card, "subtitle", B.Text("PackageSubtitle", go.transform, ""));
-        Set(card, "priceValue", B.Text("PackagePrice", go.transform, ""));
+        B.Set(card, "visualContent", B.Image("PackageVisual", go.transform));
+        B.Set(card, "title", B.Text("PackageTitle", go.transform, ""));
+        B.Set(card, "subtitle", B.Text("PackageSubtitle", go.transform, ""));
+        B.Set(card, "priceValue", B.Text("PackagePrice", go.transform, ""));
         var button = B.Button("PackageBuyButton", go.transform);
-        Set(card, "buttonText", B.Text("PackageBuyLabel", button.transform, ""));
+        B.Set(card, "buttonText", B.Text("PackageBuyLabel", button.transform, ""));
         var action = button.gameObject.AddComponent<PaywallClickAction>();
         button.onClick.AddListener(action.OnClick);
-        Set(card, "clickAction", action);
+        B.Set(card, "clickAction", action);
         return go;
     }
 }

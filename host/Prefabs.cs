@@ -16,10 +16,6 @@ public static class Prefabs
     const string GroundPath = "Host/Ground";
     const string DecorationsPath = "Host/MenuDecorations";
 
-    // The chapter scenes' geometry (the menu scene's): the puzzle camera looks along +z from (0, 0, -10), the stage
-    // camera from (0, 1.5, -7) at (0, 0.2, 0); the stage stands at the origin, the drawer at y 3.2.
-    static readonly Vector3 OrthoCamPos = new Vector3(0, 0, -10f), PerspCamPos = new Vector3(0, 1.5f, -7f);
-
     public static void RegisterAll()
     {
         Host.RegisterPrefab("Singletons/PuzzleElementFactory", BuildFactory);
@@ -30,8 +26,8 @@ public static class Prefabs
         Host.RegisterPrefab("singletons/StageGenerator", BuildStageGenerator);
         Host.RegisterPrefab("Singletons/WK_WebView", BuildWebView);
         Host.RegisterPrefab(RopeHolderPath, BuildRopeHolder);
-        Host.RegisterPrefab(ConfettiPath, () => Particles("ConfettiTrail", 20f));
-        Host.RegisterPrefab(KonfettiPath, () => Particles("Konfetti", 0f));
+        Host.RegisterPrefab(ConfettiPath, BuildConfettiTrail);
+        Host.RegisterPrefab(KonfettiPath, () => B.Obj("Konfetti", null, typeof(ParticleSystem)));
         Host.RegisterPrefab(GroundPath, () => Visual("Ground", null, "Ground"));
         Host.RegisterPrefab(DecorationsPath, BuildDecorations);
     }
@@ -69,12 +65,6 @@ public static class Prefabs
         return go;
     }
 
-    static GameObject At(GameObject go, float x, float y, float z = 0f)
-    {
-        go.transform.localPosition = new Vector3(x, y, z);
-        return go;
-    }
-
     static void Layer(GameObject go, string layer)
     {
         go.layer = LayerMask.NameToLayer(layer);
@@ -84,11 +74,12 @@ public static class Prefabs
         }
     }
 
-    static GameObject Particles(string name, float rateOverDistance)
+    // A trail: emits by the distance it moves.
+    static GameObject BuildConfettiTrail()
     {
-        var ps = B.Obj(name, null, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        var ps = B.Obj("ConfettiTrail").AddComponent<ParticleSystem>();
         var emission = ps.emission;
-        emission.rateOverDistance = rateOverDistance;
+        emission.rateOverDistance = 20f;
         return ps.gameObject;
     }
 
@@ -141,18 +132,17 @@ public static class Prefabs
     // the front (RotateObjectToFront).
     static GameObject BuildPiece(Shape shape, bool stage, Material material, bool flat)
     {
-        string name = char.ToUpper(shape.ToString()[0]) + shape.ToString().Substring(1) + (stage ? "Stage" : "");
-        var go = B.Obj(name);
+        var go = B.Obj(B.Capital(shape) + (stage ? "Stage" : ""));
         go.AddComponent<PuzzleElement>().ElementSetup = new PuzzleElementSetup { shape = shape };
         var numbers = go.AddComponent<ElementNumbers>();
         var size = new Vector3(1f, 1f, flat ? 0.3f : 1f);
         var visual = B.Obj("Visual", go.transform, typeof(MeshRenderer));
         visual.GetComponent<MeshRenderer>().sharedMaterial = material;
-        var leg = At(B.Obj("Leg", go.transform), 0, 0.6f);
-        var dots = At(B.Obj("Numbers", visual.transform), 0, 0, -size.z / 2f - 0.01f);
+        var leg = B.At(B.Obj("Leg", go.transform), 0, 0.6f);
+        var dots = B.At(B.Obj("Numbers", visual.transform), 0, 0, -size.z / 2f - 0.01f);
         B.Set(numbers, "dots", Enumerable.Range(1, 9).Select(i =>
         {
-            var dot = At(B.Obj("Dot" + i, dots.transform, typeof(SpriteRenderer)), ((i - 1) % 3 - 1) * 0.25f, (1 - (i - 1) / 3) * 0.25f);
+            var dot = B.At(B.Obj("Dot" + i, dots.transform, typeof(SpriteRenderer)), ((i - 1) % 3 - 1) * 0.25f, (1 - (i - 1) / 3) * 0.25f);
             dot.SetActive(false);
             return dot.GetComponent<SpriteRenderer>();
         }).ToArray());
@@ -181,7 +171,7 @@ public static class Prefabs
         var helper = go.AddComponent<PuzzleElementAttachmentHelper>();
         var cylinder = Visual("Holder", go.transform, "Holder");
         var rope = Visual("Rope", go.transform, "Rope");
-        var parent = At(B.Obj("ElementParent", go.transform), 0, -0.9f);
+        var parent = B.At(B.Obj("ElementParent", go.transform), 0, -0.9f);
         parent.AddComponent<Rigidbody>().isKinematic = true;
         parent.AddComponent<ConfigurableJoint>().linearLimit = new SoftJointLimit { limit = 0.9f };
         B.Set(parent.AddComponent<RopeBehaviour>(), "ropeVisuals", rope.transform);
@@ -207,7 +197,7 @@ public static class Prefabs
         var go = B.Obj("Stage");
         var props = go.AddComponent<StageCompoProperties>();
         go.AddComponent<StageCompoSetup>();
-        var ground = At(B.Obj("GroundParent", go.transform), 0, -0.6f);
+        var ground = B.At(B.Obj("GroundParent", go.transform), 0, -0.6f);
         var stage = go.AddComponent<PuzzleStage>();
         B.Set(stage, "GroundPrefab", Resources.Load<GameObject>(GroundPath));
         B.Set(stage, "groundParent", ground.transform);
@@ -215,7 +205,7 @@ public static class Prefabs
         float[] xs = { -0.45f, 0.45f, 1.35f, -1.35f, -2.25f, 2.25f, 3.15f, -3.15f };
         props.stagePoints = Enumerable.Range(0, 8).Select(i => new StageCompoProperties.StagePoint
         {
-            point = At(B.Obj("Point" + (i + 1), go.transform), xs[i], 0).transform,
+            point = B.At(B.Obj("Point" + (i + 1), go.transform), xs[i], 0).transform,
             bigElement = i % 2 == 0
         }).ToArray();
         foreach (StageCompoProperties.TurnType type in Enum.GetValues(typeof(StageCompoProperties.TurnType)))
@@ -250,10 +240,10 @@ public static class Prefabs
         {
             string p = aspects[i];
             var persp = B.Obj(p + "_PerspCam", arranger.transform);
-            persp.transform.localPosition = PerspCamPos - offset;
-            persp.transform.localRotation = Quaternion.LookRotation(new Vector3(0, 0.2f, 0) - PerspCamPos);
+            persp.transform.localPosition = B.PerspCamPos - offset;
+            persp.transform.localRotation = Quaternion.LookRotation(B.StageCentre - B.PerspCamPos);
             var ortho = B.Obj(p + "_OrthoCam", arranger.transform);
-            ortho.transform.localPosition = OrthoCamPos - offset;
+            ortho.transform.localPosition = B.OrthoCamPos - offset;
             var template = B.Obj(p + "_TemplateParent", arranger.transform);
             template.transform.localPosition = -offset;
             B.Set(arranger, p + "_leftPos", -halfWidths[i]);
@@ -278,7 +268,7 @@ public static class Prefabs
     static GameObject BuildDecorations()
     {
         var go = B.Obj("MenuDecorations");
-        var flower = At(Visual("Flower", go.transform, "Flower"), -3.3f, 1f);
+        var flower = B.At(Visual("Flower", go.transform, "Flower"), -3.3f, 1f);
         flower.AddComponent<BoxCollider>().size = new Vector3(0.6f, 1.2f, 0.6f);
         flower.AddComponent<Wobble>()._camSourceType = CamSourceType.perspective;
         var sound = flower.AddComponent<AudioSource>();
@@ -287,18 +277,18 @@ public static class Prefabs
         effects._camSourceType = CamSourceType.perspective;
         var sparkles = B.Obj("Sparkles", flower.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         effects.particles = new[] { new OnTap_ParticleEffects.Effect { activationType = ActivationType.toggle, particlePrefab = sparkles, audioClip = sound } };
-        var tree = At(Visual("Tree", go.transform, "Tree"), 3.3f, 1f);
-        At(B.Obj("Crown", tree.transform, typeof(BoxCollider), typeof(Jiggering)), 0, 0.5f).GetComponent<Jiggering>()._camSourceType = CamSourceType.perspective;
+        var tree = B.At(Visual("Tree", go.transform, "Tree"), 3.3f, 1f);
+        B.At(B.Obj("Crown", tree.transform, typeof(BoxCollider), typeof(Jiggering)), 0, 0.5f).GetComponent<Jiggering>()._camSourceType = CamSourceType.perspective;
         Layer(go, "RaycastPerspective");
 
-        var sun = At(Visual("Sun", go.transform, "Sun"), -2.5f, 3.6f, 4f);
+        var sun = B.At(Visual("Sun", go.transform, "Sun"), -2.5f, 3.6f, 4f);
         Tweening(sun, WK_BasicTweening.TweenType.Pulse, null, null);
         var rays = Visual("SunRays", sun.transform, "SunRays");
         Tweening(rays, WK_BasicTweening.TweenType.Rotate, null, null).RotationSpeed = new Vector3(0, 0, 20f);
         var light = B.Obj("SunLight", sun.transform, typeof(Light)).GetComponent<Light>();
         Tweening(light.gameObject, WK_BasicTweening.TweenType.Flash_Simple, light, rays.GetComponent<MeshRenderer>());
         B.Set(B.Obj("SunGlow", sun.transform, typeof(Light), typeof(DisableUnderCondition)).GetComponent<DisableUnderCondition>(), "ANDROID", true);
-        var sky = At(Visual("Sky", go.transform, "Sky"), 0, 3f, 8f);
+        var sky = B.At(Visual("Sky", go.transform, "Sky"), 0, 3f, 8f);
         sky.transform.localScale = new Vector3(30f, 12f, 1f);
         var gradient = sky.AddComponent<SpecialColrShaderSetup>();
         B.Set(gradient, "gradientYStartPos", -0.6f);
@@ -318,28 +308,18 @@ public static class Prefabs
 
     // ---- UI prefabs ----
 
-    static GameObject OverlayCanvas(string name, int order)
-    {
-        var go = B.Ui(name, null, typeof(Canvas));
-        var canvas = go.GetComponent<Canvas>();
-        canvas.renderMode = RenderMode.ScreenSpaceOverlay;
-        canvas.sortingOrder = order;
-        go.layer = 5;
-        return go;
-    }
-
     static GameObject BuildUICanvas()
     {
-        var go = OverlayCanvas("UICanvas", 5);
+        var go = B.OverlayCanvas("UICanvas", 5);
         var handler = go.AddComponent<UICanvasHandler>();
-        var back = At(B.Button("BackButton", go.transform, handler.ForceBackToMenu).gameObject, 120f, 440f);
+        var back = B.At(B.Button("BackButton", go.transform, handler.ForceBackToMenu).gameObject, 120f, 440f);
         B.Set(handler, "backButton", back);
         return go;
     }
 
     static GameObject BuildWebView()
     {
-        var go = OverlayCanvas("WK_WebView", 50);
+        var go = B.OverlayCanvas("WK_WebView", 50);
         var block = go.AddComponent<Image>();
         block.color = new Color(0, 0, 0, 0.5f);
         block.enabled = false;
@@ -363,7 +343,7 @@ public static class Prefabs
     // of three buttons (GateButton1..12, 10 hidden), each with a Text child.
     static GameObject BuildParentalGate()
     {
-        var go = OverlayCanvas("WKParentalGate", 100);
+        var go = B.OverlayCanvas("WKParentalGate", 100);
         var gate = go.AddComponent<WKParentalGate>();
         var background = B.Image("GateBackground", go.transform);
         background.color = new Color(0, 0, 0, 0.45f);
@@ -371,19 +351,19 @@ public static class Prefabs
         B.Image("GatePanel", container.transform);
         B.Set(gate, "container", (RectTransform)container.transform);
         B.Set(gate, "bgImage", background.gameObject);
-        B.Set(gate, "mainTitle", At(B.Text("GateMainTitle", container.transform, "").gameObject, 0, 250).GetComponent<Text>());
-        B.Set(gate, "secondaryTitle", At(B.Text("GateSecondaryTitle", container.transform, "").gameObject, 0, 180).GetComponent<Text>());
-        B.Set(gate, "operationTitle", At(B.Text("GateOperationTitle", container.transform, "").gameObject, 0, 100).GetComponent<Text>());
-        var grid = At(B.Ui("GateButtonGrid", container.transform), 0, -100);
+        B.Set(gate, "mainTitle", B.At(B.Text("GateMainTitle", container.transform, "").gameObject, 0, 250).GetComponent<Text>());
+        B.Set(gate, "secondaryTitle", B.At(B.Text("GateSecondaryTitle", container.transform, "").gameObject, 0, 180).GetComponent<Text>());
+        B.Set(gate, "operationTitle", B.At(B.Text("GateOperationTitle", container.transform, "").gameObject, 0, 100).GetComponent<Text>());
+        var grid = B.At(B.Ui("GateButtonGrid", container.transform), 0, -100);
         B.Set(gate, "buttonGrid", grid.transform);
         for (int row = 0; row < 4; row++)
         {
-            var line = At(B.Ui("GateButtonRow" + (row + 1), grid.transform), 0, -110 * row);
+            var line = B.At(B.Ui("GateButtonRow" + (row + 1), grid.transform), 0, -110 * row);
             for (int col = 0; col < 3; col++)
             {
                 int n = row * 3 + col + 1;
                 var button = B.Button("GateButton" + n, line.transform);
-                At(button.gameObject, (col - 1) * 150f, 0);
+                B.At(button.gameObject, (col - 1) * 150f, 0);
                 B.Text("GateButton" + n + "Text", button.transform, n.ToString());
                 var call = button.gameObject.AddComponent<GateButtonCall>();
                 call.gate = gate;
@@ -393,7 +373,7 @@ public static class Prefabs
                 {
                     B.Set(gate, "firstButton", button);
                 }
-                // The keypad's blank key: no test labels or uses button 10 (index 9).
+                // The keypad's blank key: no gate puzzle labels or uses button 10 (index 9).
                 button.gameObject.SetActive(n != 10);
             }
         }
@@ -404,14 +384,14 @@ public static class Prefabs
     // collider; box and ribbon are coloured by GiftBoxSetup.
     static GameObject BuildAchievementCanvas()
     {
-        var go = At(B.Obj("AchievementCanvas"), OrthoCamPos.x, OrthoCamPos.y, -5f);
+        var go = B.At(B.Obj("AchievementCanvas"), B.OrthoCamPos.x, B.OrthoCamPos.y, -5f);
         var canvas = go.AddComponent<AchievementCanvas>();
         canvas._camSourceType = CamSourceType.orthographic;
         var crate = B.Obj("GiftBox", go.transform, typeof(BoxCollider));
         crate.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
         var gift = crate.AddComponent<GiftBoxSetup>();
         B.Set(gift, "box", Visual("Box", crate.transform, "GiftBox").GetComponent<MeshRenderer>());
-        B.Set(gift, "schleife", At(Visual("Schleife", crate.transform, "GiftRibbon"), 0, 0.6f).GetComponent<MeshRenderer>());
+        B.Set(gift, "schleife", B.At(Visual("Schleife", crate.transform, "GiftRibbon"), 0, 0.6f).GetComponent<MeshRenderer>());
         B.Set(canvas, "crate", gift);
         Layer(go, "RaycastOrthographic");
         return go;

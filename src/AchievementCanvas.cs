@@ -52,7 +52,7 @@ public class AchievementCanvas : OnTap_Anim
         crate.transform.DOScale(Vector3.zero, 0.3f).SetEase(Ease.InBack);
         content.SetActive(true);
         content.transform.DOScale(Vector3.zero, 0.5f).From().SetDelay(0.2f).SetEase(Ease.OutBack);
-        DOVirtual.DelayedCall(2f, () => { Hide(); });
+        DOVirtual.DelayedCall(2f, Hide);
     }
 
     private void Hide()

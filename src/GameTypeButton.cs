@@ -6,7 +6,6 @@ using UnityEngine;
 public class GameTypeButton : MonoBehaviour
 {
     [SerializeField] private ChapterButtonsType type;
-    [SerializeField] private GameObject activeMark;
 
     public void LoadMyChapterButtons()
     {
@@ -15,13 +14,5 @@ public class GameTypeButton : MonoBehaviour
             ChapterLoadManager.Instance.LoadChapterButtons(type);
         }
         GetComponentInParent<GameTypeButtonsParent>().SetActiveButton(this);
-    }
-
-    public void ShowActive(bool active)
-    {
-        if (activeMark != null)
-        {
-            activeMark.SetActive(active);
-        }
     }
 }

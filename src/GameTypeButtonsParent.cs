@@ -15,9 +15,5 @@ public class GameTypeButtonsParent : MonoBehaviour
     public void SetActiveButton(GameTypeButton button)
     {
         activeButton = button;
-        foreach (GameTypeButton b in GetComponentsInChildren<GameTypeButton>(true))
-        {
-            b.ShowActive(b == button);
-        }
     }
 }

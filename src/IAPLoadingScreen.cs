@@ -18,7 +18,7 @@ public class IAPLoadingScreen : MonoBehaviour
         gameObject.SetActive(true);
     }
 
-    public void Hide()
+    private void Hide()
     {
         Unsubscribe();
         gameObject.SetActive(false);

@@ -7,8 +7,6 @@ using DG.Tweening;
 /// </summary>
 public class PaywallExitButtonAnim : MonoBehaviour
 {
-    [SerializeField] private float delay = 2f;
-
     private Vector3 startScale;
     private bool scaleRecorded;
 
@@ -22,6 +20,6 @@ public class PaywallExitButtonAnim : MonoBehaviour
 
         transform.DOKill();
         transform.localScale = Vector3.zero;
-        transform.DOScale(startScale, 0.4f).SetDelay(delay).SetEase(Ease.OutBack).SetUpdate(true);
+        transform.DOScale(startScale, 0.4f).SetDelay(2f).SetEase(Ease.OutBack).SetUpdate(true);
     }
 }

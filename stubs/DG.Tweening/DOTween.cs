@@ -26,15 +26,10 @@ namespace DG.Tweening
             }, endValue, duration);
         }
 
-        public static Sequence Sequence() { return new Sequence(); }
-
-        // True while a tween with this target or id is alive (in its delay too), or only while playing.
+        // True while a tween with this target or id is alive (in its delay too); the game never asks for playing only.
         public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false)
         {
-            foreach (Tween t in With(targetOrId))
-                if (!alsoCheckIfIsPlaying || t.playing)
-                    return true;
-            return false;
+            return With(targetOrId).Count > 0;
         }
 
         public static int Kill(object targetOrId, bool complete = false)
@@ -56,7 +51,7 @@ namespace DG.Tweening
         private static List<Tween> With(object targetOrId)
         {
             return targetOrId == null ? new List<Tween>()
-                : TweenManager.tweens.FindAll(t => t.active && (Equals(targetOrId, t.target) || Equals(targetOrId, t.id)));
+                : TweenManager.tweens.FindAll(t => Equals(targetOrId, t.target) || Equals(targetOrId, t.id));
         }
     }
 
@@ -65,10 +60,10 @@ namespace DG.Tweening
         // Calls back after delay seconds (unscaled unless ignoreTimeScale is false); an OnComplete added runs too.
         public static Tween DelayedCall(float delay, TweenCallback callback, bool ignoreTimeScale = true)
         {
-            Sequence s = DOTween.Sequence().AppendInterval(delay);
-            s.onStepComplete = callback;
-            s.unscaled = ignoreTimeScale;
-            return s;
+            Tween t = DOTween.To(() => 0f, x => { }, 0f, delay);
+            t.onStepComplete = callback;
+            t.unscaled = ignoreTimeScale;
+            return t;
         }
     }
 
@@ -82,17 +77,8 @@ namespace DG.Tweening
 
         public static T SetEase<T>(this T t, Ease ease, float overshoot) where T : Tween
         {
-            t.ease = ease;
             t.easeOvershootOrAmplitude = overshoot;
-            return t;
-        }
-
-        public static T SetEase<T>(this T t, Ease ease, float amplitude, float period) where T : Tween
-        {
-            t.ease = ease;
-            t.easeOvershootOrAmplitude = amplitude;
-            t.easePeriod = period;
-            return t;
+            return t.SetEase(ease);
         }
 
         // -1 loops forever.
@@ -127,12 +113,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween
-        {
-            t.autoKill = autoKillOnCompletion;
-            return t;
-        }
-
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
         {
             t.unscaled = isIndependentUpdate;
@@ -142,8 +122,7 @@ namespace DG.Tweening
         // Every update type runs on the host's frame (whose step is the fixed step).
         public static T SetUpdate<T>(this T t, UpdateType updateType, bool isIndependentUpdate = false) where T : Tween
         {
-            t.unscaled = isIndependentUpdate;
-            return t;
+            return t.SetUpdate(isIndependentUpdate);
         }
 
         public static T From<T>(this T t) where T : Tweener
@@ -156,12 +135,6 @@ namespace DG.Tweening
         public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
         {
             t.onStart = action;
-            return t;
-        }
-
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onUpdate = action;
             return t;
         }
 
@@ -185,19 +158,14 @@ namespace DG.Tweening
             return Move(() => target.position, v => target.position = v, endValue, duration, snapping, target);
         }
 
-        public static Tweener DOMoveX(this Transform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOMoveX(this Transform target, float endValue, float duration)
         {
-            return Axis(() => target.position, v => target.position = v, 0, endValue, duration, snapping, target);
+            return Axis(() => target.position, v => target.position = v, 0, endValue, duration, target);
         }
 
-        public static Tweener DOMoveY(this Transform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOMoveY(this Transform target, float endValue, float duration)
         {
-            return Axis(() => target.position, v => target.position = v, 1, endValue, duration, snapping, target);
-        }
-
-        public static Tweener DOMoveZ(this Transform target, float endValue, float duration, bool snapping = false)
-        {
-            return Axis(() => target.position, v => target.position = v, 2, endValue, duration, snapping, target);
+            return Axis(() => target.position, v => target.position = v, 1, endValue, duration, target);
         }
 
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
@@ -205,24 +173,14 @@ namespace DG.Tweening
             return Move(() => target.localPosition, v => target.localPosition = v, endValue, duration, snapping, target);
         }
 
-        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
         {
-            return Axis(() => target.localPosition, v => target.localPosition = v, 0, endValue, duration, snapping, target);
-        }
-
-        public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false)
-        {
-            return Axis(() => target.localPosition, v => target.localPosition = v, 1, endValue, duration, snapping, target);
+            return Axis(() => target.localPosition, v => target.localPosition = v, 1, endValue, duration, target);
         }
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
         {
             return Move(() => target.localScale, v => target.localScale = v, endValue, duration, false, target);
-        }
-
-        public static Tweener DOScale(this Transform target, float endValue, float duration)
-        {
-            return target.DOScale(new Vector3(endValue, endValue, endValue), duration);
         }
 
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
@@ -245,11 +203,6 @@ namespace DG.Tweening
             return new RotateTweener(() => target.localRotation, q => target.localRotation = q, byValue, duration, mode, true).SetTarget(target);
         }
 
-        public static Tweener DOPunchPosition(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f, bool snapping = false)
-        {
-            return Punch(() => target.localPosition, v => target.localPosition = snapping ? Round(v) : v, punch, duration, vibrato, elasticity, target);
-        }
-
         public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f)
         {
             return Punch(() => target.localScale, v => target.localScale = v, punch, duration, vibrato, elasticity, target);
@@ -260,29 +213,40 @@ namespace DG.Tweening
             return Punch(() => target.localEulerAngles, v => target.localRotation = Quaternion.Euler(v), punch, duration, vibrato, elasticity, target);
         }
 
-        public static Tweener DOShakePosition(this Transform target, float duration, float strength = 1f, int vibrato = 10, float randomness = 90f, bool snapping = false, bool fadeOut = true)
-        {
-            return Shake(() => target.localPosition, v => target.localPosition = snapping ? Round(v) : v, duration, strength, vibrato, randomness, true, fadeOut, target);
-        }
-
+        // Random offsets of strength (fading out if asked), each roughly opposite the last, then the start.
         public static Tweener DOShakeRotation(this Transform target, float duration, float strength = 90f, int vibrato = 10, float randomness = 90f, bool fadeOut = true)
         {
-            return Shake(() => target.localEulerAngles, v => target.localRotation = Quaternion.Euler(v), duration, strength, vibrato, randomness, false, fadeOut, target);
+            int count = Math.Max((int)(vibrato * duration), 2);
+            float decay = strength / count;
+            float angle = UnityEngine.Random.Range(0f, 360f);
+            Vector3[] offsets = new Vector3[count];
+            for (int i = 0; i < count - 1; i++)
+            {
+                if (i > 0)
+                    angle = angle - 180f + UnityEngine.Random.Range(-randomness, randomness);
+                double rad = angle * Math.PI / 180.0;
+                Vector3 v = new Vector3(strength * (float)Math.Cos(rad), strength * (float)Math.Sin(rad), 0f);
+                offsets[i] = Quaternion.AngleAxis(UnityEngine.Random.Range(-randomness, randomness), Vector3.up) * v;
+                if (fadeOut)
+                    strength -= decay;
+            }
+            return new PathTweener(() => target.localEulerAngles, v => target.localRotation = Quaternion.Euler(v), offsets, Durations(count, duration, fadeOut), duration).SetTarget(target);
         }
 
-        public static Tweener DOShakeScale(this Transform target, float duration, float strength = 1f, int vibrato = 10, float randomness = 90f, bool fadeOut = true)
+        // Eased as a whole (OutQuad unless set): x and z straight to the end, y rising by jumpPower and back numJumps
+        // times, plus the climb to the end's y.
+        public static Tweener DOLocalJump(this Transform target, Vector3 endValue, float jumpPower, int numJumps, float duration)
         {
-            return Shake(() => target.localScale, v => target.localScale = v, duration, strength, vibrato, randomness, false, fadeOut, target);
-        }
-
-        public static Sequence DOJump(this Transform target, Vector3 endValue, float jumpPower, int numJumps, float duration, bool snapping = false)
-        {
-            return Jump(() => target.position, v => target.position = snapping ? Round(v) : v, endValue, jumpPower, numJumps, duration, target);
-        }
-
-        public static Sequence DOLocalJump(this Transform target, Vector3 endValue, float jumpPower, int numJumps, float duration, bool snapping = false)
-        {
-            return Jump(() => target.localPosition, v => target.localPosition = snapping ? Round(v) : v, endValue, jumpPower, numJumps, duration, target);
+            int jumps = Math.Max(numJumps, 1);
+            return new ValueTweener<Vector3>(() => target.localPosition, v => target.localPosition = v, endValue, duration, (a, b, p) =>
+            {
+                float u = p * jumps * 2f;
+                int half = Math.Min((int)u, jumps * 2 - 1);
+                float h = half % 2 == 0 ? u - half : 1f - (u - half);
+                float y = a.y + jumpPower * EaseManager.Evaluate(Ease.OutQuad, h, 1f, 0f, 0f)
+                    + (b.y - a.y) * EaseManager.Evaluate(Ease.OutQuad, p, 1f, 0f, 0f);
+                return new Vector3(a.x + (b.x - a.x) * p, y, a.z + (b.z - a.z) * p);
+            }).SetTarget(target);
         }
 
         public static Tweener DOOrthoSize(this Camera target, float endValue, float duration)
@@ -295,19 +259,9 @@ namespace DG.Tweening
             return DOTween.ToAlpha(() => target.color, c => target.color = c, endValue, duration).SetTarget(target);
         }
 
-        public static Tweener DOColor(this Material target, Color endValue, float duration)
-        {
-            return Tint(() => target.color, c => target.color = c, endValue, duration, target);
-        }
-
         public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
             return DOTween.ToAlpha(() => target.color, c => target.color = c, endValue, duration).SetTarget(target);
-        }
-
-        public static Tweener DOColor(this Graphic target, Color endValue, float duration)
-        {
-            return Tint(() => target.color, c => target.color = c, endValue, duration, target);
         }
 
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
@@ -318,35 +272,23 @@ namespace DG.Tweening
         // Kill or complete every tween whose target (or id) is this object.
         public static int DOKill(this Component target, bool complete = false) { return DOTween.Kill(target, complete); }
 
-        public static int DOKill(this Material target, bool complete = false) { return DOTween.Kill(target, complete); }
-
         public static int DOComplete(this Component target, bool withCallbacks = false) { return DOTween.Complete(target, withCallbacks); }
-
-        private static Vector3 Round(Vector3 v)
-        {
-            return new Vector3((float)Math.Round(v.x), (float)Math.Round(v.y), (float)Math.Round(v.z));
-        }
 
         private static Tweener Move(DOGetter<Vector3> get, DOSetter<Vector3> set, Vector3 endValue, float duration, bool snapping, object target)
         {
-            DOSetter<Vector3> setter = snapping ? v => set(Round(v)) : set;
+            DOSetter<Vector3> setter = snapping ? v => set(new Vector3((float)Math.Round(v.x), (float)Math.Round(v.y), (float)Math.Round(v.z))) : set;
             return new ValueTweener<Vector3>(get, setter, endValue, duration, Vector3.LerpUnclamped).SetTarget(target);
         }
 
         // One axis of a vector; the other axes keep their current values.
-        private static Tweener Axis(DOGetter<Vector3> get, DOSetter<Vector3> set, int axis, float endValue, float duration, bool snapping, object target)
+        private static Tweener Axis(DOGetter<Vector3> get, DOSetter<Vector3> set, int axis, float endValue, float duration, object target)
         {
             return DOTween.To(() => get()[axis], x =>
             {
                 Vector3 v = get();
-                v[axis] = snapping ? (float)Math.Round(x) : x;
+                v[axis] = x;
                 set(v);
             }, endValue, duration).SetTarget(target);
-        }
-
-        private static Tweener Tint(DOGetter<Color> get, DOSetter<Color> set, Color endValue, float duration, object target)
-        {
-            return new ValueTweener<Color>(get, set, endValue, duration, Color.LerpUnclamped).SetTarget(target);
         }
 
         // Stretches lengthen along the path so that their durations add up to duration.
@@ -375,31 +317,6 @@ namespace DG.Tweening
                 strength -= decay;
             }
             return new PathTweener(get, set, offsets, Durations(count, duration, true), duration).SetTarget(target);
-        }
-
-        // Random offsets of strength (fading out if asked), each roughly opposite the last, then the start.
-        private static Tweener Shake(DOGetter<Vector3> get, DOSetter<Vector3> set, float duration, float strength, int vibrato, float randomness, bool ignoreZAxis, bool fadeOut, object target)
-        {
-            int count = Math.Max((int)(vibrato * duration), 2);
-            float decay = strength / count;
-            float angle = UnityEngine.Random.Range(0f, 360f);
-            Vector3[] offsets = new Vector3[count];
-            for (int i = 0; i < count - 1; i++)
-            {
-                if (i > 0)
-                    angle = angle - 180f + UnityEngine.Random.Range(-randomness, randomness);
-                double rad = angle * Math.PI / 180.0;
-                Vector3 v = new Vector3(strength * (float)Math.Cos(rad), strength * (float)Math.Sin(rad), 0f);
-                offsets[i] = ignoreZAxis ? v : Quaternion.AngleAxis(UnityEngine.Random.Range(-randomness, randomness), Vector3.up) * v;
-                if (fadeOut)
-                    strength -= decay;
-            }
-            return new PathTweener(get, set, offsets, Durations(count, duration, fadeOut), duration).SetTarget(target);
-        }
-
-        private static Sequence Jump(DOGetter<Vector3> get, DOSetter<Vector3> set, Vector3 endValue, float jumpPower, int numJumps, float duration, object target)
-        {
-            return DOTween.Sequence().Append(new JumpTweener(get, set, endValue, jumpPower, numJumps, duration)).SetTarget(target).SetEase(Ease.OutQuad);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Replacement of DOTween (DG.Tweening): Tween, Tweener, Sequence and the ease curves. Tweens advance on the host's
+// Replacement of DOTween (DG.Tweening): Tween, Tweener and the ease curves. Tweens advance on the host's
 // player loop (Host.FrameTick) by Time.deltaTime, or Time.unscaledDeltaTime after SetUpdate(true); a tween whose
 // target is a destroyed UnityEngine.Object is killed; Host.Resetting drops them all.
 using System;
@@ -16,13 +16,13 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Linear, InOutSine, OutQuad, InOutQuad, OutQuart, InQuint, OutQuint, InOutQuint, InOutCirc, OutElastic, InBack, OutBack, InOutBack, OutBounce }
+    public enum Ease { InOutSine, OutQuad, InOutQuad, OutQuart, InQuint, OutQuint, InOutQuint, InOutCirc, OutElastic, InBack, OutBack, InOutBack, OutBounce }
 
-    public enum LoopType { Restart, Yoyo, Incremental }
+    public enum LoopType { Restart, Yoyo }
 
     public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
 
-    public enum UpdateType { Normal, Late, Fixed, Manual }
+    public enum UpdateType { Fixed }
 
     public abstract class Tween
     {
@@ -33,11 +33,11 @@ namespace DG.Tweening
 
         internal Ease ease = Ease.OutQuad;
         internal LoopType loopType;
-        internal int loops = 1, completedLoops;
+        internal int loops = 1;
         internal float duration, delay, elapsedDelay, position;
-        internal bool active = true, playing = true, autoKill = true, unscaled;
-        internal bool startupDone, playedOnce, complete, inUpdate;
-        internal TweenCallback onStart, onUpdate, onStepComplete, onComplete, onKill;
+        internal bool active = true, unscaled;
+        internal bool startupDone, playedOnce, complete;
+        internal TweenCallback onStart, onStepComplete, onComplete, onKill;
 
         internal Tween()
         {
@@ -49,18 +49,12 @@ namespace DG.Tweening
         // Reads the start values (when the tween starts, after its delay).
         internal abstract void Startup();
 
-        // Sets the value at `time` into loop number `loop` (time already mirrored on a yoyo's way back).
-        internal abstract void Apply(float time, int loop);
+        // Sets the value at `time` into the current loop (time already mirrored on a yoyo's way back).
+        internal abstract void Apply(float time);
 
         internal float Eased(float time)
         {
             return duration > 0f ? EaseManager.Evaluate(ease, time, duration, easeOvershootOrAmplitude, easePeriod) : 1f;
-        }
-
-        // Loops before the current one that count for LoopType.Incremental.
-        internal int Increments(int loop)
-        {
-            return loopType == LoopType.Incremental ? loop : 0;
         }
 
         public void Kill(bool complete = false)
@@ -74,30 +68,21 @@ namespace DG.Tweening
                     return;
             }
             active = false;
-            playing = false;
             TweenManager.tweens.Remove(this);
             Call(onKill);
         }
 
-        // Goes to the end (not for infinite loops), runs OnStepComplete/OnComplete and, with auto-kill, kills.
+        // Goes to the end (not for infinite loops), runs OnStepComplete/OnComplete and kills.
         public void Complete()
         {
             if (!active || loops < 0 || complete)
                 return;
             Goto(FullDuration, false);
-            playing = false;
-            if (autoKill)
-                Kill();
+            Kill();
         }
-
-        public bool IsActive() { return active; }
-
-        public bool IsPlaying() { return active && playing; }
 
         internal void Advance(float dt)
         {
-            if (!playing)
-                return;
             if (elapsedDelay < delay)
             {
                 elapsedDelay += dt;
@@ -106,12 +91,8 @@ namespace DG.Tweening
                 dt = elapsedDelay - delay;
             }
             Goto(position + dt, true);
-            if (complete && active)
-            {
-                playing = false;
-                if (autoKill)
-                    Kill();
-            }
+            if (complete)
+                Kill();
         }
 
         // OnStart only fires on a real update, not when completed by a call (as in DOTween).
@@ -129,32 +110,18 @@ namespace DG.Tweening
                 if (!active)
                     return;
             }
-            bool wasComplete = complete;
-            int prevLoops = completedLoops;
-            float full = FullDuration;
-            position = to < 0f ? 0f : to > full ? full : to;
-            complete = duration <= 0f || position >= full;
-            int loop;
-            float time;
-            if (complete)
+            position = Math.Min(to, FullDuration);
+            complete = duration <= 0f || position >= FullDuration;
+            int loop = complete ? Math.Max(loops, 1) - 1 : (int)(position / duration);
+            float time = complete ? duration : position - loop * duration;
+            Apply(loopType == LoopType.Yoyo && loop % 2 == 1 ? duration - time : time);
+            // Only DOVirtual.DelayedCall sets onStepComplete, and it never loops: it runs once, before OnComplete.
+            if (complete && active)
             {
-                completedLoops = Math.Max(loops, 1);
-                loop = completedLoops - 1;
-                time = duration;
-            }
-            else
-            {
-                completedLoops = (int)(position / duration);
-                loop = completedLoops;
-                time = position - loop * duration;
-            }
-            inUpdate = update;
-            Apply(loopType == LoopType.Yoyo && loop % 2 == 1 ? duration - time : time, loop);
-            Call(onUpdate);
-            for (int i = prevLoops; i < completedLoops && active; i++)
                 Call(onStepComplete);
-            if (complete && !wasComplete && active)
-                Call(onComplete);
+                if (active)
+                    Call(onComplete);
+            }
         }
 
         internal static void Call(TweenCallback callback)
@@ -176,77 +143,6 @@ namespace DG.Tweening
     {
         // From(): the given end value becomes the start, set at once; the current value becomes the end.
         internal virtual void SetFrom() { }
-    }
-
-    public sealed class Sequence : Tween
-    {
-        private sealed class Item
-        {
-            public float at;
-            public Tween tween;
-            public TweenCallback callback;
-        }
-
-        private readonly List<Item> items = new List<Item>();
-        private float lastInsert;
-        private float lastTime = -1f;
-        private int lastLoop = -1;
-
-        internal Sequence()
-        {
-            ease = Ease.Linear;
-        }
-
-        public Sequence Append(Tween t) { return Insert(duration, t); }
-
-        public Sequence Join(Tween t) { return Insert(lastInsert, t); }
-
-        public Sequence Insert(float atPosition, Tween t)
-        {
-            TweenManager.tweens.Remove(t);
-            if (t.loops < 0)
-                t.loops = 1;
-            items.Add(new Item { at = atPosition + t.delay, tween = t });
-            lastInsert = atPosition;
-            duration = Math.Max(duration, atPosition + t.delay + t.FullDuration);
-            return this;
-        }
-
-        public Sequence AppendInterval(float interval)
-        {
-            lastInsert = duration;
-            duration += interval;
-            return this;
-        }
-
-        public Sequence AppendCallback(TweenCallback callback)
-        {
-            items.Add(new Item { at = duration, callback = callback });
-            lastInsert = duration;
-            return this;
-        }
-
-        internal override void Startup() { }
-
-        // Nested tweens start when the sequence reaches them; callbacks run when passed going forward on an update.
-        internal override void Apply(float time, int loop)
-        {
-            float t = duration > 0f ? duration * Eased(time) : 0f;
-            if (loop != lastLoop && (loopType != LoopType.Yoyo || loop % 2 == 0))
-                lastTime = -1f;
-            lastLoop = loop;
-            foreach (Item item in items.ToArray())
-            {
-                if (item.callback != null)
-                {
-                    if (inUpdate && item.at > lastTime && item.at <= t)
-                        Call(item.callback);
-                }
-                else if (t >= item.at || item.tween.startupDone)
-                    item.tween.Goto(t - item.at, inUpdate);
-            }
-            lastTime = t;
-        }
     }
 
     internal sealed class ValueTweener<T> : Tweener
@@ -272,7 +168,7 @@ namespace DG.Tweening
                 start = getter();
         }
 
-        internal override void Apply(float time, int loop) { setter(lerp(start, end, Increments(loop) + Eased(time))); }
+        internal override void Apply(float time) { setter(lerp(start, end, Eased(time))); }
 
         internal override void SetFrom()
         {
@@ -327,9 +223,9 @@ namespace DG.Tweening
                 }
         }
 
-        internal override void Apply(float time, int loop)
+        internal override void Apply(float time)
         {
-            Vector3 e = change * (Increments(loop) + Eased(time));
+            Vector3 e = change * Eased(time);
             Quaternion q = mode == RotateMode.WorldAxisAdd ? Quaternion.Euler(e) * startRot
                 : mode == RotateMode.LocalAxisAdd ? startRot * Quaternion.Euler(e)
                 : Quaternion.Euler(startEuler + e);
@@ -363,7 +259,7 @@ namespace DG.Tweening
 
         internal override void Startup() { start = getter(); }
 
-        internal override void Apply(float time, int loop)
+        internal override void Apply(float time)
         {
             int i = 0;
             float from = 0f;
@@ -372,42 +268,6 @@ namespace DG.Tweening
             Vector3 a = i == 0 ? Vector3.zero : offsets[i - 1];
             float p = durations[i] > 0f ? EaseManager.Evaluate(ease, time - from, durations[i], easeOvershootOrAmplitude, easePeriod) : 1f;
             setter(start + a + (offsets[i] - a) * p);
-        }
-    }
-
-    // The moves of DOJump (linear; its Sequence eases the whole): x and z straight to the end, y rising by
-    // power and back numJumps times, plus the climb to the end's y.
-    internal sealed class JumpTweener : Tweener
-    {
-        private readonly DOGetter<Vector3> getter;
-        private readonly DOSetter<Vector3> setter;
-        private readonly Vector3 end;
-        private readonly float power;
-        private readonly int jumps;
-        private Vector3 start;
-
-        internal JumpTweener(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float power, int jumps, float duration)
-        {
-            this.getter = getter;
-            this.setter = setter;
-            end = endValue;
-            this.power = power;
-            this.jumps = Math.Max(jumps, 1);
-            this.duration = duration;
-            ease = Ease.Linear;
-        }
-
-        internal override void Startup() { start = getter(); }
-
-        internal override void Apply(float time, int loop)
-        {
-            float p = Eased(time);
-            float u = p * jumps * 2f;
-            int half = Math.Min((int)u, jumps * 2 - 1);
-            float h = half % 2 == 0 ? u - half : 1f - (u - half);
-            float y = start.y + power * EaseManager.Evaluate(Ease.OutQuad, h, 1f, 0f, 0f)
-                + (end.y - start.y) * EaseManager.Evaluate(Ease.OutQuad, p, 1f, 0f, 0f);
-            setter(new Vector3(start.x + (end.x - start.x) * p, y, start.z + (end.z - start.z) * p));
         }
     }
 
@@ -424,7 +284,7 @@ namespace DG.Tweening
         private static void Reset()
         {
             foreach (Tween t in tweens)
-                t.active = t.playing = false;
+                t.active = false;
             tweens.Clear();
         }
 
@@ -460,8 +320,6 @@ namespace DG.Tweening
         {
             switch (ease)
             {
-                case Ease.Linear:
-                    return t / d;
                 case Ease.InOutSine:
                     return -0.5f * ((float)Math.Cos(Math.PI * t / d) - 1f);
                 case Ease.InOutQuad:

@@ -5,14 +5,14 @@ namespace SimpleJSON
 {
     public class JSONNode
     {
-        private readonly JsonElement element;
+        protected readonly JsonElement element;
 
         internal JSONNode(JsonElement element)
         {
             this.element = element;
         }
 
-        // A missing key or index gives an empty node whose Value is "", as SimpleJSON does.
+        // A missing key gives an empty node whose Value is "", as SimpleJSON does.
         public JSONNode this[string key]
         {
             get
@@ -21,18 +21,6 @@ namespace SimpleJSON
                 if (element.ValueKind == JsonValueKind.Object && element.TryGetProperty(key, out child))
                 {
                     return Wrap(child);
-                }
-                return new JSONNode(default(JsonElement));
-            }
-        }
-
-        public JSONNode this[int index]
-        {
-            get
-            {
-                if (element.ValueKind == JsonValueKind.Array && index >= 0 && index < element.GetArrayLength())
-                {
-                    return Wrap(element[index]);
                 }
                 return new JSONNode(default(JsonElement));
             }
@@ -55,31 +43,6 @@ namespace SimpleJSON
             }
         }
 
-        public int Count
-        {
-            get
-            {
-                if (element.ValueKind == JsonValueKind.Array)
-                {
-                    return element.GetArrayLength();
-                }
-                int count = 0;
-                if (element.ValueKind == JsonValueKind.Object)
-                {
-                    foreach (JsonProperty p in element.EnumerateObject())
-                    {
-                        count++;
-                    }
-                }
-                return count;
-            }
-        }
-
-        public override string ToString()
-        {
-            return element.ValueKind == JsonValueKind.Undefined ? "" : element.GetRawText();
-        }
-
         internal static JSONNode Wrap(JsonElement element)
         {
             return element.ValueKind == JsonValueKind.Array ? new JSONArray(element) : new JSONNode(element);
@@ -90,6 +53,17 @@ namespace SimpleJSON
     {
         internal JSONArray(JsonElement element) : base(element)
         {
+        }
+
+        public int Count
+        {
+            get { return element.GetArrayLength(); }
+        }
+
+        // An index out of range gives an empty node, as a missing key does.
+        public JSONNode this[int index]
+        {
+            get { return index >= 0 && index < Count ? Wrap(element[index]) : new JSONNode(default(JsonElement)); }
         }
     }
 

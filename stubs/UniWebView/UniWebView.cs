@@ -1,5 +1,6 @@
-// Stand-in for the UniWebView plugin's web view component: prints what it loads and shows; the host or a test
-// raises its events through the Simulate methods.
+// Stand-in for the UniWebView plugin's web view component: prints what it loads and shows; a test sends it a
+// page's message with SimulateMessage, and the device's back key reaches it (TakeBackKey). Nothing is really
+// loaded, so the page and process events are never raised and keep no handlers.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -19,10 +20,10 @@ public class UniWebView : MonoBehaviour
     public delegate void KeyCodeReceivedDelegate(UniWebView webView, int keyCode);
 
     public event MessageReceivedDelegate OnMessageReceived;
-    public event ShouldCloseDelegate OnShouldClose;
-    public event PageFinishedDelegate OnPageFinished;
-    public event PageStartedDelegate OnPageStarted;
-    public event WebContentProcessTerminatedDelegate OnWebContentProcessTerminated;
+    public event ShouldCloseDelegate OnShouldClose { add { } remove { } }
+    public event PageFinishedDelegate OnPageFinished { add { } remove { } }
+    public event PageStartedDelegate OnPageStarted { add { } remove { } }
+    public event WebContentProcessTerminatedDelegate OnWebContentProcessTerminated { add { } remove { } }
     public event KeyCodeReceivedDelegate OnKeyCodeReceived;
 
     public Rect Frame { get; set; }
@@ -56,7 +57,7 @@ public class UniWebView : MonoBehaviour
     {
         shown.RemoveAll(v => v == null);
         UniWebView front = shown.FindLast(v => v.isActiveAndEnabled);
-        if (front != null) front.SimulateKeyCode(4);
+        if (front != null && front.OnKeyCodeReceived != null) front.OnKeyCodeReceived(front, 4);
         return front != null;
     }
 
@@ -65,35 +66,10 @@ public class UniWebView : MonoBehaviour
         Debug.Log("UniWebView script: " + jsString);
     }
 
-    // What the page or the device would cause, raised by the host or a test.
+    // What the page would send, raised by a test.
     public void SimulateMessage(string rawMessage)
     {
         if (OnMessageReceived != null) OnMessageReceived(this, new UniWebViewMessage(rawMessage));
-    }
-
-    public void SimulatePageStarted(string url)
-    {
-        if (OnPageStarted != null) OnPageStarted(this, url);
-    }
-
-    public void SimulatePageFinished(int statusCode, string url)
-    {
-        if (OnPageFinished != null) OnPageFinished(this, statusCode, url);
-    }
-
-    public bool SimulateShouldClose()
-    {
-        return OnShouldClose == null || OnShouldClose(this);
-    }
-
-    public void SimulateKeyCode(int keyCode)
-    {
-        if (OnKeyCodeReceived != null) OnKeyCodeReceived(this, keyCode);
-    }
-
-    public void SimulateProcessTerminated()
-    {
-        if (OnWebContentProcessTerminated != null) OnWebContentProcessTerminated(this);
     }
 }
 
@@ -102,23 +78,13 @@ public struct UniWebViewMessage
 {
     public string RawMessage { get; private set; }
     public string Path { get; private set; }
-    public Dictionary<string, string> Args { get; private set; }
 
     public UniWebViewMessage(string rawMessage)
     {
         RawMessage = rawMessage;
-        Args = new Dictionary<string, string>();
         int scheme = rawMessage.IndexOf("://", StringComparison.Ordinal);
         string rest = scheme < 0 ? rawMessage : rawMessage.Substring(scheme + 3);
         int query = rest.IndexOf('?');
         Path = Uri.UnescapeDataString(query < 0 ? rest : rest.Substring(0, query));
-        if (query < 0) return;
-        foreach (string pair in rest.Substring(query + 1).Split('&'))
-        {
-            if (pair.Length == 0) continue;
-            int eq = pair.IndexOf('=');
-            string key = Uri.UnescapeDataString(eq < 0 ? pair : pair.Substring(0, eq));
-            Args[key] = eq < 0 ? "" : Uri.UnescapeDataString(pair.Substring(eq + 1));
-        }
     }
 }

@@ -7,17 +7,13 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { NonConsumable }
 
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseProcessingResult { Complete }
 
-    public enum PurchaseFailureReason
-    {
-        PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid,
-        UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown
-    }
+    public enum PurchaseFailureReason { PurchasingUnavailable, ProductUnavailable, PaymentDeclined }
 
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum InitializationFailureReason { NoProductsAvailable }
 
     public static class GooglePlay
     {
@@ -29,8 +25,8 @@ namespace UnityEngine.Purchasing
         public const string Name = "AppleAppStore";
     }
 
-    // Store-specific product ids: { id, storeName, ... }.
-    public class IDs : IEnumerable<KeyValuePair<string, string>>
+    // Store-specific product ids: { id, storeName, ... } (the stand-in store knows products by their own id).
+    public class IDs : IEnumerable
     {
         private readonly Dictionary<string, string> idByStore = new Dictionary<string, string>();
 
@@ -42,14 +38,9 @@ namespace UnityEngine.Purchasing
             }
         }
 
-        public IEnumerator<KeyValuePair<string, string>> GetEnumerator()
+        public IEnumerator GetEnumerator()
         {
             return idByStore.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
@@ -76,7 +67,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
-            products.Add(new ProductDefinition(id, type));
+            products.Add(new ProductDefinition(id));
             return this;
         }
     }
@@ -84,12 +75,10 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id { get; }
-        public ProductType type { get; }
 
-        public ProductDefinition(string id, ProductType type)
+        public ProductDefinition(string id)
         {
             this.id = id;
-            this.type = type;
         }
     }
 
@@ -108,8 +97,6 @@ namespace UnityEngine.Purchasing
         public ProductMetadata metadata { get; internal set; } = new ProductMetadata();
         public bool availableToPurchase { get; internal set; }
         public bool hasReceipt { get; internal set; }
-        public string receipt { get; internal set; }
-        public string transactionID { get; internal set; }
     }
 
     public class ProductCollection
@@ -141,7 +128,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
     }
 
     public interface IStoreExtension { }

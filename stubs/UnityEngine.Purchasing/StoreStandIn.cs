@@ -14,12 +14,17 @@ namespace UnityEngine.Purchasing
     {
         private static readonly HashSet<string> ownedForTest = new HashSet<string>();
         private static readonly List<KeyValuePair<float, Action>> pending = new List<KeyValuePair<float, Action>>();
-        public const float Latency = 0.25f;
+        private const float Latency = 0.25f;
 
+        // Host.Reset forgets the marks and drops unanswered store calls.
         static StoreStandIn()
         {
             Host.FrameTick += RunPending;
-            Host.Resetting += ResetForTest;
+            Host.Resetting += () =>
+            {
+                ownedForTest.Clear();
+                pending.Clear();
+            };
         }
 
         // Tests only: the product counts as bought (hasReceipt) from the next initialise on.
@@ -28,14 +33,7 @@ namespace UnityEngine.Purchasing
             ownedForTest.Add(productId);
         }
 
-        // Tests only: forgets the marks and drops unanswered store calls (also done by Host.Reset).
-        public static void ResetForTest()
-        {
-            ownedForTest.Clear();
-            pending.Clear();
-        }
-
-        public static string CatalogPath
+        private static string CatalogPath
         {
             get { return Path.Combine(Path.GetDirectoryName(typeof(StoreStandIn).Assembly.Location), "UnityEngine.Purchasing", "catalog.json"); }
         }
@@ -90,12 +88,7 @@ namespace UnityEngine.Purchasing
                 product.metadata.localizedPriceString = entry.GetProperty("priceString").GetString();
                 product.metadata.isoCurrencyCode = entry.GetProperty("currency").GetString();
             }
-            if (ownedForTest.Contains(definition.id))
-            {
-                product.hasReceipt = true;
-                product.transactionID = "test-" + definition.id;
-                product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\"}";
-            }
+            product.hasReceipt = ownedForTest.Contains(definition.id);
             return product;
         }
 
@@ -126,15 +119,10 @@ namespace UnityEngine.Purchasing
                 this.products = products;
             }
 
-            public void InitiatePurchase(string productId)
-            {
-                InitiatePurchase(products.WithID(productId));
-            }
-
             public void InitiatePurchase(Product product)
             {
-                Debug.Log("Store: purchase of " + (product == null ? "unknown product" : product.definition.id) + " declined, nothing is paid here");
-                Later(() => listener.OnPurchaseFailed(product, product == null ? PurchaseFailureReason.ProductUnavailable : PurchaseFailureReason.PaymentDeclined));
+                Debug.Log("Store: purchase of " + product.definition.id + " declined, nothing is paid here");
+                Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
             }
 
             public T GetExtension<T>() where T : IStoreExtension

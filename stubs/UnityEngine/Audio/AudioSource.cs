@@ -1,15 +1,14 @@
 // Stand-in for Unity's UnityEngine.AudioSource and AudioClip (engine not available here): playing a
-// clip prints "sound: <clip name>" through Debug.Log; a clip counts as playing for its length.
+// clip prints "sound: <clip name>" through Debug.Log; a clip counts as playing for a second (the
+// host's clips are blank ones of that length).
 namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        public float length { get; private set; }
-
-        // A blank clip of the given name and length in seconds, for the host's scenes.
-        public static AudioClip Create(string name, float length = 1f)
+        // A blank clip of the given name, for the host's scenes.
+        public static AudioClip Create(string name)
         {
-            return new AudioClip { name = name, length = length };
+            return new AudioClip { name = name };
         }
     }
 
@@ -19,24 +18,19 @@ namespace UnityEngine
         private float startTime;
 
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
-        public bool loop { get; set; }
 
-        // Until Stop, or until the clip has run its length at this pitch (unless looping).
+        // Until Stop, or until the clip has run its second.
         public bool isPlaying
         {
-            get { return playing && clip != null && (loop || Time.unscaledTime - startTime < clip.length / Mathf.Abs(pitch)); }
+            get { return playing && clip != null && Time.unscaledTime - startTime < 1f; }
         }
 
-        // A disabled source plays nothing, as in Unity.
         public void Play()
         {
-            if (clip == null || !isActiveAndEnabled)
+            if (!Sound(clip))
                 return;
             playing = true;
             startTime = Time.unscaledTime;
-            Debug.Log("sound: " + clip.name);
         }
 
         public void Stop()
@@ -46,8 +40,16 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
         {
-            if (clip != null && isActiveAndEnabled)
-                Debug.Log("sound: " + clip.name);
+            Sound(clip);
+        }
+
+        // A disabled source plays nothing, as in Unity.
+        private bool Sound(AudioClip c)
+        {
+            if (c == null || !isActiveAndEnabled)
+                return false;
+            Debug.Log("sound: " + c.name);
+            return true;
         }
     }
 }

@@ -15,12 +15,10 @@ namespace UnityEngine
         public string PlayerPrefsPath = "playerprefs.txt";
         public int ScreenWidth = 1920;
         public int ScreenHeight = 1080;
-        public float Dpi = 160f;
         public Dictionary<string, string> HostMap = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         public SystemLanguage Language = SystemLanguage.English;
         public NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public string ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
-        public string PersistentDataPath = Path.Combine(Path.GetTempPath(), "unity-persistent");
         public int WebTimeoutMs = 10000;
         public string Identifier = "com.example.shapepuzzle";
     }
@@ -31,7 +29,7 @@ namespace UnityEngine
         {
             public MonoBehaviour owner;
             public string method;
-            public float time, repeat;
+            public float time;
             public bool cancelled;
         }
 
@@ -50,9 +48,6 @@ namespace UnityEngine
         private static readonly List<InvokeTimer> invokes = new List<InvokeTimer>();
         private static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
         private static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
-        private static readonly List<string> sceneOrder = new List<string>();
-        private static readonly Dictionary<string, Func<GameObject>> prefabBuilders = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
-        private static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
         private static readonly Dictionary<string, Func<Object>> assetBuilders = new Dictionary<string, Func<Object>>(StringComparer.OrdinalIgnoreCase);
         private static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         private static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
@@ -70,17 +65,17 @@ namespace UnityEngine
         {
             Resetting?.Invoke();
             foreach (GameObject g in objects) MarkDestroyed(g);
-            foreach (GameObject g in prefabs.Values) MarkDestroyed(g);
-            foreach (Object o in assets.Values) o.destroyed = true;
+            foreach (Object o in assets.Values)
+            {
+                if (o is GameObject g) MarkDestroyed(g);
+                else o.destroyed = true;
+            }
             objects.Clear();
             components.Clear();
             coroutines.Clear();
             invokes.Clear();
             destroys.Clear();
             scenes.Clear();
-            sceneOrder.Clear();
-            prefabBuilders.Clear();
-            prefabs.Clear();
             assetBuilders.Clear();
             assets.Clear();
             Exceptions.Clear();
@@ -94,19 +89,11 @@ namespace UnityEngine
             LayerMask.ResetNames();
         }
 
-        public static void RegisterScene(string name, Action build)
-        {
-            if (!scenes.ContainsKey(name)) sceneOrder.Add(name);
-            scenes[name] = build;
-        }
+        public static void RegisterScene(string name, Action build) { scenes[name] = build; }
 
-        public static void RegisterPrefab(string path, Func<GameObject> build)
-        {
-            prefabBuilders[path] = build;
-            prefabs.Remove(path);
-        }
+        public static void RegisterPrefab(string path, Func<GameObject> build) { RegisterAsset(path, build); }
 
-        // Any other asset that Resources.Load finds under its path (e.g. a font), built lazily once.
+        // Any asset that Resources.Load finds under its path (a prefab, a font), built lazily once.
         public static void RegisterAsset(string path, Func<Object> build)
         {
             assetBuilders[path] = build;
@@ -186,16 +173,8 @@ namespace UnityEngine
         public static void SetMouse(Vector2 position, bool down) { Input.SetMouse(position, down); }
         public static void PressKey(KeyCode key) { if (key != KeyCode.Escape || !UniWebView.TakeBackKey()) Input.PressKey(key); }
 
-        // The active scene objects (roots first, then their children in order), for a host's listing.
-        public static IEnumerable<GameObject> AllActive()
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject g in objects.ToArray())
-            {
-                if (!g.destroyed && g.transform.parentTr is null) Collect(g, list, false);
-            }
-            return list;
-        }
+        // The active scene objects (each root followed by its active children, depth first), for a host's listing.
+        public static IEnumerable<GameObject> AllActive() { return FindObjects(typeof(GameObject), false).Cast<GameObject>(); }
 
         internal static void Write(string line)
         {
@@ -224,16 +203,11 @@ namespace UnityEngine
             if (!c.go.isAsset) components.Add(c);
         }
 
-        private static void Collect(GameObject g, List<GameObject> list, bool includeInactive)
+        internal static void Collect(GameObject g, List<GameObject> list, bool includeInactive)
         {
             if (!includeInactive && !g.activeSelf) return;
             list.Add(g);
             foreach (Transform c in g.transform.children) Collect(c.go, list, includeInactive);
-        }
-
-        internal static int RootIndex(GameObject g)
-        {
-            return objects.Where(o => !o.destroyed && o.transform.parentTr is null).ToList().IndexOf(g);
         }
 
         internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive)
@@ -294,14 +268,10 @@ namespace UnityEngine
             }
         }
 
-        internal static object Call(Component c, string method)
+        private static void Call(Component c, string method)
         {
-            if (Method(c.GetType(), method, 0) == null)
-            {
-                Debug.LogError("Trying to call method " + c.GetType().Name + "." + method + " which does not exist.");
-                return null;
-            }
-            return Send(c, method);
+            if (Method(c.GetType(), method, 0) == null) Debug.LogError("Trying to call method " + c.GetType().Name + "." + method + " which does not exist.");
+            else Send(c, method);
         }
 
         private static void Broadcast(string message)
@@ -349,12 +319,15 @@ namespace UnityEngine
                 c.enabledSent = true;
                 Send(c, "OnEnable");
             }
-            else if (!want && c.enabledSent)
-            {
-                c.enabledSent = false;
-                Send(c, "OnDisable");
-            }
+            else if (!want) Disable(c);
             if (!active && c is MonoBehaviour mb) StopCoroutines(mb, co => true);
+        }
+
+        private static void Disable(Component c)
+        {
+            if (!c.enabledSent) return;
+            c.enabledSent = false;
+            Send(c, "OnDisable");
         }
 
         // ---- destruction ----
@@ -376,11 +349,7 @@ namespace UnityEngine
                     Collect(g, list, true);
                     foreach (Component c in list.SelectMany(x => x.components).ToArray())
                     {
-                        if (c.enabledSent && !c.destroyed)
-                        {
-                            c.enabledSent = false;
-                            Send(c, "OnDisable");
-                        }
+                        if (!c.destroyed) Disable(c);
                     }
                     foreach (Component c in list.SelectMany(x => x.components).ToArray())
                     {
@@ -399,11 +368,7 @@ namespace UnityEngine
             }
             else if (obj is Component c)
             {
-                if (c.enabledSent)
-                {
-                    c.enabledSent = false;
-                    Send(c, "OnDisable");
-                }
+                Disable(c);
                 if (c.awoken) Send(c, "OnDestroy");
                 c.go.components.Remove(c);
                 MarkComponent(c);
@@ -433,7 +398,7 @@ namespace UnityEngine
 
         // ---- coroutines and invokes ----
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method = null)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
             if (!owner.go.activeInHierarchy || owner.destroyed)
@@ -441,7 +406,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine co = new Coroutine { owner = owner, root = routine, method = method };
+            Coroutine co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             coroutines.Add(co);
             Advance(co);
@@ -509,9 +474,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
         {
-            invokes.Add(new InvokeTimer { owner = owner, method = method, time = Time.time + delay, repeat = repeat });
+            invokes.Add(new InvokeTimer { owner = owner, method = method, time = Time.time + delay });
         }
 
         internal static void CancelInvokes(MonoBehaviour owner, string method)
@@ -522,26 +487,17 @@ namespace UnityEngine
             }
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Any(t => !t.cancelled && t.owner == (object)owner && (method == null || t.method == method));
-        }
-
         private static void RunInvokes()
         {
             foreach (InvokeTimer t in invokes.ToArray())
             {
                 if (t.cancelled || Time.time < t.time) continue;
-                if (t.repeat > 0f) t.time += t.repeat;
-                else t.cancelled = true;
+                t.cancelled = true;
                 Call(t.owner, t.method);
             }
         }
 
         // ---- scenes and prefabs ----
-
-        internal static int SceneIndex(string name) { return sceneOrder.IndexOf(name); }
-        internal static string SceneName(int index) { return index >= 0 && index < sceneOrder.Count ? sceneOrder[index] : null; }
 
         internal static void RequestScene(string name) { pendingScene = name; }
 
@@ -560,7 +516,7 @@ namespace UnityEngine
             }
             objects.RemoveAll(g => g.destroyed);
             components.RemoveAll(c => c.destroyed);
-            activeScene = new Scene(name, SceneIndex(name));
+            activeScene = new Scene(name);
             suspendDepth++;
             try
             {
@@ -579,23 +535,6 @@ namespace UnityEngine
                 if (g.transform.parentTr is null) Sync(g);
             }
             SceneLoaded?.Invoke(name);
-        }
-
-        internal static GameObject Prefab(string path)
-        {
-            if (prefabs.TryGetValue(path, out GameObject built)) return built;
-            if (!prefabBuilders.TryGetValue(path, out Func<GameObject> build)) return null;
-            assetDepth++;
-            try
-            {
-                built = build();
-            }
-            finally
-            {
-                assetDepth--;
-            }
-            prefabs[path] = built;
-            return built;
         }
 
         internal static Object Asset(string path)

@@ -9,14 +9,7 @@ namespace UnityEngine
     public enum HideFlags
     {
         None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61
+        HideInHierarchy = 1
     }
 
     public class Object
@@ -44,10 +37,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Host.Clone(original, null, false, null, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Host.Clone(original, parent, false, null, null); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Host.Clone(original, parent, worldPositionStays, null, null);
-        }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)Host.Clone(original, null, false, position, rotation);
@@ -59,7 +48,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { Host.ScheduleDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { Host.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -70,7 +58,6 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static Object FindObjectOfType(Type type) { return Host.FindObjects(type, false).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return Host.FindObjects(typeof(T), false).Cast<T>().ToArray(); }
-        public static Object[] FindObjectsOfType(Type type) { return Host.FindObjects(type, false).ToArray(); }
     }
 
     public sealed class GameObject : Object
@@ -78,10 +65,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal Transform tr;
         internal bool activeFlag = true, isAsset, keepOnLoad;
-        private int layerIndex;
-        private string tagName = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Host.AssetMode, false) { }
         public GameObject(string name, params Type[] components)
             : this(name, Host.AssetMode, components.Any(t => typeof(RectTransform).IsAssignableFrom(t)))
@@ -110,9 +94,9 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return this; } }
         public Transform transform { get { return tr; } }
-        public int layer { get { return layerIndex; } set { layerIndex = value; } }
-        public string tag { get { return tagName; } set { tagName = value; } }
-        public bool CompareTag(string t) { return tagName == t; }
+        public int layer { get; set; }
+        public string tag { get; set; } = "Untagged";
+        public bool CompareTag(string t) { return tag == t; }
         public bool activeSelf { get { return activeFlag; } }
         public bool activeInHierarchy
         {
@@ -137,10 +121,7 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                {
-                    if (rt != null && !rt.IsAbstract && GetComponent(rt) == null) AddComponent(rt);
-                }
+                if (!req.m_Type0.IsAbstract && GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             }
             Component c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
@@ -165,42 +146,22 @@ namespace UnityEngine
             old.destroyed = true;
         }
 
-        public T GetComponent<T>()
-        {
-            foreach (Component c in components)
-            {
-                if (c is T t) return t;
-            }
-            return default(T);
-        }
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in components)
-            {
-                if (type.IsInstanceOfType(c)) return c;
-            }
-            return null;
-        }
+        public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
+        public Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
         public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
-        public Component[] GetComponents(Type type) { return components.Where(type.IsInstanceOfType).ToArray(); }
 
-        private void Descendants(List<GameObject> list, bool includeInactive)
-        {
-            if (!includeInactive && !activeSelf && list.Count > 0) return;
-            list.Add(this);
-            foreach (Transform c in tr.children) c.go.Descendants(list, includeInactive);
-        }
+        // This object whether active or not, then its children as Host.Collect finds them.
         private IEnumerable<Component> InChildren(bool includeInactive)
         {
-            List<GameObject> list = new List<GameObject>();
-            Descendants(list, includeInactive);
+            List<GameObject> list = new List<GameObject> { this };
+            foreach (Transform c in tr.children) Host.Collect(c.go, list, includeInactive);
             return list.SelectMany(g => g.components);
         }
-        private IEnumerable<Component> InParent(bool includeInactive)
+        private IEnumerable<Component> InParent()
         {
             for (Transform t = tr; !(t is null); t = t.parentTr)
             {
-                if (!includeInactive && !t.go.activeInHierarchy) continue;
+                if (!t.go.activeInHierarchy) continue;
                 foreach (Component c in t.go.components) yield return c;
             }
         }
@@ -210,10 +171,8 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type) { return InChildren(false).FirstOrDefault(type.IsInstanceOfType); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return InChildren(includeInactive).OfType<T>().ToArray(); }
-        public T GetComponentInParent<T>() { return InParent(false).OfType<T>().FirstOrDefault(); }
-        public T GetComponentInParent<T>(bool includeInactive) { return InParent(includeInactive).OfType<T>().FirstOrDefault(); }
-        public Component GetComponentInParent(Type type) { return InParent(false).FirstOrDefault(type.IsInstanceOfType); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return InParent(includeInactive).OfType<T>().ToArray(); }
+        public T GetComponentInParent<T>() { return InParent().OfType<T>().FirstOrDefault(); }
+        public Component GetComponentInParent(Type type) { return InParent().FirstOrDefault(type.IsInstanceOfType); }
 
         public static GameObject Find(string name) { return Host.FindGameObject(name); }
     }
@@ -228,22 +187,16 @@ namespace UnityEngine
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go.tr; } }
         public override string name { get { return go.name; } set { go.name = value; } }
-        public string tag { get { return go.tag; } set { go.tag = value; } }
         public bool CompareTag(string t) { return go.CompareTag(t); }
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-        public Component[] GetComponents(Type type) { return go.GetComponents(type); }
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type type) { return go.GetComponentInChildren(type); }
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-        public T GetComponentInParent<T>(bool includeInactive) { return go.GetComponentInParent<T>(includeInactive); }
         public Component GetComponentInParent(Type type) { return go.GetComponentInParent(type); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return go.GetComponentsInParent<T>(includeInactive); }
     }
 
     public class Behaviour : Component
@@ -267,23 +220,10 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public static void print(object message) { Debug.Log(message); }
-
         public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return Host.StartCoroutine(this, Host.Call(this, methodName) as IEnumerator, methodName);
-        }
         public void StopCoroutine(Coroutine routine) { Host.StopCoroutines(this, c => c == routine); }
-        public void StopCoroutine(IEnumerator routine) { Host.StopCoroutines(this, c => c.root == routine); }
-        public void StopCoroutine(string methodName) { Host.StopCoroutines(this, c => c.method == methodName); }
-        public void StopAllCoroutines() { Host.StopCoroutines(this, c => true); }
 
-        public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time, 0f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Host.CancelInvokes(this, null); }
+        public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time); }
         public void CancelInvoke(string methodName) { Host.CancelInvokes(this, methodName); }
-        public bool IsInvoking() { return Host.IsInvoking(this, null); }
-        public bool IsInvoking(string methodName) { return Host.IsInvoking(this, methodName); }
     }
 }

@@ -25,7 +25,6 @@ namespace UnityEngine
                     if (p.Length != 3) continue;
                     string key = Unescape(p[1]), v = Unescape(p[2]);
                     if (p[0] == "i" && int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i)) values[key] = i;
-                    else if (p[0] == "f" && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out float f)) values[key] = f;
                     else if (p[0] == "s") values[key] = v;
                 }
                 return values;
@@ -62,10 +61,8 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
         public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
 
@@ -74,19 +71,13 @@ namespace UnityEngine
             if (Values.Remove(key)) Save();
         }
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
-
         public static void Save()
         {
             StringBuilder sb = new StringBuilder();
             foreach (KeyValuePair<string, object> e in Values)
             {
-                string type = e.Value is int ? "i" : e.Value is float ? "f" : "s";
-                string v = e.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : System.Convert.ToString(e.Value, CultureInfo.InvariantCulture);
+                string type = e.Value is int ? "i" : "s";
+                string v = System.Convert.ToString(e.Value, CultureInfo.InvariantCulture);
                 sb.Append(type).Append('\t').Append(Escape(e.Key)).Append('\t').Append(Escape(v)).Append('\n');
             }
             string path = Host.Settings.PlayerPrefsPath;

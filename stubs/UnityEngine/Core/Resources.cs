@@ -11,13 +11,9 @@ namespace UnityEngine
     {
         private readonly byte[] data;
 
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { data = bytes; }
 
         public string text { get { return Encoding.UTF8.GetString(data); } }
-        public byte[] bytes { get { return data; } }
-        public override string ToString() { return text; }
     }
 
     public static class Resources
@@ -29,13 +25,8 @@ namespace UnityEngine
 
         public static Object Load(string path, Type type)
         {
-            GameObject prefab = Host.Prefab(path);
-            if (prefab != null)
-            {
-                if (type.IsInstanceOfType(prefab)) return prefab;
-                if (typeof(Component).IsAssignableFrom(type)) return prefab.GetComponent(type);
-            }
             Object found = Host.Asset(path);
+            if (found is GameObject prefab && typeof(Component).IsAssignableFrom(type)) return prefab.GetComponent(type);
             if (found != null && type.IsInstanceOfType(found)) return found;
             if (!type.IsAssignableFrom(typeof(TextAsset))) return null;
             string file = FindFile(path);
@@ -45,7 +36,6 @@ namespace UnityEngine
             return asset;
         }
 
-        public static T GetBuiltinResource<T>(string path) where T : Object { return (T)GetBuiltinResource(typeof(T), path); }
         public static Object GetBuiltinResource(Type type, string path)
         {
             Object o = (Object)Activator.CreateInstance(type, true);
@@ -58,13 +48,12 @@ namespace UnityEngine
         {
             string dir = Host.Settings.ResourcesPath;
             string[] parts = path.Replace('\\', '/').Trim('/').Split('/');
+            if (!Directory.Exists(dir)) return null;
             for (int i = 0; i < parts.Length - 1; i++)
             {
-                if (!Directory.Exists(dir)) return null;
                 dir = Directory.GetDirectories(dir).FirstOrDefault(d => string.Equals(Path.GetFileName(d), parts[i], StringComparison.OrdinalIgnoreCase));
                 if (dir == null) return null;
             }
-            if (!Directory.Exists(dir)) return null;
             string last = parts[parts.Length - 1];
             return Directory.GetFiles(dir).OrderBy(f => f, StringComparer.Ordinal).FirstOrDefault(f =>
                 string.Equals(Path.GetFileNameWithoutExtension(f), last, StringComparison.OrdinalIgnoreCase)

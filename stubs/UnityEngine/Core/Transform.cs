@@ -23,7 +23,7 @@ namespace UnityEngine
         public virtual Vector3 localPosition { get { return lpos; } set { lpos = value; } }
         public Quaternion localRotation { get { return lrot; } set { lrot = Quaternion.Normalize(value); } }
         public Vector3 localScale { get { return lscale; } set { lscale = value; } }
-        public Vector3 localEulerAngles { get { return lrot.eulerAngles; } set { lrot = Quaternion.Euler(value); } }
+        public Vector3 localEulerAngles { get { return lrot.eulerAngles; } }
 
         public Vector3 position
         {
@@ -35,12 +35,11 @@ namespace UnityEngine
             get { return parentTr is null ? lrot : parentTr.rotation * lrot; }
             set { localRotation = parentTr is null ? value : Quaternion.Inverse(parentTr.rotation) * value; }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return parentTr is null ? lscale : Vector3.Scale(parentTr.lossyScale, lscale); } }
 
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
+        public Vector3 right { get { return rotation * Vector3.right; } }
 
         private static Vector3 Divide(Vector3 v, Vector3 s)
         {
@@ -52,17 +51,13 @@ namespace UnityEngine
             Vector3 v = localPosition + lrot * Vector3.Scale(lscale, p);
             return parentTr is null ? v : parentTr.TransformPoint(v);
         }
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 v = parentTr is null ? p : parentTr.InverseTransformPoint(p);
             return Divide(Quaternion.Inverse(lrot) * (v - localPosition), lscale);
         }
-        public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
@@ -71,32 +66,18 @@ namespace UnityEngine
         }
 
         public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
-        public void Rotate(Vector3 eulers, Space relativeTo)
+        public void Rotate(Vector3 eulers, Space relativeTo) { Rotate(Quaternion.Euler(eulers), relativeTo); }
+        public void Rotate(Vector3 axis, float angle, Space relativeTo) { Rotate(Quaternion.AngleAxis(angle, axis), relativeTo); }
+        private void Rotate(Quaternion q, Space relativeTo)
         {
-            Quaternion q = Quaternion.Euler(eulers);
             if (relativeTo == Space.Self) localRotation = lrot * q;
             else rotation = q * rotation;
         }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-        public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
-        public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            if (relativeTo == Space.Self) localRotation = lrot * Quaternion.AngleAxis(angle, axis);
-            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-        }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-        public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
         public Transform parent { get { return parentTr; } set { SetParent(value, true); } }
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
-            if (p is null && parentTr is null || ReferenceEquals(p, parentTr)) return;
+            if (ReferenceEquals(p, parentTr)) return;
             if (!(p is null) && p.IsChildOf(this))
             {
                 Debug.LogError("SetParent: a transform cannot be a child of itself or of its own children.");
@@ -126,10 +107,6 @@ namespace UnityEngine
         }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
-        public void DetachChildren()
-        {
-            foreach (Transform c in children.ToArray()) c.SetParent(null, true);
-        }
         public bool IsChildOf(Transform p)
         {
             for (Transform t = this; !(t is null); t = t.parentTr)
@@ -149,12 +126,10 @@ namespace UnityEngine
             return t;
         }
 
-        private List<Transform> Siblings { get { return parentTr is null ? null : parentTr.children; } }
-        public int GetSiblingIndex() { return Siblings?.IndexOf(this) ?? Host.RootIndex(go); }
         public void SetSiblingIndex(int index)
         {
-            List<Transform> s = Siblings;
-            if (s == null) return;
+            if (parentTr is null) return;
+            List<Transform> s = parentTr.children;
             s.Remove(this);
             s.Insert(Mathf.Clamp(index, 0, s.Count), this);
         }
@@ -173,28 +148,22 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        private Vector2 ap, sd = new Vector2(100f, 100f), aMin = new Vector2(0.5f, 0.5f), aMax = new Vector2(0.5f, 0.5f);
-        private Vector2 pv = new Vector2(0.5f, 0.5f);
+        // Anchors and pivot stay at the centre (nothing here sets them), so the rect is sizeDelta around the pivot.
+        private Vector2 ap, sd = new Vector2(100f, 100f);
 
         private RectTransform() { }
 
         public Vector2 anchoredPosition { get { return ap; } set { ap = value; } }
-        public Vector2 sizeDelta { get { return sd; } set { sd = value; } }
-        public Vector2 anchorMin { get { return aMin; } set { aMin = value; } }
-        public Vector2 anchorMax { get { return aMax; } set { aMax = value; } }
-        public Vector2 pivot { get { return pv; } set { pv = value; } }
+        public Vector2 sizeDelta { get { return sd; } }
 
-        private Vector2 ParentSize { get { return parentTr is RectTransform p ? p.rect.size : Vector2.zero; } }
-
-        // The point of the parent's rect that the anchors and the pivot refer to, in the parent's local space.
+        // The point of the parent's rect that the anchors refer to, in the parent's local space.
         private Vector2 AnchorReference
         {
             get
             {
                 if (!(parentTr is RectTransform p)) return Vector2.zero;
                 Rect r = p.rect;
-                Vector2 a = r.min + Vector2.Scale(aMin, r.size), b = r.min + Vector2.Scale(aMax, r.size);
-                return a + Vector2.Scale(b - a, pv);
+                return r.min + r.size * 0.5f;
             }
         }
 
@@ -204,33 +173,26 @@ namespace UnityEngine
             set { ap = (Vector2)value - AnchorReference; lpos.z = value.z; }
         }
 
-        public Rect rect
-        {
-            get
-            {
-                Vector2 size = sd + Vector2.Scale(aMax - aMin, ParentSize);
-                return new Rect(-pv.x * size.x, -pv.y * size.y, size.x, size.y);
-            }
-        }
+        public Rect rect { get { return new Rect(-0.5f * sd.x, -0.5f * sd.y, sd.x, sd.y); } }
 
         public Vector2 offsetMin
         {
-            get { return ap - Vector2.Scale(sd, pv); }
+            get { return ap - sd * 0.5f; }
             set
             {
                 Vector2 d = value - offsetMin;
                 sd -= d;
-                ap += Vector2.Scale(d, Vector2.one - pv);
+                ap += d * 0.5f;
             }
         }
         public Vector2 offsetMax
         {
-            get { return ap + Vector2.Scale(sd, Vector2.one - pv); }
+            get { return ap + sd * 0.5f; }
             set
             {
                 Vector2 d = value - offsetMax;
                 sd += d;
-                ap += Vector2.Scale(d, pv);
+                ap += d * 0.5f;
             }
         }
 
@@ -241,9 +203,6 @@ namespace UnityEngine
             {
                 ap = r.ap;
                 sd = r.sd;
-                aMin = r.aMin;
-                aMax = r.aMax;
-                pv = r.pv;
             }
         }
     }

@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.WWW (engine not available here): downloads with HttpClient in the background.
 // Host.Settings.HostMap sends a host name to a local address ("127.0.0.1:port", or with a scheme "http://127.0.0.1:port").
 using System;
-using System.IO;
+using System.Collections;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
@@ -9,13 +9,12 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : IEnumerator
     {
         private static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
         private readonly Task task;
         private byte[] data;
         private string failure;
-        private volatile bool done;
 
         public WWW(string url)
         {
@@ -26,22 +25,18 @@ namespace UnityEngine
         }
 
         public string url { get; }
-        public bool isDone { get { return done; } }
-        public string error { get { return done ? failure : null; } }
-        public byte[] bytes { get { return done && data != null ? data : new byte[0]; } }
+        public string error { get { return task.IsCompleted ? failure : null; } }
+        public byte[] bytes { get { return task.IsCompleted && data != null ? data : new byte[0]; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
 
         // A coroutine yielding a WWW waits for the download (it ends within Host.Settings.WebTimeoutMs), so runs stay repeatable.
-        public override bool keepWaiting
+        object IEnumerator.Current { get { return null; } }
+        bool IEnumerator.MoveNext()
         {
-            get
-            {
-                task.Wait();
-                return !done;
-            }
+            task.Wait();
+            return false;
         }
-
-        public void Dispose() { }
+        void IEnumerator.Reset() { }
 
         private static string Rewrite(string url)
         {
@@ -55,14 +50,8 @@ namespace UnityEngine
         {
             try
             {
-                Uri uri = new Uri(target);
-                if (uri.IsFile)
-                {
-                    data = File.ReadAllBytes(uri.LocalPath);
-                    return;
-                }
                 using (CancellationTokenSource cts = new CancellationTokenSource(timeout))
-                using (HttpResponseMessage response = await client.GetAsync(uri, cts.Token))
+                using (HttpResponseMessage response = await client.GetAsync(target, cts.Token))
                 {
                     data = await response.Content.ReadAsByteArrayAsync(cts.Token);
                     if (!response.IsSuccessStatusCode) failure = (int)response.StatusCode + " " + response.ReasonPhrase;
@@ -75,10 +64,6 @@ namespace UnityEngine
             catch (Exception e)
             {
                 failure = e.InnerException != null ? e.InnerException.Message : e.Message;
-            }
-            finally
-            {
-                done = true;
             }
         }
     }

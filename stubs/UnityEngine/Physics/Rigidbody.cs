@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Rigidbody, ForceMode, Joint, ConfigurableJoint,
+// Stand-in for Unity's UnityEngine.Rigidbody, ForceMode, ConfigurableJoint,
 // ConfigurableJointMotion and SoftJointLimit (engine not available here): no simulation; the body's
 // position is its transform's, forces do nothing and joint settings keep their values.
 namespace UnityEngine
@@ -6,15 +6,14 @@ namespace UnityEngine
     public enum ForceMode
     {
         Force = 0,
-        Acceleration = 5,
         Impulse = 1,
         VelocityChange = 2
     }
 
     public class Rigidbody : Component
     {
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Vector3 velocity { get; set; }
+        public Vector3 position { set { transform.position = value; } }
+        public Vector3 velocity { get; }
         public Vector3 centerOfMass { get; set; }
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
@@ -33,8 +32,7 @@ namespace UnityEngine
     public enum ConfigurableJointMotion
     {
         Locked,
-        Limited,
-        Free
+        Free = 2
     }
 
     public struct SoftJointLimit
@@ -42,14 +40,10 @@ namespace UnityEngine
         public float limit { get; set; }
     }
 
-    public class Joint : Component
+    public class ConfigurableJoint : Component
     {
         public Rigidbody connectedBody { get; set; }
         public Vector3 anchor { get; set; }
-    }
-
-    public class ConfigurableJoint : Joint
-    {
         public ConfigurableJointMotion angularXMotion { get; set; }
         public ConfigurableJointMotion angularYMotion { get; set; }
         public SoftJointLimit linearLimit { get; set; }

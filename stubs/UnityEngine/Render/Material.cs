@@ -23,14 +23,12 @@ namespace UnityEngine
 
         public Material(Shader shader)
         {
-            this.shader = shader;
             name = shader != null ? shader.name : "Material";
             colors["_Color"] = Color.white;
         }
 
         public Material(Material source)
         {
-            shader = source.shader;
             name = source.name;
             colors = new Dictionary<string, Color>(source.colors);
             floats = new Dictionary<string, float>(source.floats);
@@ -38,7 +36,6 @@ namespace UnityEngine
             mainTextureScale = source.mainTextureScale;
         }
 
-        public Shader shader { get; set; }
         public Vector2 mainTextureOffset { get; set; }
         public Vector2 mainTextureScale { get; set; } = Vector2.one;
 
@@ -70,27 +67,20 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public int width { get; set; }
-        public int height { get; set; }
     }
 
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height)
         {
-            this.width = width;
-            this.height = height;
         }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "Sprite" };
+            return new Sprite { name = texture != null ? texture.name : "Sprite" };
         }
     }
 
@@ -98,6 +88,7 @@ namespace UnityEngine
     {
         private Material fontMaterial;
 
+        // Resources.GetBuiltinResource makes a font with this one.
         public Font()
         {
         }
@@ -116,7 +107,6 @@ namespace UnityEngine
                     fontMaterial = new Material(Shader.Find("GUI/Text Shader")) { name = name };
                 return fontMaterial;
             }
-            set { fontMaterial = value; }
         }
     }
 }

@@ -6,9 +6,7 @@ namespace UnityEngine
     {
         private Material current;
 
-        public bool enabled { get; set; } = true;
-
-        public Material sharedMaterial { get { return current; } set { current = value; } }
+        public Material sharedMaterial { set { current = value; } }
 
         // As in Unity, reading gives this renderer its own copy of the material (once), so
         // changing it leaves other users of the material alone.
@@ -33,18 +31,8 @@ namespace UnityEngine
             get
             {
                 TextMesh text = GetComponent<TextMesh>();
-                Vector3 size = text != null ? text.LocalSize() : Vector3.one;
-                Vector3 scale = transform.lossyScale;
-                Quaternion rotation = transform.rotation;
-                Vector3 half = new Vector3(size.x * scale.x, size.y * scale.y, size.z * scale.z) * 0.5f;
-                Vector3 extents = Abs(rotation * Vector3.right) * Mathf.Abs(half.x) + Abs(rotation * Vector3.up) * Mathf.Abs(half.y) + Abs(rotation * Vector3.forward) * Mathf.Abs(half.z);
-                return new Bounds(transform.position, extents * 2f);
+                return Collider.AxisBox(transform, text != null ? text.LocalSize() : Vector3.one);
             }
-        }
-
-        private static Vector3 Abs(Vector3 v)
-        {
-            return new Vector3(Mathf.Abs(v.x), Mathf.Abs(v.y), Mathf.Abs(v.z));
         }
     }
 
@@ -64,13 +52,12 @@ namespace UnityEngine
         public string text { get; set; } = "";
         public Font font { get; set; }
         public int fontSize { get; set; }
-        public float characterSize { get; set; } = 1f;
 
         // Local size of the text: a line is fontSize / 10 units high (13 when fontSize is 0, the
-        // font's own size) times characterSize, and a character half as wide.
+        // font's own size), and a character half as wide.
         internal Vector3 LocalSize()
         {
-            float lineHeight = (fontSize > 0 ? fontSize : 13) * 0.1f * characterSize;
+            float lineHeight = (fontSize > 0 ? fontSize : 13) * 0.1f;
             string[] lines = (text ?? "").Split('\n');
             int longest = 0;
             foreach (string line in lines)
