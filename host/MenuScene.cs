@@ -165,6 +165,12 @@ public static class MenuScene
         menu.backToStartScreen = PlayScreenButton("BackButton", screen.transform, -800, 420, () => { menu.FromPlayScreen(); menu.ToTitleScreen(); });
         menu.buyFullVersion = PlayScreenButton("UnlockButton", screen.transform, 0, -440, menu.OpenPaywall);
         B.Text("UnlockLabel", menu.buyFullVersion.transform, "iap.button.unlock");
+        // A full-version level button: while the full version is not bought its lock shows and a click opens the paywall.
+        var level = B.At(B.Ui("LevelButton", screen.transform, typeof(LevelSelectionButton)), 600, -440).GetComponent<LevelSelectionButton>();
+        B.Set(level, "starIcon", B.Image("StarIcon", level.transform));
+        B.Set(level, "iapLockGameobject", B.Image("LevelLock", level.transform).gameObject);
+        B.Set(level, "fullVersionOnly", true);
+        level.gameObject.AddComponent<Button>().onClick.AddListener(level.OnClick);
         menu.toParentGate = PlayScreenButton("ParentsButton", screen.transform, 800, 420, () => { menu.FromPlayScreen(); menu.ToParentGate(); });
         B.Set(menu, "hintTemplate", Resources.Load<GameObject>(HintPath));
     }

@@ -51,6 +51,9 @@ public class PaywallTests : GameTest
         Type("click UnlockButton", "wait 3", "click PaywallExitButton", "wait 1");
         Assert.False(paywall.Visible);
         Assert.Equal(2, PlayerPrefs.GetInt("Paywall_Total_Clicks"));
+        Assert.True(Find("LevelLock").activeSelf);
+        Type("click LevelButton", "wait 1");
+        Assert.True(paywall.Visible);
     }
 
     [Fact]
