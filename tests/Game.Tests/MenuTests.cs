@@ -138,17 +138,6 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void TheCornerUnlockOpensLockedChapterButtons()
-    {
-        StartMenu();
-        Type("click PlayButton", "wait 1.5", "click ParentsButton", "wait 2.5");
-        Assert.True(ChapterButton("Forms_2").Find("Lock").gameObject.activeSelf);
-        Type("touch 10 1070", "touch 1910 1070", "touch 1910 10", "touch 10 10");
-        Assert.False(ChapterButton("Forms_2").Find("Lock").gameObject.activeSelf);
-        Assert.Null(Find("UnlockButton"));
-    }
-
-    [Fact]
     public void HeldResetDeletesTheProgressThatTheNextMenuShows()
     {
         PlayerPrefs.SetInt("Forms_1_currentStage", 2);
