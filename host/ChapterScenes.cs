@@ -64,7 +64,7 @@ public static class ChapterScenes
     static PuzzleSceneManager Common(PuzzleSceneManager.DraggingMode mode, bool turnable, Action<ChapterRuleset> ruleset)
     {
         // The stage camera turns around the centre through its pivot (CameraBehaviour.RotateAroundCenter); its glow
-        // pre-pass camera is off as on Android.
+        // pre-pass camera is off on Android only.
         var stageCam = B.Cameras(B.Obj("StageCameraPivot").transform, out _);
         var profile = stageCam.gameObject.AddComponent<PostProcessingBehaviour>().profile;
         stageCam.gameObject.AddComponent<PPSettings_Android>();

@@ -33,7 +33,7 @@ public static class ArrayExtensions
     {
         for (int i = 0; i < array.Length; i++)
         {
-            if (array[i].Equals(item))
+            if (Equals(array[i], item))
                 return true;
         }
         return false;

@@ -76,12 +76,13 @@ public class CameraBehaviour : WonderSingleton<CameraBehaviour>
     }
 
     /// <summary>
-    /// The glow camera shrinks in step with the main camera but is not returned, so killing the
-    /// returned tween leaves it running.
+    /// The glow camera, where one is set, shrinks in step with the main camera but is not returned,
+    /// so killing the returned tween leaves it running.
     /// </summary>
     public Tween ZoomIn(Action onCompleteAction = null)
     {
-        glowPrePassCamera.DOOrthoSize(0.001f, 1f).SetEase(Ease.InBack);
+        if (glowPrePassCamera != null)
+            glowPrePassCamera.DOOrthoSize(0.001f, 1f).SetEase(Ease.InBack);
 
         return 
             cam.DOOrthoSize(0.001f, 1f)
@@ -99,9 +100,10 @@ public class CameraBehaviour : WonderSingleton<CameraBehaviour>
     public Tween ZoomOut(Action onCompleteAction = null)
     {
         // From() animates from 0.001 back up to each camera's current size, the reverse of ZoomIn.
-        glowPrePassCamera.DOOrthoSize(0.001f, 1f)
-            .From()
-            .SetEase(Ease.OutBack);
+        if (glowPrePassCamera != null)
+            glowPrePassCamera.DOOrthoSize(0.001f, 1f)
+                .From()
+                .SetEase(Ease.OutBack);
 
         return
             cam.DOOrthoSize(0.001f, 1f)

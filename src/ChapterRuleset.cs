@@ -289,9 +289,9 @@ public class ChapterRuleset : MonoBehaviour {
             
             Element newStageElem = new Element(shape,color,size,value);
 
-            // Only the last element on a numbers stage: it copies the first element's shape and
-            // colour but takes a fresh number and the other size.
-            if(gameType == ChapterButtonsType.numbers && lastNumbersStage && i == numericDifficultyValue-1) {
+            // Only the last element on a numbers stage of more than one element: it copies the
+            // first element's shape and colour but takes a fresh number and the other size.
+            if(gameType == ChapterButtonsType.numbers && lastNumbersStage && i > 0 && i == numericDifficultyValue-1) {
                 newStageElem.shape = stageElements[0].shape;
                 newStageElem.color = stageElements[0].color;
                 newStageElem.value = SafeNumber();
@@ -415,7 +415,7 @@ public class ChapterRuleset : MonoBehaviour {
         // colour was picked.
         if(gameType == ChapterButtonsType.colors && !allColorsEqual && stageElements.Count > 1 && usedColors.Count > 3) {
             Debug.Log("Forcing Colorchange");
-            foreach(Element e in stageElements) {
+            foreach(Element e in stageElements.ToList()) {
                 if(!e.Equals(stageElements[0])) {
                     // Every clash replaces element 0 with a new unused colour, and the drag copies
                     // follow.
@@ -501,10 +501,10 @@ public class ChapterRuleset : MonoBehaviour {
             currentWrongAmount = 0;
         }
         for(int i=0;i<objsToChange;i++) {
-            // Reads stageElements[i], so there must be at least objsToChange stage elements. The
-            // difficulty setters give Medium 2 elements for 2 matches, Hard 3 for 2, and Unfair 4
-            // for 3.
-            Element iElem = new Element(stageElements[i]);
+            // Cycles through the stage elements when there are fewer than objsToChange, as a
+            // forced stage's single element. The difficulty setters give Medium 2 elements for 2
+            // matches, Hard 3 for 2, and Unfair 4 for 3.
+            Element iElem = new Element(stageElements[i%stageElements.Count]);
             
             if(gameType == ChapterButtonsType.numbers) {
             //Easy and meadium of type numbers
@@ -517,12 +517,12 @@ public class ChapterRuleset : MonoBehaviour {
                         // the first.
                         int next = i+1;
                         if(next >= objsToChange) {next = 0;}
-                        iElem = new Element(differentSizesPossible ? iElem.shape : stageElements[next].shape,iElem.color,differentSizesPossible? GetOtherSize(iElem.size) : iElem.size, iElem.value);
+                        iElem = new Element(differentSizesPossible ? iElem.shape : stageElements[next%stageElements.Count].shape,iElem.color,differentSizesPossible? GetOtherSize(iElem.size) : iElem.size, iElem.value);
                     }
                     if(allFormsEqual) {
                         int next = i+1;
                         if(next >= objsToChange) {next = 0;}
-                        iElem = new Element(iElem.shape,differentSizesPossible ? iElem.color : stageElements[next].color,differentSizesPossible? GetOtherSize(iElem.size) : iElem.size, iElem.value);
+                        iElem = new Element(iElem.shape,differentSizesPossible ? iElem.color : stageElements[next%stageElements.Count].color,differentSizesPossible? GetOtherSize(iElem.size) : iElem.size, iElem.value);
                     }
                 }
                 if(difficulty == Difficulty.Hard) {
@@ -1024,7 +1024,9 @@ public class ChapterRuleset : MonoBehaviour {
 
         List<Element> wrongEs = new List<Element>();
 
-        //Disable One variable depending
+        //Disable One variable depending, for these extra pieces only
+        bool colorsEqual = allColorsEqual;
+        bool formsEqual = allFormsEqual;
         allColorsEqual = false;
         allFormsEqual = false;
         for(int i=0; i< length; i++) {
@@ -1035,6 +1037,8 @@ public class ChapterRuleset : MonoBehaviour {
                 wrongEs.Add(new Element(ChangeNumElementAppearance(es[i], false, true, false)));
             }
         }
+        allColorsEqual = colorsEqual;
+        allFormsEqual = formsEqual;
 
         return ConvertListToArray(wrongEs);
     }

@@ -31,13 +31,16 @@ public static class ChildProtectionSettings {
     public static string RATE_APP_REMOTE_ENABLED = "rate_app_enabled";
 
     /// <summary>
-    /// Tries the app-specific file first, then the shared default file, then hard-coded defaults; a
-    /// failed run leaves the previous PlayerPrefs values in place only when the default path also
-    /// fails to be reached.
+    /// Tries the app-specific file first, then the shared default file, both read the same way,
+    /// then hard-coded defaults.
     /// </summary>
     public static IEnumerator Init() {
         WWW response = new WWW(CHILP_PROTECTION_REMOTE_CONTROLLER_LINK);
         yield return response;
+        if (WonderSingletonLazy<WK_Helper>.Instance.ReceivedResponseError(response)) {
+            response = new WWW(CHILP_PROTECTION_REMOTE_CONTROLLER_LINK_DEFAULT);
+            yield return response;
+        }
         if (!WonderSingletonLazy<WK_Helper>.Instance.ReceivedResponseError(response)) {
             // A key missing from the JSON yields an empty Value, which is stored as is and so
             // counts as neither "no" nor "multi" nor "birth".
@@ -50,19 +53,11 @@ public static class ChildProtectionSettings {
             setChildProtectionSettings(CP_REMOTE_PROMO_BUTTON, jsonData[CP_REMOTE_PROMO_BUTTON].Value);
             setChildProtectionSettings(CP_REMOTE_REVIEW, jsonData[CP_REMOTE_REVIEW].Value);
             setChildProtectionSettings(CP_REMOTE_IAP, jsonData[CP_REMOTE_IAP].Value);
+            setChildProtectionSettings(CP_REMOTE_FOR_PARENTS, jsonData[CP_REMOTE_FOR_PARENTS].Value);
             setChildProtectionSettings(CP_REMOTE_VERSION, jsonData[CP_REMOTE_VERSION].Value);
             setChildProtectionSettings(RATE_APP_REMOTE_ENABLED, jsonData[RATE_APP_REMOTE_ENABLED].Value);
         } else {
-            response = new WWW(CHILP_PROTECTION_REMOTE_CONTROLLER_LINK_DEFAULT);
-            yield return response;
-            if (!WonderSingletonLazy<WK_Helper>.Instance.ReceivedResponseError(response)) {
-                // The whole body of the default file is written as the value of every feature key,
-                // so it only acts as a switch when that body is exactly a value such as "yes" or
-                // "no".
-                SetDefaultValues(response.text);
-            } else {
-                SetDefaultValues();
-            }
+            SetDefaultValues();
         }
     }
 
@@ -79,6 +74,7 @@ public static class ChildProtectionSettings {
         setChildProtectionSettings(CP_REMOTE_PROMO_BUTTON, cpValue);
         setChildProtectionSettings(CP_REMOTE_REVIEW, cpValue);
         setChildProtectionSettings(CP_REMOTE_IAP, cpValue);
+        setChildProtectionSettings(CP_REMOTE_FOR_PARENTS, cpValue);
         setChildProtectionSettings(CP_REMOTE_VERSION, "birth");
         setChildProtectionSettings(RATE_APP_REMOTE_ENABLED, "no");
     }

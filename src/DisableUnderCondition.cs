@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Only the ANDROID flag has an effect: the object is disabled on any platform while it is set.
+/// Disables the object on each platform whose flag is set.
 /// </summary>
 public class DisableUnderCondition : MonoBehaviour 
 {
@@ -18,7 +18,11 @@ public class DisableUnderCondition : MonoBehaviour
 
     private void Awake()
     {
-        if (ANDROID)
+        RuntimePlatform platform = Application.platform;
+        if ((ANDROID && platform == RuntimePlatform.Android)
+            || (IOS && platform == RuntimePlatform.IPhonePlayer)
+            || (MAC && (platform == RuntimePlatform.OSXPlayer || platform == RuntimePlatform.OSXEditor))
+            || (WINDOWS && (platform == RuntimePlatform.WindowsPlayer || platform == RuntimePlatform.WindowsEditor)))
         {
             gameObject.SetActive(false);
         }

@@ -59,7 +59,7 @@ public class PaywallManager : WonderSingleton<PaywallManager>
 
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.Escape) && WKParentalGate.Instance == null)
+        if (Input.GetKeyDown(KeyCode.Escape) && Visible && WKParentalGate.Instance == null)
         {
             Hide();
         }

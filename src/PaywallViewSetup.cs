@@ -84,6 +84,10 @@ public class PaywallViewSetup : MonoBehaviour
         }
         else
         {
+            // Removed first, so a view set up again before the store is ready subscribes once.
+            WonderSingletonLazy<IAPController>.Instance.OnPurchaseReady -= UpdatePurchaseButton;
+            WonderSingletonLazy<IAPController>.Instance.OnPurchaseReady -= UpdateSaleTitle;
+            WonderSingletonLazy<IAPController>.Instance.OnPurchaseReady -= UpdateSaleDescription;
             WonderSingletonLazy<IAPController>.Instance.OnPurchaseReady += UpdatePurchaseButton;
             WonderSingletonLazy<IAPController>.Instance.OnPurchaseReady += UpdateSaleTitle;
             WonderSingletonLazy<IAPController>.Instance.OnPurchaseReady += UpdateSaleDescription;

@@ -126,10 +126,11 @@ public class PaywallViewSetup_Addon : MonoBehaviour
     
     private void StatusUpdate()
     {
+        // A bought card leaves its parent at once, as Destroy waits for the end of the frame.
         if (IAPController.Instance.IsLogicVersionPurchased())
-        { Destroy(uiPkgLogic); uiPkgLogic = null; }
+        { if (uiPkgLogic != null) uiPkgLogic.transform.SetParent(null); Destroy(uiPkgLogic); uiPkgLogic = null; }
         if (IAPController.Instance.IsRecreationVersionPurchased())
-        { Destroy(uiPkgRebuild); uiPkgRebuild = null; }
+        { if (uiPkgRebuild != null) uiPkgRebuild.transform.SetParent(null); Destroy(uiPkgRebuild); uiPkgRebuild = null; }
 
         // Check current UI visibility and act accordingly.
         if (pkgParent.transform.childCount == 1)
@@ -139,8 +140,8 @@ public class PaywallViewSetup_Addon : MonoBehaviour
 
     private void CheckAspectRatio()
     {
-        // Store current resolution.
-        Resolution res = Screen.currentResolution;
+        // Store the game's screen or window size, not the desktop's resolution.
+        Resolution res = new Resolution { width = Screen.width, height = Screen.height };
 
         // Apply matice format so Width and Height won't be factored into the value.
         // As author well is not fully aware if orientation is impacting anything or not, taking safe approach.

@@ -51,8 +51,8 @@ public class PositionAdjustment : MonoBehaviour
 
     private void SetAspectRatio()
     {
-        // Store current resolution.
-        Resolution res = Screen.currentResolution;
+        // Store the game's screen or window size, not the desktop's resolution.
+        Resolution res = new Resolution { width = Screen.width, height = Screen.height };
 
         // Apply matice format so Width and Height won't be factored into the value.
         // As author well is not fully aware if orientation is impacting anything or not, taking safe approach.

@@ -275,11 +275,16 @@ public class PuzzleElement : MonoBehaviour
 
     }
 
+    Tween casualMatchPop;
+
     public void ElementCasualMatch()
     {
-        // From() means the tween starts at the enlarged scale and settles on the current one, so
-        // repeated matches never make the piece grow for good.
-        transform.DOScale(transform.localScale * scaleMult, growDuration).From().SetEase(Ease.OutBack);
+        // From() means the tween starts at the enlarged scale and settles on the current one; a
+        // pop still running is completed first, so repeated matches never make the piece grow for
+        // good.
+        if (casualMatchPop != null)
+            casualMatchPop.Complete();
+        casualMatchPop = transform.DOScale(transform.localScale * scaleMult, growDuration).From().SetEase(Ease.OutBack);
     }
 
     public void MoveFromStage(float delay)
@@ -337,7 +342,8 @@ public class PuzzleElement : MonoBehaviour
 
     /// <summary>
     /// The confetti is not parented, so this loop moves it every frame to child 0 plus half a unit
-    /// in z; the loop stops only when it is replaced or this object is disabled or destroyed.
+    /// in z; the loop stops when the confetti is gone, or it is replaced or this object is
+    /// disabled or destroyed.
     /// </summary>
     IEnumerator LastParticlePos()
     {
@@ -353,11 +359,10 @@ public class PuzzleElement : MonoBehaviour
 
         particle.GetComponent<ParticleSystem>().Emit(parameter, 150);
 
-        // The particle object removes itself after six seconds whether or not the follow loop is
-        // still running.
+        // The particle object removes itself after six seconds, which ends the follow loop.
         particle.gameObject.AddComponent<DestroyYourselfInSecs>().DestroyInSec(6);
 
-        while (true)
+        while (particle != null)
         {
 
             particle.transform.position = transform.TransformPoint(new Vector3(transform.GetChild(0).localPosition.x, transform.GetChild(0).localPosition.y, transform.GetChild(0).localPosition.z + 0.5f)) ;

@@ -190,10 +190,6 @@ public class PuzzleElementDragger : TouchBehaviour
         Vector3 point = this.orthoCam.ScreenToWorldPoint (this.dragStartPoint);
         point.z = this.transform.position.z;
 
-        
-        Vector3 dragVec = this.dragStartPoint;
-        dragVec.z = this.transform.position.z;
-
 
         RaycastHit raycastHit;
         if (Physics.Raycast (this.orthoCam.ScreenPointToRay(GetMyTouch ().position), out raycastHit, REFERENCE_DPI , 1 << LayerMask.NameToLayer ("RaycastOrthographic")))
@@ -210,7 +206,7 @@ public class PuzzleElementDragger : TouchBehaviour
         }
         else
         {
-            this.rb.AddForce ((point - (this.transform.position + dragVec)) * 2000f * 0.0001f);
+            this.rb.AddForce ((point - (this.transform.position + this.touchOffset)) * 2000f * 0.0001f);
         }
     }
 
@@ -336,7 +332,7 @@ public class PuzzleElementDragger : TouchBehaviour
     protected override void ActionOnTap()
     {
         touchOffset = Ortho_TouchRayHit(GetMyTouch()).point - transform.position;
-        touchOffset.z = transform.position.z;
+        touchOffset.z = 0;
         dragStartPoint = GetMyTouch().position;
 
         rb.drag = 30;
@@ -554,7 +550,7 @@ public class PuzzleElementDragger : TouchBehaviour
         {
             // Impulse along the current swing direction, of random strength up to forceStrength,
             // so the swing is pushed rather than damped.
-            rb.AddRelativeForce(rb.transform.right * UnityEngine.Random.Range(0, forceStrength) * Mathf.Sign(rb.velocity.x), ForceMode.Impulse);
+            rb.AddRelativeForce(Vector3.right * UnityEngine.Random.Range(0, forceStrength) * Mathf.Sign(rb.velocity.x), ForceMode.Impulse);
             forceDelay = initialForceDelay + UnityEngine.Random.Range(-0.5f, 0.5f);
         }
     }

@@ -550,16 +550,15 @@ public class PuzzleElementFactory : WonderSingletonLazy<PuzzleElementFactory> {
 	}
 
 	/// <summary>
-	/// This goes through the shared rebuild material, not a per-element copy.
+	/// Each element gets its own copy of the rebuild material.
 	/// </summary>
 	public void SetRebuildMaterial(GameObject obj) {
 		obj.GetComponentInChildren<MeshRenderer>().material = GetTransparentMaterial(obj.GetComponent<PuzzleElement>().ElementSetup);
 	}
 
 	private Material GetTransparentMaterial(PuzzleElementSetup setup) {
-		// This writes into the shared rebuildMaterial3D asset itself, not a copy, so every
-		// renderer using it takes on the colour set by the latest call.
-		Material mat = RebuildMaterial3D;
+		// A copy of the rebuildMaterial3D asset, so one element's colour never reaches another.
+		Material mat = new Material(RebuildMaterial3D);
 
 		if (Is2DShape(setup.shape)) {
 			

@@ -754,7 +754,7 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
     {
         if (shadowCam != null)
         {
-            shadowCam.layerMask = LayerMask.NameToLayer("RaycastPerspective");
+            shadowCam.layerMask = 1 << LayerMask.NameToLayer("RaycastPerspective");
         }
         yield return new WaitForSeconds(0.01f);
         if (shadowCam != null)
@@ -1094,7 +1094,8 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
     {
         if (puzzleTemplateParent.GetComponentInChildren<StageAchievement>() != null)
         {
-            if (!puzzleTemplateParent.GetComponentInChildren<StageAchievement>().Fired())
+            // The gift is made only when the achievement is due at this moment.
+            if (!puzzleTemplateParent.GetComponentInChildren<StageAchievement>().Fired() && type == puzzleTemplateParent.GetComponentInChildren<StageAchievement>().AType)
             {
                 GameObject content = WonderSingletonLazy<PuzzleElementFactory>.Instance.GetElement(puzzleTemplateParent.GetComponentInChildren<StageAchievement>().ElementToGift, true);
                 if (type == StageAchievement.Type.BeforeStageStarts)

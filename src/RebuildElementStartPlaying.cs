@@ -56,10 +56,12 @@ public class RebuildElementStartPlaying : OnTap_Anim
     }
 
     /// <summary>
-    /// Snaps straight to the title layout with no tween; it leaves inPlayScreen unchanged.
+    /// Snaps straight to the title layout with no tween and disables tap handling.
     /// </summary>
     public void SetTitleButton()
     {
+        inPlayScreen = false;
+
         transform.localPosition = TITLE_LOCALPOS;
         transform.localScale = TITLE_SCALE;
         transform.rotation = Quaternion.Euler(TITLE_EULER);

@@ -88,7 +88,8 @@ public class SceneArranger : MonoBehaviour {
 	{
         transform.position = new Vector3(0f, 2.785f, 0f);
 
-		Resolution currentResolution = Screen.currentResolution;	
+		// The game's screen or window size, not the desktop's resolution.
+		Resolution currentResolution = new Resolution { width = Screen.width, height = Screen.height };
 		// Long side over short side, so portrait and landscape give the same value, e.g. 2436x1125
 		// gives about 2.17.
 		float aspectValue = (float) Mathf.Max(currentResolution.width, currentResolution.height) / (float) Mathf.Min(currentResolution.width, currentResolution.height);

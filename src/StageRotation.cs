@@ -134,7 +134,7 @@ public class StageRotation : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
         // Parents with the world pose kept, so the stage starts from its current orientation.
         rotatableObject.SetParent(autoRotParent.transform, true);
 
-        Quaternion goalRot = Quaternion.Euler(new Vector3(0, 1, 0));
+        Quaternion goalRot = Quaternion.Euler(new Vector3(0, 0, 0));
 
         // Wait for eof to set correct Ref Rot
         yield return new WaitForEndOfFrame();

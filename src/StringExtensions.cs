@@ -20,11 +20,7 @@ public static class StringExtensions
     private static readonly string COLOR_LIGHTBLUE = "<color=#add8e6ff>";
     private static readonly string COLOR_NAVY = "<color=#000080ff>";
     private static readonly string COLOR_TEAL = "<color=#008080ff>";
-    /// <summary>
-    /// The last two digits are alpha, and here they are 00, so this tag renders fully transparent
-    /// text.
-    /// </summary>
-    private static readonly string COLOR_BLACK = "<color=#00000000>";
+    private static readonly string COLOR_BLACK = "<color=#000000ff>";
     private static readonly string COLOR_LOADING_MODULE = "<color=#7DFEC7FF>";
     private static readonly string COLOR_END = "</color>";
 
@@ -122,7 +118,7 @@ public static class StringExtensions
 
     public static string Italic(this string text, int size)
     {
-        // This adds a size tag and no italic tag, so "hi".Italic(20) gives "<size=20>hi</size>".
-        return SIZE_START + size + SIZE_MIDDLE + text + SIZE_END;
+        // "hi".Italic(20) gives "<i><size=20>hi</size></i>".
+        return ITALIC_START + SIZE_START + size + SIZE_MIDDLE + text + SIZE_END + ITALIC_END;
     }
 }

@@ -75,6 +75,8 @@ public class TitleAppearance : MonoBehaviour
             CloudsDisappear();
             foreach (RectTransform T in letters)
             {
+                // An entry tween still waiting for its start delay is killed too.
+                T.DOKill();
                 _startDelay += delayUntilNextDisappear;
                 MoveOut(T, _startDelay);
             }
@@ -83,7 +85,7 @@ public class TitleAppearance : MonoBehaviour
 
     private void MoveOut(RectTransform r, float delay)
     {
-        r.DOLocalMoveY(yVal, letterAppearDuration).SetDelay(delay).SetEase(Ease.OutQuint).
+        r.DOLocalMoveY(yVal, letterDisAppearDuration).SetDelay(delay).SetEase(Ease.OutQuint).
             OnComplete(() => { r.gameObject.GetComponent<InitialRectVals>().ResetElement();
                 r.gameObject.SetActive(false); });
     }

@@ -116,9 +116,9 @@ public class TouchBehaviour : MonoBehaviour {
 
 				if (iD >= 0) {
 
-					if (touch.phase == TouchPhase.Ended) {
+					if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) {
 
-						// Canceled touches are not removed here, so their entries stay.
+						// Ended and canceled touches are removed, so a reused finger id starts anew.
 						touchInfos.RemoveAt(iD);
 					} else {
 						if (touch.phase == TouchPhase.Moved && !RayCheck (touch)) {
@@ -203,7 +203,7 @@ public class TouchBehaviour : MonoBehaviour {
 					Debug.DrawLine (ray.origin, hit.point, Color.red);
 					return true;
 				} 
-				else if (hit.collider is BoxCollider && hit.collider.gameObject.transform.parent.gameObject.GetInstanceID () == gameObject.GetInstanceID ()) 
+				else if (hit.collider is BoxCollider && hit.collider.transform.parent != null && hit.collider.gameObject.transform.parent.gameObject.GetInstanceID () == gameObject.GetInstanceID ()) 
 				{
 					Debug.DrawLine (ray.origin, hit.point, Color.red);
 					return true;
@@ -213,7 +213,7 @@ public class TouchBehaviour : MonoBehaviour {
 					Debug.DrawLine (ray.origin, hit.point, Color.red);
 					return true;
 				} 
-				else if (hit.collider is MeshCollider && hit.collider.gameObject.transform.parent.gameObject.GetInstanceID () == gameObject.GetInstanceID ()) 
+				else if (hit.collider is MeshCollider && hit.collider.transform.parent != null && hit.collider.gameObject.transform.parent.gameObject.GetInstanceID () == gameObject.GetInstanceID ()) 
 				{
 					Debug.DrawLine (ray.origin, hit.point, Color.red);
 					return true;
@@ -263,7 +263,7 @@ public class TouchBehaviour : MonoBehaviour {
     }
 
     /// <summary>
-    /// With no touches, GetTouch(0) throws.
+    /// With no touch of that finger, also with no touches at all, the not-found marker is returned.
     /// </summary>
     public Touch GetTouchByFingerID(int _fingerID)
     {
@@ -277,8 +277,6 @@ public class TouchBehaviour : MonoBehaviour {
                 }
             }
         }
-        else
-            return Input.GetTouch(0);
 
         // A fingerId of -1 marks "not found".
         return new Touch() { fingerId = -1 };

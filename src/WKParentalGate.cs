@@ -253,8 +253,9 @@ public class WKParentalGate : MonoBehaviour
 
         
         if (success) {
-            // The sound singleton is used without the null check made in OnButtonClickCallback.
-            WonderSingleton<WK_Sounds_Menu>.Instance.Play(WK_Sounds_Menu.Notifications.Success);
+            if (WonderSingleton<WK_Sounds_Menu>.Instance != null) {
+                WonderSingleton<WK_Sounds_Menu>.Instance.Play(WK_Sounds_Menu.Notifications.Success);
+            }
             container.transform.DOPunchScale(new Vector3(1f, 1f, 1f) * 0.1f, 0.4f, 2).OnComplete(() => {
                 // The success action runs after the punch and before the slide-out, while this
                 // object still exists.
@@ -267,7 +268,9 @@ public class WKParentalGate : MonoBehaviour
             });
         } else {
 
-            WonderSingleton<WK_Sounds_Menu>.Instance.Play(WK_Sounds_Menu.Notifications.Error);
+            if (WonderSingleton<WK_Sounds_Menu>.Instance != null) {
+                WonderSingleton<WK_Sounds_Menu>.Instance.Play(WK_Sounds_Menu.Notifications.Error);
+            }
             
             container.transform.DOShakeRotation(0.3f, 30f, 8, 25, true).OnComplete(() => {
 

@@ -134,10 +134,13 @@ public class WK_WebView : WonderSingletonLazy<WK_WebView>
             return;
         }
 
+        // The preloaded view stays hidden, so the current view is kept.
+        UniWebView current = uniWebView;
         InstantiateNewUniWebView();
         uniWebView.Load(_url, false);
 
         webViewByUrl.Add(_url, uniWebView);
+        uniWebView = current;
         Debug.Log("preloading webview : " + _url);
     }
 

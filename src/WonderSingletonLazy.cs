@@ -61,7 +61,9 @@ public abstract class WonderSingletonLazy<T> : MonoBehaviour where T : WonderSin
 
         if (_i != null && _i != this)
         {
+            // A duplicate goes without running any setup.
             Destroy(gameObject);
+            return;
         }
         else
         {

@@ -19,10 +19,12 @@ public class LayoutAndUtilityTests : GameTest
         }
     }
 
-    static void AtScreen(int width, int height, Action run)
+    static void AtScreen(int width, int height, Action run, int desktopWidth = 0, int desktopHeight = 0)
     {
         Host.Settings.ScreenWidth = width;
         Host.Settings.ScreenHeight = height;
+        Host.Settings.DesktopWidth = desktopWidth;
+        Host.Settings.DesktopHeight = desktopHeight;
         try
         {
             run();
@@ -31,6 +33,7 @@ public class LayoutAndUtilityTests : GameTest
         {
             Host.Settings.ScreenWidth = 1920;
             Host.Settings.ScreenHeight = 1080;
+            Host.Settings.DesktopWidth = Host.Settings.DesktopHeight = 0;
         }
     }
 
@@ -57,12 +60,14 @@ public class LayoutAndUtilityTests : GameTest
         });
     }
 
-    // The play screen's corner button moves inwards on 18:9 screens only, and keeps that place when shown again.
+    // The play screen's corner button moves inwards on 18:9 screens only, and keeps that place when shown again; a
+    // 16:9 window on an 18:9 desktop counts as 16:9.
     [Theory]
     [InlineData(2436, 1125, -740f, 360f)]
     [InlineData(1800, 1000, -740f, 360f)]
     [InlineData(1920, 1080, -800f, 420f)]
-    public void PositionAdjustmentOffsetsTheButtonPerAspect(int width, int height, float x, float y)
+    [InlineData(1920, 1080, -800f, 420f, 2436, 1125)]
+    public void PositionAdjustmentOffsetsTheButtonPerAspect(int width, int height, float x, float y, int desktopWidth = 0, int desktopHeight = 0)
     {
         AtScreen(width, height, () =>
         {
@@ -72,7 +77,61 @@ public class LayoutAndUtilityTests : GameTest
             Vector3 position = Find("BackButton").transform.localPosition;
             Assert.Equal(x, position.x, 3);
             Assert.Equal(y, position.y, 3);
-        });
+        }, desktopWidth, desktopHeight);
+    }
+
+    // The glow camera is flagged off for Android only, so it works here; the stage camera zooms with or without it.
+    [Fact]
+    public void TheStageCameraZoomsWithOrWithoutItsGlowCamera()
+    {
+        Host.LoadScene("Forms_1");
+        Host.Run(0.5f);
+        Camera glow = Find("GlowPrePassCamera").GetComponent<Camera>();
+        Assert.True(glow.gameObject.activeSelf);
+
+        CameraBehaviour.Instance.ZoomIn();
+        Host.Run(1.5f);
+        Assert.Equal(0.001f, glow.orthographicSize, 4);
+
+        Build.Set(CameraBehaviour.Instance, "glowPrePassCamera", null);
+        bool zoomedIn = false;
+        CameraBehaviour.Instance.ZoomIn(() => zoomedIn = true);
+        Host.Run(1.5f);
+        Assert.True(zoomedIn);
+    }
+
+    // A tap on the crown punches the tree by at most 45 degrees an axis from its own turn, and it settles back there.
+    [Fact]
+    public void ATapJigglesTheTreeAroundItsOwnTurn()
+    {
+        StartMenu();
+        Transform tree = Find("Tree").transform;
+        tree.rotation = Quaternion.Euler(0, 150f, 0);
+        Quaternion start = tree.rotation;
+        float most = 0;
+        Type("tap Crown");
+        for (int i = 0; i < 60; i++)
+        {
+            Host.Run(1f / 60f);
+            Vector3 turn = (Quaternion.Inverse(start) * tree.rotation).eulerAngles;
+            most = Math.Max(most, new[] { turn.x, turn.y, turn.z }.Max(a => Math.Abs(a > 180 ? a - 360 : a)));
+        }
+        Assert.InRange(most, 1f, 45.5f);
+        Assert.True(Quaternion.Angle(start, tree.rotation) < 1f);
+    }
+
+    // A touch on a collider at the scene's root (no parent) is no hit for the decorations; with no touch at all a
+    // finger is not found.
+    [Fact]
+    public void TouchesOnAParentlessColliderAndWithoutFingersAreNoHits()
+    {
+        StartMenu();
+        var blocker = new GameObject("Blocker", typeof(BoxCollider));
+        blocker.layer = LayerMask.NameToLayer("RaycastPerspective");
+        blocker.transform.position = new Vector3(0, -2f, 0);
+        Type("tap Blocker", "wait 0.5");
+        Assert.DoesNotContain("sound: Sparkle", Log);
+        Assert.Equal(-1, Find("Flower").GetComponent<Wobble>().GetTouchByFingerID(0).fingerId);
     }
 
     [Fact]
@@ -125,6 +184,7 @@ public class LayoutAndUtilityTests : GameTest
         Assert.Equal("q", slots.GetObject());
         Assert.Null(slots.GetObject());
         Assert.True(new[] { 1, 2 }.AnyEquals(2));
+        Assert.True(new object[] { null, "p" }.AnyEquals("p"));
         Assert.False(new[] { 1, 2 }.AnyEquals(3));
         Assert.Equal(new[] { 1.5f, 3f }, new[] { 1, 2 }.Convert(i => i * 1.5f));
 
@@ -133,6 +193,7 @@ public class LayoutAndUtilityTests : GameTest
 
         Assert.Equal("<b><color=#ff0000ff>x</color></b>", "x".Red().Bold());
         Assert.Equal("<color=#FF0000FF>y</color>", "y".Colored(unchecked((int)0xFF0000FF)));
+        Assert.Equal("<color=#000000ff>k</color>", "k".Black());
 
         JSONNode[] nodes = ((JSONArray)JSON.Parse("[\"a\", {\"k\": \"v\"}]")).ToArray();
         Assert.Equal("a", nodes[0].Value);

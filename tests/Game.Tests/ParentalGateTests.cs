@@ -64,9 +64,27 @@ public class ParentalGateTests : GameTest
         Type("wait 2");
         Assert.True(Logged("UniWebView load: https://kids-games.example/mobile/gameguide/for-parents/index_en.html?app=com.example.shapepuzzle&lang=en&platform=other&showtoolbar=true&uniwebviewcallback=true"));
         GameObject view = UnityEngine.Object.FindObjectOfType<UniWebView>().gameObject;
+        // A page preloaded meanwhile stays behind the one shown, which Escape closes.
+        WK_WebView.Instance.PreloadWebview("https://kids-games.example/next.html");
         Type("key Escape", "wait 1");
         Assert.False(view.activeSelf);
         Assert.False(Host.QuitRequested);
+    }
+
+    // Out of the menu there are no menu sounds; a closed gate still goes and runs its action.
+    [Fact]
+    public void AGateOutsideTheMenuStillClosesAndRunsItsAction()
+    {
+        StartMenu();
+        Host.LoadScene("Forms_1");
+        Host.Run(0.5f);
+        Assert.Null(WK_Sounds_Menu.Instance);
+        ShowGate();
+        Type("wait 1");
+        WKParentalGate.Instance.closeParentalGate();
+        Type("wait 2");
+        Assert.Equal((0, 1), (passed, failed));
+        Assert.Null(Find("WKParentalGate"));
     }
 
     [Theory]

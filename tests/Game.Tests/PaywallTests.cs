@@ -118,6 +118,18 @@ public class PaywallTests : GameTest
         Assert.Equal(cards ?? Cards(), Cards());
     }
 
+    // A second store controller (a scene's copy) goes without starting the store again.
+    [Fact]
+    public void ASecondStoreControllerDoesNotStartTheStoreAgain()
+    {
+        _ = IAPController.Instance;
+        Host.Run(0.5f);
+        new GameObject("IAPController").AddComponent<IAPController>();
+        Host.Run(0.5f);
+        Assert.Single(Log, line => line.Contains("Store: initialising"));
+        Assert.True(IAPController.Instance.IsInitialized());
+    }
+
     [Fact]
     public void AnUnpaidNextChapterReturnsToThePlayScreenWithThePaywall()
     {

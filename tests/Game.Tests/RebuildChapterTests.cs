@@ -44,6 +44,7 @@ public class RebuildChapterTests : GameTest
         Assert.Null(Find("Roof"));
         Assert.InRange(Hanging().Length, 3, 4);
         Assert.True(Pulsing("Door"));
+        Assert.Equal(new Color(0, 0, 0, 0), PuzzleElementFactory.Instance.RebuildMaterial3D.GetColor("_LightTint"));
         Log.Clear();
 
         var wall = Hanging().First(d => Psm.AreElementsEqual(d, Part("WallLeft")));

@@ -228,6 +228,54 @@ public class StackChapterTests : GameTest
         }
     }
 
+    // The ruleset's set stages: the last numbers piece copying the first (none on Easy's single piece), a forced shape
+    // whose wrong pieces are its relatives, and extra pieces asked for between stages, which leave the chapter's
+    // all-forms-equal rule in force.
+    [Fact]
+    public void LastNumbersForcedAndExtraPiecesKeepTheirRules()
+    {
+        Chapter("Numbers_1");
+        var ruleset = Psm.GetComponent<ChapterRuleset>();
+        Build.Set(ruleset, "lastNumbersStage", true);
+        Type("wait 0.1");
+        Assert.Single(ruleset.stageElements);
+
+        Build.Set(ruleset, "difficulty", Enum.ToObject(typeof(ChapterRuleset).GetNestedType("Difficulty", BindingFlags.NonPublic), 1));
+        ruleset.Generate();
+        var (first, last) = (ruleset.stageElements[0], ruleset.stageElements[1]);
+        Assert.Equal((first.shape, first.color), (last.shape, last.color));
+        Assert.NotEqual((first.size, first.value), (last.size, last.value));
+
+        Build.Set(ruleset, "lastNumbersStage", false);
+        ruleset.shapeForceList.Add(new ChapterRuleset.ForceElementShapeAt { stageNumber = Psm.CurrentStage, matchShape = Shape.heart, tryToGenRelatives = true });
+        for (int i = 0; i < 10; i++)
+        {
+            ruleset.Generate();
+            Assert.Equal(new[] { Shape.heart }, ruleset.stageElements.Select(e => e.shape));
+            Assert.Equal(ruleset.MatchCount, ruleset.dragElements.Count(d => d.Equals(ruleset.stageElements[0])));
+        }
+
+        ruleset.shapeForceList.Clear();
+        ruleset.GetAdditionalDragElements(StagePieces().Select(p => p.gameObject).ToList(), 2);
+        ruleset.Generate();
+        Assert.Single(ruleset.stageElements.Select(e => e.shape).Distinct());
+    }
+
+    // A second match while the first one's pop is still running leaves the piece at its size.
+    [Fact]
+    public void QuickMatchesPopAPieceBackToItsSize()
+    {
+        Chapter("Forms_1");
+        Type("wait 3");
+        var piece = StagePieces()[0];
+        Vector3 scale = piece.transform.localScale;
+        piece.ElementCasualMatch();
+        Type("wait 0.05");
+        piece.ElementCasualMatch();
+        Type("wait 1");
+        Assert.Equal(scale, piece.transform.localScale);
+    }
+
     [Theory]
     [InlineData(Shape.square, PuzzleElementSetup.ElementColor.blue, PuzzleElementSetup.ElementSize.casual, 2, true)]
     [InlineData(Shape.star, PuzzleElementSetup.ElementColor.blue, PuzzleElementSetup.ElementSize.casual, 2, false)]

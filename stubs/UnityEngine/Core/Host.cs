@@ -15,6 +15,8 @@ namespace UnityEngine
         public string PlayerPrefsPath = "playerprefs.txt";
         public int ScreenWidth = 1920;
         public int ScreenHeight = 1080;
+        // The desktop's resolution when the game runs in a window of another size; 0 means the screen's.
+        public int DesktopWidth, DesktopHeight;
         public Dictionary<string, string> HostMap = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         public SystemLanguage Language = SystemLanguage.English;
         public NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;

@@ -57,7 +57,10 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
+        OSXEditor = 0,
         OSXPlayer = 1,
+        WindowsPlayer = 2,
+        WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
         LinuxPlayer = 13
@@ -98,6 +101,14 @@ namespace UnityEngine
     {
         public static int width { get { return Host.Settings.ScreenWidth; } }
         public static int height { get { return Host.Settings.ScreenHeight; } }
-        public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
+        public static Resolution currentResolution
+        {
+            get
+            {
+                return Host.Settings.DesktopWidth > 0
+                    ? new Resolution { width = Host.Settings.DesktopWidth, height = Host.Settings.DesktopHeight }
+                    : new Resolution { width = width, height = height };
+            }
+        }
     }
 }
