@@ -111,7 +111,7 @@ public class ChapterRuleset : MonoBehaviour {
     private void Awake() {
         // Each ruleset instantiates its own generator, which ResetData clears on every generation.
         stageGenerator = (GameObject)Instantiate(Resources.Load("singletons/StageGenerator"));
-        levelManager = WonderSingletonLazy<LevelManager>.Instance;
+        levelManager = LevelManager.Instance;
         ResetData();
     }
 
@@ -121,7 +121,7 @@ public class ChapterRuleset : MonoBehaviour {
     }
 
     public void Generate() {
-        draggingMode = WonderSingleton<PuzzleSceneManager>.Instance.DraggingType;
+        draggingMode = PuzzleSceneManager.Instance.DraggingType;
 
         // Locked shapes can never be picked at random. Since the list is rebuilt on each Generate,
         // unlocks take effect on the next stage.
@@ -337,7 +337,7 @@ public class ChapterRuleset : MonoBehaviour {
         int rcount = matchCount * stageElements.Count;
         // About 1 roll in 11 on Hard or Unfair, never with forced walls and never on the final
         // stage. It turns the stage into a single match that is shown upside down.
-        if(!wallsForced && Random.Range(0,11)==1 && numericDifficultyValue> 2 && WonderSingleton<PuzzleSceneManager>.Instance.CurrentStage < (WonderSingleton<PuzzleSceneManager>.Instance.StageCount-1)) {
+        if(!wallsForced && Random.Range(0,11)==1 && numericDifficultyValue> 2 && PuzzleSceneManager.Instance.CurrentStage < (PuzzleSceneManager.Instance.StageCount-1)) {
             PickOneMatch();
             requestUpsideDown = true;
             upsideDownPossible = true;
@@ -636,7 +636,7 @@ public class ChapterRuleset : MonoBehaviour {
     }
     
     private bool ForceShape() {
-        int currentStage = WonderSingleton<PuzzleSceneManager>.Instance.CurrentStage;
+        int currentStage = PuzzleSceneManager.Instance.CurrentStage;
         if(shapeForceList.Count > 0) {
             foreach(ForceElementShapeAt forceElem in shapeForceList) {
                 if(forceElem.stageNumber == currentStage) {

@@ -12,7 +12,7 @@ public class ElementNumbers : MonoBehaviour
     // Shows the first `number` dots with the single dot sprite and hides the rest.
     public void SetupNumbers(PuzzleElementSetup setup)
     {
-        Sprite dot = WonderSingletonLazy<PuzzleElementFactory>.Instance.SingleDotSprite;
+        Sprite dot = PuzzleElementFactory.Instance.SingleDotSprite;
         for (int i = 0; i < dots.Length; i++)
         {
             dots[i].sprite = dot;

@@ -46,11 +46,11 @@ public class GiftBoxSetup : MonoBehaviour
 	public void SetColors(PuzzleElementSetup.ElementColor _schleifeColor, PuzzleElementSetup.ElementColor _boxColor)
 	{
 		// Both renderers must be assigned in the inspector; there is no null check.
-		schleife.material = WonderSingletonLazy<PuzzleElementFactory>.Instance.BaseMaterial3D;
-		schleife.material = WonderSingletonLazy<PuzzleElementFactory>.Instance.SetMaterialValsByColorKey3D (schleife.material, _schleifeColor);
+		schleife.material = PuzzleElementFactory.Instance.BaseMaterial3D;
+		schleife.material = PuzzleElementFactory.Instance.SetMaterialValsByColorKey3D (schleife.material, _schleifeColor);
 
-		box.material = WonderSingletonLazy<PuzzleElementFactory>.Instance.BaseMaterial3D;
-		box.material = WonderSingletonLazy<PuzzleElementFactory>.Instance.SetMaterialValsByColorKey3D (box.material, _boxColor);
+		box.material = PuzzleElementFactory.Instance.BaseMaterial3D;
+		box.material = PuzzleElementFactory.Instance.SetMaterialValsByColorKey3D (box.material, _boxColor);
 	}
 
 	/// <summary>
@@ -61,10 +61,10 @@ public class GiftBoxSetup : MonoBehaviour
 	{
 		SetRandomColorPair ();
 
-		schleife.material = WonderSingletonLazy<PuzzleElementFactory>.Instance.BaseMaterial3D;
-		schleife.material = WonderSingletonLazy<PuzzleElementFactory>.Instance.SetMaterialValsByColorKey3D (schleife.material, schleifeColor);
+		schleife.material = PuzzleElementFactory.Instance.BaseMaterial3D;
+		schleife.material = PuzzleElementFactory.Instance.SetMaterialValsByColorKey3D (schleife.material, schleifeColor);
 
-		box.material = WonderSingletonLazy<PuzzleElementFactory>.Instance.BaseMaterial3D;
-		box.material = WonderSingletonLazy<PuzzleElementFactory>.Instance.SetMaterialValsByColorKey3D (box.material, boxColor);
+		box.material = PuzzleElementFactory.Instance.BaseMaterial3D;
+		box.material = PuzzleElementFactory.Instance.SetMaterialValsByColorKey3D (box.material, boxColor);
 	}
 }

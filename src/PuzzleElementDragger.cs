@@ -104,16 +104,16 @@ public class PuzzleElementDragger : TouchBehaviour
         initialFirstChildLocalScale = transform.GetChild(0).localScale;
         initialSecondChildLocalScale = transform.GetChild(1).localScale;
 
-        if (WonderSingleton<PuzzleSceneManager>.Instance.draggingMode == PuzzleSceneManager.DraggingMode.menu && MenuManager.Instance != null)
+        if (PuzzleSceneManager.Instance.draggingMode == PuzzleSceneManager.DraggingMode.menu && MenuManager.Instance != null)
             MenuManager.Instance.RegisterMe(this.gameObject);
 
         ignoreCol01 = LayerMask.NameToLayer("RaycastOrthographic");
         ignoreCol02 = LayerMask.NameToLayer("RaycastPerspective");
 
-        if (WonderSingleton<PuzzleSceneManager>.Instance != null)
+        if (PuzzleSceneManager.Instance != null)
         {
-            perspectiveCam = WonderSingleton<PuzzleSceneManager>.Instance.PerspectiveCam;
-            orthoCam = WonderSingleton<PuzzleSceneManager>.Instance.OrthoCam;
+            perspectiveCam = PuzzleSceneManager.Instance.PerspectiveCam;
+            orthoCam = PuzzleSceneManager.Instance.OrthoCam;
         }
 
         // Depth from the ortho camera to the piece, captured before any drag, so the free-dragged
@@ -181,7 +181,7 @@ public class PuzzleElementDragger : TouchBehaviour
 
         touchOffset = Vector3.zero;
 
-        WonderSingleton<PuzzleSceneManager>.Instance.OnElementPulledOff_Seq();
+        PuzzleSceneManager.Instance.OnElementPulledOff_Seq();
 
     }
 
@@ -346,8 +346,8 @@ public class PuzzleElementDragger : TouchBehaviour
         
         isDraggingOnChain = true;
 
-        WonderSingleton<PuzzleSceneManager>.Instance.DragElementTouched_Seq(GetComponentInParent<PuzzleElementAttachmentHelper>());
-        WonderSingleton<PuzzleSceneManager>.Instance.AddDragElement(this);
+        PuzzleSceneManager.Instance.DragElementTouched_Seq(GetComponentInParent<PuzzleElementAttachmentHelper>());
+        PuzzleSceneManager.Instance.AddDragElement(this);
     }
 
     /// <summary>
@@ -408,7 +408,7 @@ public class PuzzleElementDragger : TouchBehaviour
             // Recoil grows with the stretch at release: 0.1 extra Y scale gives a velocity change
             // of 3 along the piece's up.
             rb.AddForce(transform.up * (scaleYval - initialLocalScale.y) * 30f, ForceMode.VelocityChange);
-            WonderSingleton<PuzzleSceneManager>.Instance.RemoveDragElement(this);
+            PuzzleSceneManager.Instance.RemoveDragElement(this);
         }
     }
     /// <summary>
@@ -430,10 +430,10 @@ public class PuzzleElementDragger : TouchBehaviour
             GetComponentInChildren<MeshCollider>().enabled = false;
 
 
-        transform.LookAt(WonderSingleton<PuzzleSceneManager>.Instance.OrthoCam.transform);
+        transform.LookAt(PuzzleSceneManager.Instance.OrthoCam.transform);
         transform.Rotate(Vector3.up, 180, Space.Self);
 
-        WonderSingleton<PuzzleSceneManager>.Instance.ResetMatchCombo();
+        PuzzleSceneManager.Instance.ResetMatchCombo();
 
         if (WK_Sounds_Scene.Instance != null)
             WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.WrongSoft);
@@ -448,7 +448,7 @@ public class PuzzleElementDragger : TouchBehaviour
 
             transform.DOLocalRotate(initialLocalRotation, 0.25f);
 
-            WonderSingleton<PuzzleSceneManager>.Instance.OnIncorrectMatch();
+            PuzzleSceneManager.Instance.OnIncorrectMatch();
 
             if (WK_Sounds_Scene.Instance != null)
                 WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.PlacedIncorrectly);
@@ -467,10 +467,10 @@ public class PuzzleElementDragger : TouchBehaviour
             GetComponentInChildren<MeshCollider>().enabled = false;
 
 
-        transform.LookAt(WonderSingleton<PuzzleSceneManager>.Instance.OrthoCam.transform);
+        transform.LookAt(PuzzleSceneManager.Instance.OrthoCam.transform);
         transform.Rotate(Vector3.up, 180, Space.Self);
 
-        WonderSingleton<PuzzleSceneManager>.Instance.ResetMatchCombo();
+        PuzzleSceneManager.Instance.ResetMatchCombo();
 
         if (WK_Sounds_Scene.Instance != null)
             WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.WrongSoft);
@@ -486,7 +486,7 @@ public class PuzzleElementDragger : TouchBehaviour
 
             transform.DOLocalRotate(initialLocalRotation, 0.25f);
 
-            WonderSingleton<PuzzleSceneManager>.Instance.OnIncorrectMatch();
+            PuzzleSceneManager.Instance.OnIncorrectMatch();
 
             if (WK_Sounds_Scene.Instance != null)
                 WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.PlacedIncorrectly);
@@ -504,7 +504,7 @@ public class PuzzleElementDragger : TouchBehaviour
         if (GetComponentInChildren<MeshCollider>())
             GetComponentInChildren<MeshCollider>().enabled = false;
 
-        transform.LookAt(WonderSingleton<PuzzleSceneManager>.Instance.OrthoCam.transform);
+        transform.LookAt(PuzzleSceneManager.Instance.OrthoCam.transform);
         transform.Rotate(Vector3.up, 180, Space.Self);
 
         if (WK_Sounds_Scene.Instance != null)
@@ -520,7 +520,7 @@ public class PuzzleElementDragger : TouchBehaviour
 
             transform.DOLocalRotate(initialLocalRotation, 0.25f);
 
-            WonderSingleton<PuzzleSceneManager>.Instance.OnIncorrectMatch();
+            PuzzleSceneManager.Instance.OnIncorrectMatch();
 
             if (WK_Sounds_Scene.Instance != null)
                 WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.PlacedIncorrectly);

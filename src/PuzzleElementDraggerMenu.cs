@@ -41,7 +41,7 @@ public class PuzzleElementDraggerMenu : PuzzleElementDragger {
 
     protected override void MatchElement(Transform matchedElement)
     {
-        transform.LookAt(WonderSingleton<PuzzleSceneManager>.Instance.OrthoCam.transform);
+        transform.LookAt(PuzzleSceneManager.Instance.OrthoCam.transform);
         transform.Rotate(Vector3.up, 180, Space.Self);
 
         // Finishes any running tween on the target at once so it is in its end state before the

@@ -51,10 +51,10 @@ public class PuzzleElementDraggerRebuild : PuzzleElementDragger {
     /// </summary>
     protected override void HandleMatching(PuzzleElement[] puzzleElements)
     {
-        transform.LookAt(WonderSingleton<PuzzleSceneManager>.Instance.OrthoCam.transform);
+        transform.LookAt(PuzzleSceneManager.Instance.OrthoCam.transform);
         transform.Rotate(Vector3.up, 180, Space.Self);
 
-        WonderSingleton<PuzzleSceneManager>.Instance.AddMatchGroup(puzzleElements, puzzleElement);
+        PuzzleSceneManager.Instance.AddMatchGroup(puzzleElements, puzzleElement);
     }
 
     public void SetRebuildElementBack () {
@@ -67,7 +67,7 @@ public class PuzzleElementDraggerRebuild : PuzzleElementDragger {
 
     protected override void MatchElement(Transform matchedElement)
     {
-        transform.LookAt(WonderSingleton<PuzzleSceneManager>.Instance.OrthoCam.transform);
+        transform.LookAt(PuzzleSceneManager.Instance.OrthoCam.transform);
         transform.Rotate(Vector3.up, 180, Space.Self);
 
         matchedElement.DOComplete(false);
@@ -76,8 +76,8 @@ public class PuzzleElementDraggerRebuild : PuzzleElementDragger {
         // setup colour.
         transform.DOScale(Vector3.zero, shrinkDuration).SetEase(Ease.InBack).OnComplete(() =>
         {
-            matchedElement.GetComponentInChildren<MeshRenderer>().material = WonderSingletonLazy<PuzzleElementFactory>.Instance.BaseMaterial3D;
-            WonderSingletonLazy<PuzzleElementFactory>.Instance.SetSolidMaterial(matchedElement.gameObject, matchedElement.gameObject.GetComponent<PuzzleElement>().ElementSetup.color);
+            matchedElement.GetComponentInChildren<MeshRenderer>().material = PuzzleElementFactory.Instance.BaseMaterial3D;
+            PuzzleElementFactory.Instance.SetSolidMaterial(matchedElement.gameObject, matchedElement.gameObject.GetComponent<PuzzleElement>().ElementSetup.color);
             
             Destroy(gameObject);
         });

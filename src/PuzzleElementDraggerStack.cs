@@ -25,7 +25,7 @@ public class PuzzleElementDraggerStack : PuzzleElementDragger
                 if (_element == null)
                     continue;
 
-                if (!WonderSingleton<PuzzleSceneManager>.Instance.AreElementsEqual(_element, puzzleElement))
+                if (!PuzzleSceneManager.Instance.AreElementsEqual(_element, puzzleElement))
                     continue;
                 else
                     if (_element != null)
@@ -40,7 +40,7 @@ public class PuzzleElementDraggerStack : PuzzleElementDragger
     }
 
     protected override void MatchElement (PuzzleElement matchedElement) {
-        transform.LookAt (WonderSingleton<PuzzleSceneManager>.Instance.OrthoCam.transform);
+        transform.LookAt (PuzzleSceneManager.Instance.OrthoCam.transform);
 		transform.Rotate (Vector3.up, 180, Space.Self);
 
         // The target takes this game object over as a stacked element; this piece is not destroyed

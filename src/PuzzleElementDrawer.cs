@@ -51,15 +51,15 @@ public class PuzzleElementDrawer : MonoBehaviour
         SetupDrawer();
 
         // Removing before adding keeps a second Awake from subscribing the handler twice.
-        if (WonderSingleton<PuzzleSceneManager>.Instance.DraggingType == PuzzleSceneManager.DraggingMode.rebuild)
+        if (PuzzleSceneManager.Instance.DraggingType == PuzzleSceneManager.DraggingMode.rebuild)
         {
-            WonderSingleton<PuzzleSceneManager>.Instance.onCorrectMatch -= SpawnNextElementRebuild;
-            WonderSingleton<PuzzleSceneManager>.Instance.onCorrectMatch += SpawnNextElementRebuild;
+            PuzzleSceneManager.Instance.onCorrectMatch -= SpawnNextElementRebuild;
+            PuzzleSceneManager.Instance.onCorrectMatch += SpawnNextElementRebuild;
         }
         else
         {
-            WonderSingleton<PuzzleSceneManager>.Instance.onCorrectMatch -= SpawnNextElement;
-            WonderSingleton<PuzzleSceneManager>.Instance.onCorrectMatch += SpawnNextElement;
+            PuzzleSceneManager.Instance.onCorrectMatch -= SpawnNextElement;
+            PuzzleSceneManager.Instance.onCorrectMatch += SpawnNextElement;
         }
     }
 
@@ -105,7 +105,7 @@ public class PuzzleElementDrawer : MonoBehaviour
         // Up to five shuffles are tried; the loop stops early when random selection is off, in
         // rebuild mode, or once the first four pieces give at least two stage matches.
         for (int k = 0; k < 5; k++) {
-            if (!randomElementSelection || WonderSingleton<PuzzleSceneManager>.Instance.draggingMode == PuzzleSceneManager.DraggingMode.rebuild) { break; }
+            if (!randomElementSelection || PuzzleSceneManager.Instance.draggingMode == PuzzleSceneManager.DraggingMode.rebuild) { break; }
             storedElements.Shuffle();
 
             // With fewer than five pieces the first shuffle is kept as is, and the four-piece
@@ -117,7 +117,7 @@ public class PuzzleElementDrawer : MonoBehaviour
             // with any stage element counts, so one piece equal to two stage elements adds two.
             for (int i = 0; i < 4; i++)
                 for (int j = 0; j < stageElements.Length; j++) {
-                    if (WonderSingleton<PuzzleSceneManager>.Instance.AreElementsEqual(stageElements[j], storedElements[i]))
+                    if (PuzzleSceneManager.Instance.AreElementsEqual(stageElements[j], storedElements[i]))
                         correctCount++;
                 }
             
@@ -322,7 +322,7 @@ public class PuzzleElementDrawer : MonoBehaviour
     /// </summary>
     void SpawnElement(PuzzleElementAttachmentHelper attacher, bool thisOne)
     {
-        if (WonderSingleton<PuzzleSceneManager>.Instance.draggingMode != PuzzleSceneManager.DraggingMode.rebuild) {
+        if (PuzzleSceneManager.Instance.draggingMode != PuzzleSceneManager.DraggingMode.rebuild) {
             attacher.AttachElement(storedElements.Random(true), scalings.Random(true), rotations.Random(true));
         } else {
             attacher.AttachElement(storedElements.Dequeue(), scalings.Dequeue(), rotations.Dequeue());

@@ -225,7 +225,7 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
             UI = Instantiate(Resources.Load<UICanvasHandler>("Singletons/UICanvas"));
         LoadAchievementCanvas();
 
-        WonderSingletonLazy<LevelManager>.Instance.SetupAchievements();
+        LevelManager.Instance.SetupAchievements();
 
         perspectiveCam = GetCamera("StageCamera");
         orthoCam = GetCamera("PuzzleCamera");
@@ -255,13 +255,13 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
         // ruleset, none and rebuild use the first puzzle set, menu only fills the drawer.
         if (draggingMode == DraggingMode.stack)
         {
-            if (WonderSingletonLazy<IAPController>.Instance.IsFullVersionPurchased())
-                WonderSingletonLazy<LevelManager>.Instance.SaveCurrentChapter(SceneManager.GetActiveScene().name);
+            if (IAPController.Instance.IsFullVersionPurchased())
+                LevelManager.Instance.SaveCurrentChapter(SceneManager.GetActiveScene().name);
 
             // Stack Setup
-            Debug.Log("Getting Current Stage Value: " + WonderSingletonLazy<LevelManager>.Instance.CurrentStage);
+            Debug.Log("Getting Current Stage Value: " + LevelManager.Instance.CurrentStage);
             // Stack mode resumes from the saved stage of LevelManager instead of starting at zero.
-            currentStage = WonderSingletonLazy<LevelManager>.Instance.CurrentStage;
+            currentStage = LevelManager.Instance.CurrentStage;
 
             StartMatchingRoutine();
             StartStageGenerating(true);
@@ -285,8 +285,8 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
         }
         else if (draggingMode == DraggingMode.rebuild)
         {
-            if (WonderSingletonLazy<IAPController>.Instance.IsFullVersionPurchased())
-                WonderSingletonLazy<LevelManager>.Instance.SaveCurrentChapter(SceneManager.GetActiveScene().name);
+            if (IAPController.Instance.IsFullVersionPurchased())
+                LevelManager.Instance.SaveCurrentChapter(SceneManager.GetActiveScene().name);
 
             currentStage = 0;
             foreach (PuzzleSet set in puzzleSets)
@@ -435,7 +435,7 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
                         // Progress is saved with the already incremented stage, so a reload
                         // resumes at the next stage rather than replaying the finished one.
                         currentStage++;
-                        WonderSingletonLazy<LevelManager>.Instance.UpdateProgress(SceneManager.GetActiveScene().name, currentStage);
+                        LevelManager.Instance.UpdateProgress(SceneManager.GetActiveScene().name, currentStage);
 
                         // stageCount comes from the ruleset in SetupStage; with 3 stages,
                         // finishing stage index 2 makes currentStage 3 and ends the chapter.
@@ -485,30 +485,30 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
         switch (matchComboCount)
         {
             case 1:
-                if (WonderSingleton<WK_Sounds_Scene>.Instance != null)
-                    WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing01);
+                if (WK_Sounds_Scene.Instance != null)
+                    WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing01);
                 break;
 
             case 2:
-                if (WonderSingleton<WK_Sounds_Scene>.Instance != null)
-                    WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing02);
+                if (WK_Sounds_Scene.Instance != null)
+                    WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing02);
                 break;
 
             case 3:
-                if (WonderSingleton<WK_Sounds_Scene>.Instance != null)
-                    WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing03);
+                if (WK_Sounds_Scene.Instance != null)
+                    WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing03);
                 break;
 
             case 4:
-                if (WonderSingleton<WK_Sounds_Scene>.Instance != null)
-                    WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing04);
+                if (WK_Sounds_Scene.Instance != null)
+                    WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing04);
                 break;
 
             default:
                 // Clamping keeps the counter from overflowing during long streaks.
                 matchComboCount = 5;
-                if (WonderSingleton<WK_Sounds_Scene>.Instance != null)
-                    WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing05);
+                if (WK_Sounds_Scene.Instance != null)
+                    WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing05);
                 break;
         }
     }
@@ -617,8 +617,8 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
 
                         OnCorrectRebuildMatch(matchGroups[0].dragObject);
 
-                        if (WonderSingleton<WK_Sounds_Scene>.Instance != null)
-                            WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing05);
+                        if (WK_Sounds_Scene.Instance != null)
+                            WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing05);
                         matchGroups.Dequeue();
                         matched = true;
                         break;
@@ -653,7 +653,7 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
             if (currentMiniStageIndex >= allMiniStagesCount)
             {
                 currentStage++;
-                WonderSingletonLazy<LevelManager>.Instance.UpdateProgress(SceneManager.GetActiveScene().name, currentStage);
+                LevelManager.Instance.UpdateProgress(SceneManager.GetActiveScene().name, currentStage);
                 DOVirtual.DelayedCall(0.25f, () => { FinishChapter_Seq(); }, true);
                 StopRebuildMatching();
             }
@@ -673,7 +673,7 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
         onCorrectMatch(element);
 
         currentStage++;
-        WonderSingletonLazy<LevelManager>.Instance.UpdateProgress(SceneManager.GetActiveScene().name, currentStage);
+        LevelManager.Instance.UpdateProgress(SceneManager.GetActiveScene().name, currentStage);
         FinishChapter_Seq();
     }
 
@@ -914,10 +914,10 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
             }
 
             if (draggingMode == DraggingMode.rebuild)
-                if (WonderSingleton<WK_Sounds_Scene>.Instance != null)
-                    WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.ChapterFinish);
+                if (WK_Sounds_Scene.Instance != null)
+                    WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.ChapterFinish);
 
-            WonderSingletonLazy<LevelManager>.Instance.SetCurrentAsOnceFinished(SceneManager.GetActiveScene().name);
+            LevelManager.Instance.SetCurrentAsOnceFinished(SceneManager.GetActiveScene().name);
 
             if (wellDoneConfetti != null)
                 wellDoneConfetti.GetComponent<ParticleSystem>().Emit(1500);
@@ -930,8 +930,8 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
                 if(shadowPlane != null)
                     shadowPlane.transform.SetParent(puzzleTemplateParent, true);
                 puzzleTemplateParent.DOKill();
-                DOVirtual.DelayedCall(0.25f, () => { if (WonderSingleton<WK_Sounds_Scene>.Instance != null) WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.SoftRise); });
-                puzzleTemplateParent.transform.DOMoveY(-4, 1f * timeMult).SetEase(Ease.InBack).OnComplete(() => { WonderSingletonLazy<LevelManager>.Instance.AutoLoadNextChapter(SceneManager.GetActiveScene().name); }); });
+                DOVirtual.DelayedCall(0.25f, () => { if (WK_Sounds_Scene.Instance != null) WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.SoftRise); });
+                puzzleTemplateParent.transform.DOMoveY(-4, 1f * timeMult).SetEase(Ease.InBack).OnComplete(() => { LevelManager.Instance.AutoLoadNextChapter(SceneManager.GetActiveScene().name); }); });
         }
     }
 
@@ -978,7 +978,7 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
                 ResetStageTransforms();
                 // From() makes the stage fly in from x = 10 to its reset position.
                 puzzleTemplateParent.transform.DOMoveX(10, delay * timeMult).From().SetEase(Ease.OutBack, 0.975f);
-                DOVirtual.DelayedCall(0.2f * timeMult, () => { if (WonderSingleton<WK_Sounds_Scene>.Instance != null) WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.NextStage); });
+                DOVirtual.DelayedCall(0.2f * timeMult, () => { if (WK_Sounds_Scene.Instance != null) WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.NextStage); });
 
                 // The condition re-checks rebuild although this branch already excludes it;
                 // turnable stages spin as a whole, fixed ones spin each element.
@@ -1097,7 +1097,7 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
             // The gift is made only when the achievement is due at this moment.
             if (!puzzleTemplateParent.GetComponentInChildren<StageAchievement>().Fired() && type == puzzleTemplateParent.GetComponentInChildren<StageAchievement>().AType)
             {
-                GameObject content = WonderSingletonLazy<PuzzleElementFactory>.Instance.GetElement(puzzleTemplateParent.GetComponentInChildren<StageAchievement>().ElementToGift, true);
+                GameObject content = PuzzleElementFactory.Instance.GetElement(puzzleTemplateParent.GetComponentInChildren<StageAchievement>().ElementToGift, true);
                 if (type == StageAchievement.Type.BeforeStageStarts)
                 {
                     if (type == puzzleTemplateParent.GetComponentInChildren<StageAchievement>().AType)
@@ -1169,8 +1169,8 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
         float timeMult = 1;
         float delay = 0;
 
-        if (WonderSingleton<WK_Sounds_Scene>.Instance != null)
-            WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.StarPlopp);
+        if (WK_Sounds_Scene.Instance != null)
+            WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.StarPlopp);
     }
 
     #endregion
@@ -1205,23 +1205,23 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
         switch (answer)
         {
             case 1:
-                if (WonderSingleton<WK_Sounds_Scene>.Instance != null)
-                    WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing01);
+                if (WK_Sounds_Scene.Instance != null)
+                    WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing01);
                 break;
 
             case 2:
-                if (WonderSingleton<WK_Sounds_Scene>.Instance != null)
-                    WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing02);
+                if (WK_Sounds_Scene.Instance != null)
+                    WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing02);
                 break;
 
             case 3:
-                if (WonderSingleton<WK_Sounds_Scene>.Instance != null)
-                    WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing03);
+                if (WK_Sounds_Scene.Instance != null)
+                    WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing03);
                 break;
 
             case 4:
-                if (WonderSingleton<WK_Sounds_Scene>.Instance != null)
-                    WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing04);
+                if (WK_Sounds_Scene.Instance != null)
+                    WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing04);
                 break;
         }
 
@@ -1245,8 +1245,8 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
                 shadowPlane.transform.SetParent(puzzleTemplateParent, true);
             ClearDraggingElements();
             puzzleTemplateParent.DOKill();
-            DOVirtual.DelayedCall(0.25f, () => { if (WonderSingleton<WK_Sounds_Scene>.Instance != null) WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.SoftRise); });
-            puzzleTemplateParent.transform.DOMoveY(-4, 1f * timeMult).SetEase(Ease.InBack).OnComplete(() => { WonderSingletonLazy<LevelManager>.Instance.BackToLevelSelection(); });
+            DOVirtual.DelayedCall(0.25f, () => { if (WK_Sounds_Scene.Instance != null) WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.SoftRise); });
+            puzzleTemplateParent.transform.DOMoveY(-4, 1f * timeMult).SetEase(Ease.InBack).OnComplete(() => { LevelManager.Instance.BackToLevelSelection(); });
         }
     }
 
@@ -1302,9 +1302,9 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
         {
             SetupCurrentMiniStageData(currentMiniStageIndex);
 
-            DOVirtual.DelayedCall(0.25f, () => { if (WonderSingleton<WK_Sounds_Scene>.Instance != null) WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.Click); });
-            DOVirtual.DelayedCall(0.25f + 0.28f, () => { if (WonderSingleton<WK_Sounds_Scene>.Instance != null) WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.Click); });
-            DOVirtual.DelayedCall(0.25f + 0.43f, () => { if (WonderSingleton<WK_Sounds_Scene>.Instance != null) WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.Click); });
+            DOVirtual.DelayedCall(0.25f, () => { if (WK_Sounds_Scene.Instance != null) WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.Click); });
+            DOVirtual.DelayedCall(0.25f + 0.28f, () => { if (WK_Sounds_Scene.Instance != null) WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.Click); });
+            DOVirtual.DelayedCall(0.25f + 0.43f, () => { if (WK_Sounds_Scene.Instance != null) WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.Click); });
 
             foreach (GameObject g in currentRebuildObjects)
             {

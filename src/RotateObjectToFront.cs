@@ -7,7 +7,7 @@ public class RotateObjectToFront : OnTap_Anim
 {
     protected override void ActionOnTap()
     {
-        if (WonderSingleton<PuzzleSceneManager>.Instance != null)
-            WonderSingleton<PuzzleSceneManager>.Instance.RotStageToTappedElement(gameObject.transform);
+        if (PuzzleSceneManager.Instance != null)
+            PuzzleSceneManager.Instance.RotStageToTappedElement(gameObject.transform);
     }
 }

@@ -23,7 +23,7 @@ public class StageGenerator : MonoBehaviour
     public void DeployObjects(PuzzleElementSetup[] stageElements, PuzzleElementSetup[] dragElements, bool allowWalls, bool wallsForced, int elementsLeft, int matchCount, bool upsideDown, ChapterButtonsType gameType)
     {
         ClearStage();
-        PuzzleSceneManager manager = WonderSingleton<PuzzleSceneManager>.Instance;
+        PuzzleSceneManager manager = PuzzleSceneManager.Instance;
         Transform parent = manager.PuzzleTemplateParent;
         stage = Instantiate(stagePrefab, parent.position, parent.rotation);
         StageCompoProperties props = stage.GetComponent<StageCompoProperties>();
@@ -45,7 +45,7 @@ public class StageGenerator : MonoBehaviour
         List<GameObject> casual = new List<GameObject>();
         foreach (PuzzleElementSetup setup in stageElements)
         {
-            GameObject piece = WonderSingletonLazy<PuzzleElementFactory>.Instance.GetElement(setup, true);
+            GameObject piece = PuzzleElementFactory.Instance.GetElement(setup, true);
             PuzzleElement element = piece.GetComponent<PuzzleElement>();
             element.isTemplate = true;
             element.MatchCount = matchCount;

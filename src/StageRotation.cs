@@ -42,8 +42,8 @@ public class StageRotation : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
 
     public void Start()
     {
-        if (WonderSingleton<PuzzleSceneManager>.Instance != null)
-            rotatableObject = WonderSingleton<PuzzleSceneManager>.Instance.PuzzleTemplateParent;
+        if (PuzzleSceneManager.Instance != null)
+            rotatableObject = PuzzleSceneManager.Instance.PuzzleTemplateParent;
 
         autoRotParent = new GameObject("Stage Auto Rot Parent");
         autoRotParent.transform.position = Vector3.zero;
@@ -52,7 +52,7 @@ public class StageRotation : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
 
     public void SetRotMetricAppearance()
     {
-        if (WonderSingleton<PuzzleSceneManager>.Instance.StageTurnable)
+        if (PuzzleSceneManager.Instance.StageTurnable)
             ShowRotMetric();
         else
             HideRotMetric();
@@ -108,7 +108,7 @@ public class StageRotation : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
         // are nonzero whatever the turnable state.
         if ((tappedObject.position.x != 0 && tappedObject.position.z != 0)
             || ((tappedObject.position.x != 0 || tappedObject.position.z != 0)
-            && WonderSingleton<PuzzleSceneManager>.Instance != null && WonderSingleton<PuzzleSceneManager>.Instance.StageTurnable))
+            && PuzzleSceneManager.Instance != null && PuzzleSceneManager.Instance.StageTurnable))
         {
             Vector3 stagePos = tappedObject.position.normalized;
             stagePos.y = 0;
@@ -162,7 +162,7 @@ public class StageRotation : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
 
     public void OnBeginDrag(PointerEventData eventData)
     {
-        if (WonderSingleton<PuzzleSceneManager>.Instance != null && WonderSingleton<PuzzleSceneManager>.Instance.StageTurnable)
+        if (PuzzleSceneManager.Instance != null && PuzzleSceneManager.Instance.StageTurnable)
         {
             StopDecellerate();
         }
@@ -170,8 +170,8 @@ public class StageRotation : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
 
     public void OnDrag(PointerEventData eventData)
     {
-        if (WonderSingleton<PuzzleSceneManager>.Instance != null && WonderSingleton<PuzzleSceneManager>.Instance.StageTurnable 
-            && !WonderSingleton<PuzzleSceneManager>.Instance.ElementsAreDragged)
+        if (PuzzleSceneManager.Instance != null && PuzzleSceneManager.Instance.StageTurnable 
+            && !PuzzleSceneManager.Instance.ElementsAreDragged)
         {
             StopAutoRot();
             rotatableObject.Rotate(Vector3.up * -eventData.delta.x * rotationSpeed);
@@ -198,7 +198,7 @@ public class StageRotation : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
     public void OnPointerUp(PointerEventData eventData)
     {
         // decellerate
-        if (!WonderSingleton<PuzzleSceneManager>.Instance.ElementsAreDragged && dragVals.Count > 0)
+        if (!PuzzleSceneManager.Instance.ElementsAreDragged && dragVals.Count > 0)
         {
             float val = 0;
             foreach (float v in dragVals)

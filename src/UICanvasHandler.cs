@@ -51,6 +51,6 @@ public class UICanvasHandler : MonoBehaviour
     public void ForceBackToMenu()
     {
         backButton.transform.DOMoveX(animDistance, time).SetEase(Ease.InBack, dampingFactor);
-        WonderSingleton<PuzzleSceneManager>.Instance.ExitChapter();
+        PuzzleSceneManager.Instance.ExitChapter();
     }
 }
