@@ -46,7 +46,7 @@ public class ChapterLoadManager : MonoBehaviour
     private void Start()
     {
         StartCoroutine(CacheAllButtons());
-        WonderSingletonLazy<IAPController>.Instance.OnPurchaseOrRestoreSucceeded += UnlockChapterButtons;
+        IAPController.Instance.OnPurchaseOrRestoreSucceeded += UnlockChapterButtons;
     }
 
     private void OnApplicationQuit() { applicationQuitting = true; }
@@ -57,7 +57,7 @@ public class ChapterLoadManager : MonoBehaviour
     private void OnDestroy()
     {
         if (applicationQuitting) { return; }
-        WonderSingletonLazy<IAPController>.Instance.OnPurchaseOrRestoreSucceeded -= UnlockChapterButtons;
+        IAPController.Instance.OnPurchaseOrRestoreSucceeded -= UnlockChapterButtons;
     }
     /// <summary>
     /// Runs after a purchase or restore. The forms, colors and numbers groups unlock with the logic
@@ -67,13 +67,13 @@ public class ChapterLoadManager : MonoBehaviour
     void UnlockChapterButtons()
     {
         List<GameObject> chapterButtons = new List<GameObject>();
-        if (cachedCBSForms != null && (WonderSingletonLazy<IAPController>.Instance.IsLogicVersionPurchased() || WonderSingletonLazy<IAPController>.Instance.IsFullVersionPurchased())) 
+        if (cachedCBSForms != null && (IAPController.Instance.IsLogicVersionPurchased() || IAPController.Instance.IsFullVersionPurchased())) 
         { chapterButtons.AddRange(cachedCBSForms); }
-        if (cachedCBSColors != null && (WonderSingletonLazy<IAPController>.Instance.IsLogicVersionPurchased() || WonderSingletonLazy<IAPController>.Instance.IsFullVersionPurchased())) 
+        if (cachedCBSColors != null && (IAPController.Instance.IsLogicVersionPurchased() || IAPController.Instance.IsFullVersionPurchased())) 
         { chapterButtons.AddRange(cachedCBSColors); }
-        if (cachedCBSNumbers != null && (WonderSingletonLazy<IAPController>.Instance.IsLogicVersionPurchased() || WonderSingletonLazy<IAPController>.Instance.IsFullVersionPurchased())) 
+        if (cachedCBSNumbers != null && (IAPController.Instance.IsLogicVersionPurchased() || IAPController.Instance.IsFullVersionPurchased())) 
         { chapterButtons.AddRange(cachedCBSNumbers); }
-        if (cachedCBSRebuild != null && (WonderSingletonLazy<IAPController>.Instance.IsRecreationVersionPurchased() || WonderSingletonLazy<IAPController>.Instance.IsFullVersionPurchased())) 
+        if (cachedCBSRebuild != null && (IAPController.Instance.IsRecreationVersionPurchased() || IAPController.Instance.IsFullVersionPurchased())) 
         { chapterButtons.AddRange(cachedCBSRebuild); }
         foreach (GameObject cb in chapterButtons) { cb.GetComponent<ChapterContent>().UnlockButton(); }
     }
@@ -93,11 +93,11 @@ public class ChapterLoadManager : MonoBehaviour
             stagecounts.Add(_ch.stagesCount);
             if (_ch.fullVersionOnly)
             {
-                WonderSingletonLazy<LevelManager>.Instance.AddLockedChapter(_ch.name);
+                LevelManager.Instance.AddLockedChapter(_ch.name);
             }
         }
-        WonderSingletonLazy<LevelManager>.Instance.AllChaptersInOrder = allchaptersinorder.ToArray();
-        WonderSingletonLazy<LevelManager>.Instance.MaxStageCounts = stagecounts.ToArray();
+        LevelManager.Instance.AllChaptersInOrder = allchaptersinorder.ToArray();
+        LevelManager.Instance.MaxStageCounts = stagecounts.ToArray();
     }
 
     IEnumerator CacheAllButtons()
@@ -354,7 +354,7 @@ public class ChapterLoadManager : MonoBehaviour
     {
         // Free chapters and any full-version purchase return true before the per-chapter saved
         // flag is read.
-        if(!fullVersionOnly || WonderSingletonLazy<IAPController>.Instance.IsFullVersionPurchased()) { return true; } // if full version purchase unlock all
+        if(!fullVersionOnly || IAPController.Instance.IsFullVersionPurchased()) { return true; } // if full version purchase unlock all
         int paid = PlayerPrefs.GetInt(_chapterName + "_paid");
         if (paid == 1) { return true; } else { return false; }
     }

@@ -13,8 +13,8 @@ public static class ChildProtectionSettings {
         /// Both links are built once, when the class is first touched, so the webcall parameters
         /// are read at that moment and never refreshed.
         /// </summary>
-        public static string CHILP_PROTECTION_REMOTE_CONTROLLER_LINK = APP_CONFIG_BASE_LINK + "/childprotection/childprotection-config_YOUR_APP_ID.json" + WonderSingletonLazy<WK_Helper>.Instance.GetRemoteWebcallParameters();
-        public static string CHILP_PROTECTION_REMOTE_CONTROLLER_LINK_DEFAULT = APP_CONFIG_BASE_LINK + "/childprotection/childprotection-config.json" + WonderSingletonLazy<WK_Helper>.Instance.GetRemoteWebcallParameters();
+        public static string CHILP_PROTECTION_REMOTE_CONTROLLER_LINK = APP_CONFIG_BASE_LINK + "/childprotection/childprotection-config_YOUR_APP_ID.json" + WK_Helper.Instance.GetRemoteWebcallParameters();
+        public static string CHILP_PROTECTION_REMOTE_CONTROLLER_LINK_DEFAULT = APP_CONFIG_BASE_LINK + "/childprotection/childprotection-config.json" + WK_Helper.Instance.GetRemoteWebcallParameters();
 
     // REMOTE KEYS
     private static string CP_REMOTE = "CP_REMOTE";
@@ -37,11 +37,11 @@ public static class ChildProtectionSettings {
     public static IEnumerator Init() {
         WWW response = new WWW(CHILP_PROTECTION_REMOTE_CONTROLLER_LINK);
         yield return response;
-        if (WonderSingletonLazy<WK_Helper>.Instance.ReceivedResponseError(response)) {
+        if (WK_Helper.Instance.ReceivedResponseError(response)) {
             response = new WWW(CHILP_PROTECTION_REMOTE_CONTROLLER_LINK_DEFAULT);
             yield return response;
         }
-        if (!WonderSingletonLazy<WK_Helper>.Instance.ReceivedResponseError(response)) {
+        if (!WK_Helper.Instance.ReceivedResponseError(response)) {
             // A key missing from the JSON yields an empty Value, which is stored as is and so
             // counts as neither "no" nor "multi" nor "birth".
             JSONNode jsonData = JSON.Parse(response.text);

@@ -17,12 +17,12 @@ public class LevelSelectionButton : MonoBehaviour
 
     private void Start()
     {
-        iapLockGameobject.SetActive(fullVersionOnly && !WonderSingletonLazy<IAPController>.Instance.IsFullVersionPurchased());
+        iapLockGameobject.SetActive(fullVersionOnly && !IAPController.Instance.IsFullVersionPurchased());
 
         // Subscribes only while locked; an unlocked button never needs to react to purchases.
         if(iapLockGameobject.activeSelf)
         {
-            WonderSingletonLazy<IAPController>.Instance.OnPurchaseOrRestoreSucceeded += UpdateButton;
+            IAPController.Instance.OnPurchaseOrRestoreSucceeded += UpdateButton;
         }
     }
 
@@ -35,26 +35,26 @@ public class LevelSelectionButton : MonoBehaviour
         }
         // Unsubscribes even when Start never subscribed, since removing a handler that was never
         // added is harmless.
-        WonderSingletonLazy<IAPController>.Instance.OnPurchaseOrRestoreSucceeded -= UpdateButton;
+        IAPController.Instance.OnPurchaseOrRestoreSucceeded -= UpdateButton;
     }
 
     private void UpdateButton()
     {
-        iapLockGameobject.SetActive(fullVersionOnly && !WonderSingletonLazy<IAPController>.Instance.IsFullVersionPurchased());
+        iapLockGameobject.SetActive(fullVersionOnly && !IAPController.Instance.IsFullVersionPurchased());
     }
 
     public void OnClick()
     {
-        if(WonderSingleton<WK_Sounds_Menu>.Instance != null)
+        if(WK_Sounds_Menu.Instance != null)
         {
-            WonderSingleton<WK_Sounds_Menu>.Instance.Play(WK_Sounds_Menu.Menu.LevelClick);
+            WK_Sounds_Menu.Instance.Play(WK_Sounds_Menu.Menu.LevelClick);
         }
 
         // The lock object's visibility doubles as the locked state, so the paywall opens only for
         // locked levels.
         if(iapLockGameobject.activeSelf)
         {
-            WonderSingleton<PaywallManager>.Instance.Show(PuzzlePurchases.fullversionSale, default(PaywallViewSetup.ViewSetupVO), false, false);
+            PaywallManager.Instance.Show(PuzzlePurchases.fullversionSale, default(PaywallViewSetup.ViewSetupVO), false, false);
         }
     }
 

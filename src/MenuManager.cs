@@ -141,7 +141,7 @@ public class MenuManager : WonderSingleton<MenuManager>
 
     protected override void AwakeSingleton()
     {
-        TextLocalization.LoadLanguage(WonderSingletonLazy<WK_Helper>.Instance.GetLanguage());
+        TextLocalization.LoadLanguage(WK_Helper.Instance.GetLanguage());
     }
 
     // Use this for initialization
@@ -154,8 +154,8 @@ public class MenuManager : WonderSingleton<MenuManager>
         WKParentalGate.onShow += EnabledBlur;
         WKParentalGate.onHide += DisableBlur;
 
-        WonderSingleton<PaywallManager>.Instance.OnShow += EnabledBlur;
-        WonderSingleton<PaywallManager>.Instance.OnHide += DisableBlur;
+        PaywallManager.Instance.OnShow += EnabledBlur;
+        PaywallManager.Instance.OnHide += DisableBlur;
 
         // On the very first launch the more-apps load waits 4 s instead of 1 s. The title screen
         // also keeps the button hidden on that launch, because IsLaunchedTheFirstTime is cleared
@@ -166,15 +166,15 @@ public class MenuManager : WonderSingleton<MenuManager>
             DOVirtual.DelayedCall(1f, moreAppsButton.Load, false);
 
         buyFullVersion.GetComponentInChildren<Text>().text = TextLocalization.GetText("iap.button.unlock");
-        WonderSingletonLazy<IAPController>.Instance.OnPurchaseOrRestoreSucceeded += DisableBuyButton;
+        IAPController.Instance.OnPurchaseOrRestoreSucceeded += DisableBuyButton;
 
         shadowPlane.SetActive(false);
 
         // The flag is cleared as soon as it is read, so only the first menu load after a game
         // opens straight on the Play screen.
-        if (WonderSingletonLazy<LevelManager>.Instance.ComingFromGame)
+        if (LevelManager.Instance.ComingFromGame)
         {
-            WonderSingletonLazy<LevelManager>.Instance.ComingFromGame = false;
+            LevelManager.Instance.ComingFromGame = false;
             StartWithPlayScreen();
         }
         else
@@ -198,9 +198,9 @@ public class MenuManager : WonderSingleton<MenuManager>
 
         ToTitleScreen();
         DOVirtual.DelayedCall(1f, () => {
-            if (WonderSingleton<WK_Sounds_Scene>.Instance != null)
+            if (WK_Sounds_Scene.Instance != null)
             {
-                WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.ChapterFinish);
+                WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.ChapterFinish);
             }
         });
     }
@@ -209,7 +209,7 @@ public class MenuManager : WonderSingleton<MenuManager>
     {
         // The paywall opens only when IAP is initialised. Otherwise the request is dropped
         // silently for this scene load.
-        if (WonderSingletonLazy<LevelManager>.Instance.showPaywallAtSceneStart && WonderSingletonLazy<IAPController>.Instance.IsInitialized())
+        if (LevelManager.Instance.showPaywallAtSceneStart && IAPController.Instance.IsInitialized())
             paywall.Show(PuzzlePurchases.fullversionSale, new PaywallViewSetup.ViewSetupVO());
 
         StartCoroutine(StartWithPlayScreenRoutine());
@@ -221,8 +221,8 @@ public class MenuManager : WonderSingleton<MenuManager>
 
         yield return new WaitForEndOfFrame();
 
-        if (WonderSingleton<WK_Sounds_Menu>.Instance != null)
-            WonderSingleton<WK_Sounds_Menu>.Instance.Play(WK_Sounds_Menu.Menu.ToPlayButton);
+        if (WK_Sounds_Menu.Instance != null)
+            WK_Sounds_Menu.Instance.Play(WK_Sounds_Menu.Menu.ToPlayButton);
 
         ToPlayScreen();
     }
@@ -279,7 +279,7 @@ public class MenuManager : WonderSingleton<MenuManager>
 
                     // The play button's world position is converted to screen space and back
                     // through the same ortho camera, and the result becomes the hint target.
-                    Vector3 targetWorldPos = WonderSingleton<PuzzleSceneManager>.Instance.OrthoCam.ScreenToWorldPoint(WonderSingleton<PuzzleSceneManager>.Instance.OrthoCam.WorldToScreenPoint(playButton.transform.position));
+                    Vector3 targetWorldPos = PuzzleSceneManager.Instance.OrthoCam.ScreenToWorldPoint(PuzzleSceneManager.Instance.OrthoCam.WorldToScreenPoint(playButton.transform.position));
                     // Pulls the hint one unit toward the camera so it draws in front of the stage.
                     // The start position then takes the same z, so the hint moves only in x/y.
                     targetWorldPos.z -= 1f;
@@ -351,7 +351,7 @@ public class MenuManager : WonderSingleton<MenuManager>
         if (applicationQuitting)
             return;
 
-        WonderSingletonLazy<IAPController>.Instance.OnPurchaseOrRestoreSucceeded -= DisableBuyButton;
+        IAPController.Instance.OnPurchaseOrRestoreSucceeded -= DisableBuyButton;
         WKParentalGate.onShow -= EnabledBlur;
         WKParentalGate.onHide -= DisableBlur;
     }
@@ -406,8 +406,8 @@ public class MenuManager : WonderSingleton<MenuManager>
             {
                 playButton.GetComponent<RebuildElementStartPlaying>().TransToTitleScreen();
                 DOVirtual.DelayedCall(0.26f, () => {
-                    if (WonderSingleton<WK_Sounds_Menu>.Instance != null)
-                        WonderSingleton<WK_Sounds_Menu>.Instance.Play(WK_Sounds_Menu.Menu.ToTitleButton);
+                    if (WK_Sounds_Menu.Instance != null)
+                        WK_Sounds_Menu.Instance.Play(WK_Sounds_Menu.Menu.ToTitleButton);
                 });
             }
 
@@ -464,8 +464,8 @@ public class MenuManager : WonderSingleton<MenuManager>
 
             DOVirtual.DelayedCall(0.28f, () => {
 
-                if (WonderSingleton<WK_Sounds_Menu>.Instance != null)
-                    WonderSingleton<WK_Sounds_Menu>.Instance.Play(WK_Sounds_Menu.Menu.ToPlayButton);
+                if (WK_Sounds_Menu.Instance != null)
+                    WK_Sounds_Menu.Instance.Play(WK_Sounds_Menu.Menu.ToPlayButton);
 
             });
 
@@ -553,7 +553,7 @@ public class MenuManager : WonderSingleton<MenuManager>
 
             // The unlock button shows only while the full version is unbought and IAP is ready.
             // With IAP uninitialised a purchase could not start.
-            if (!WonderSingletonLazy<IAPController>.Instance.IsFullVersionPurchased() && WonderSingletonLazy<IAPController>.Instance.IsInitialized())
+            if (!IAPController.Instance.IsFullVersionPurchased() && IAPController.Instance.IsInitialized())
             {
                 ActivateElement(buyFullVersion);
                 buyFullVersion.transform.DOMoveY(-6f, 1f * timeMult).From().SetEase(Ease.OutQuint).SetDelay(0.5f + extraStart).OnComplete(() =>
@@ -617,7 +617,7 @@ public class MenuManager : WonderSingleton<MenuManager>
                     }
                 });
 
-                if (!WonderSingletonLazy<IAPController>.Instance.IsFullVersionPurchased())
+                if (!IAPController.Instance.IsFullVersionPurchased())
                 {
                     buyFullVersion.transform.DOMoveY(-6f, 1f * timeMult).SetEase(Ease.InQuint).SetDelay(0f).OnComplete(() =>
                     {
@@ -659,8 +659,8 @@ public class MenuManager : WonderSingleton<MenuManager>
             float timeMult = 1f;
             float extraStart = 0.0f;
 
-            if (WonderSingleton<WK_Sounds_Scene>.Instance != null)
-                WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing05);
+            if (WK_Sounds_Scene.Instance != null)
+                WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing05);
 
             shadowPlane.transform.DOMoveY(-3f, 0.25f * timeMult).SetEase(Ease.InQuint);
 
@@ -688,8 +688,8 @@ public class MenuManager : WonderSingleton<MenuManager>
             {
                 DOVirtual.DelayedCall(0.25f, () =>
                 {
-                    if (WonderSingleton<WK_Sounds_Menu>.Instance != null)
-                        WonderSingleton<WK_Sounds_Menu>.Instance.Play(WK_Sounds_Menu.Menu.FoldOpen);
+                    if (WK_Sounds_Menu.Instance != null)
+                        WK_Sounds_Menu.Instance.Play(WK_Sounds_Menu.Menu.FoldOpen);
                 });
             }).OnComplete(() =>
             {
@@ -738,8 +738,8 @@ public class MenuManager : WonderSingleton<MenuManager>
     {
         if (InteractionGate())
         {
-            if (WonderSingleton<WK_Sounds_Scene>.Instance != null)
-                WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.SoftRise);
+            if (WK_Sounds_Scene.Instance != null)
+                WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.SoftRise);
 
             KillParentTweens();
 
@@ -791,8 +791,8 @@ public class MenuManager : WonderSingleton<MenuManager>
     {
         if (InteractionGate())
         {
-            if (WonderSingleton<WK_Sounds_Scene>.Instance != null)
-                WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.CasualStageDone);
+            if (WK_Sounds_Scene.Instance != null)
+                WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.CasualStageDone);
 
             KillParentTweens();
 
@@ -839,8 +839,8 @@ public class MenuManager : WonderSingleton<MenuManager>
         dragParent.GetComponent<PuzzleElementDrawer>().StopSpawnRoutine();
 
         // Sound
-        if (WonderSingleton<WK_Sounds_Scene>.Instance != null)
-            WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.SoftDoneTwo);
+        if (WK_Sounds_Scene.Instance != null)
+            WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.SoftDoneTwo);
 
         playButton.transform.DOLocalMoveY(0.8f, 0.25f);
         playButton.transform.DOScale(playButton.transform.localScale * 1.3f, 0.25f).SetEase(Ease.OutBack);
@@ -858,8 +858,8 @@ public class MenuManager : WonderSingleton<MenuManager>
                 StartGame();
             }).OnStart(() =>
             {
-                if (WonderSingleton<WK_Sounds_Scene>.Instance != null)
-                    WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.SoftDone);
+                if (WK_Sounds_Scene.Instance != null)
+                    WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.SoftDone);
             });
         });
     }
@@ -881,7 +881,7 @@ public class MenuManager : WonderSingleton<MenuManager>
             DeActivateElement(stageParent);
             DeActivateElement(shadowPlane);
 
-            WonderSingletonLazy<LevelManager>.Instance.LoadChapterPerParentButton(_chapterName, _currentStage);
+            LevelManager.Instance.LoadChapterPerParentButton(_chapterName, _currentStage);
         });
 
     }
@@ -1056,7 +1056,7 @@ public class MenuManager : WonderSingleton<MenuManager>
     {
         // The overlay is registered only when Show accepts the request. The OnHide handler then
         // clears it and unsubscribes itself.
-        if (InteractionGate() && WonderSingletonLazy<IAPController>.Instance.IsInitialized())
+        if (InteractionGate() && IAPController.Instance.IsInitialized())
         {
             if (!paywall.Show(PuzzlePurchases.fullversionSale, new PaywallViewSetup.ViewSetupVO()))
             {
@@ -1139,7 +1139,7 @@ public class MenuManager : WonderSingleton<MenuManager>
 
         // Back is left to the paywall or the parental gate while either is shown, so it never
         // changes the menu screen beneath them.
-        if (WonderSingleton<PaywallManager>.Instance.Visible || WKParentalGate.Instance != null)
+        if (PaywallManager.Instance.Visible || WKParentalGate.Instance != null)
         {
             return;
         }
@@ -1324,34 +1324,34 @@ public class MenuManager : WonderSingleton<MenuManager>
         {
             case 1:
                 dragObject_01 = _dragObject;
-                WonderSingletonLazy<PuzzleElementFactory>.Instance.SetChapterSprites(_dragObject, ChapterButtonsType.forms, spriteScale, spriteParentNewYPos);
+                PuzzleElementFactory.Instance.SetChapterSprites(_dragObject, ChapterButtonsType.forms, spriteScale, spriteParentNewYPos);
 
                 dragObject_01.GetComponent<MenuDraggerInfo>().Type = ChapterButtonsType.forms;
-                WonderSingletonLazy<PuzzleElementFactory>.Instance.SetSolidMaterial(dragObject_01, PuzzleElementSetup.ElementColor.blue);
+                PuzzleElementFactory.Instance.SetSolidMaterial(dragObject_01, PuzzleElementSetup.ElementColor.blue);
                 break;
 
             case 2:
                 dragObject_02 = _dragObject;
-                WonderSingletonLazy<PuzzleElementFactory>.Instance.SetChapterSprites(_dragObject, ChapterButtonsType.colors, spriteScale, spriteParentNewYPos);
+                PuzzleElementFactory.Instance.SetChapterSprites(_dragObject, ChapterButtonsType.colors, spriteScale, spriteParentNewYPos);
 
                 dragObject_02.GetComponent<MenuDraggerInfo>().Type = ChapterButtonsType.colors;
-                WonderSingletonLazy<PuzzleElementFactory>.Instance.SetSolidMaterial(dragObject_02, PuzzleElementSetup.ElementColor.orange);
+                PuzzleElementFactory.Instance.SetSolidMaterial(dragObject_02, PuzzleElementSetup.ElementColor.orange);
                 break;
 
             case 3:
                 dragObject_03 = _dragObject;
-                WonderSingletonLazy<PuzzleElementFactory>.Instance.SetChapterSprites(_dragObject, ChapterButtonsType.numbers, spriteScale, spriteParentNewYPos);
+                PuzzleElementFactory.Instance.SetChapterSprites(_dragObject, ChapterButtonsType.numbers, spriteScale, spriteParentNewYPos);
 
                 dragObject_03.GetComponent<MenuDraggerInfo>().Type = ChapterButtonsType.numbers;
-                WonderSingletonLazy<PuzzleElementFactory>.Instance.SetSolidMaterial(dragObject_03, PuzzleElementSetup.ElementColor.green);
+                PuzzleElementFactory.Instance.SetSolidMaterial(dragObject_03, PuzzleElementSetup.ElementColor.green);
                 break;
 
             case 4:
                 dragObject_04 = _dragObject;
-                WonderSingletonLazy<PuzzleElementFactory>.Instance.SetChapterSprites(_dragObject, ChapterButtonsType.rebuild, spriteScale, spriteParentNewYPos);
+                PuzzleElementFactory.Instance.SetChapterSprites(_dragObject, ChapterButtonsType.rebuild, spriteScale, spriteParentNewYPos);
 
                 dragObject_04.GetComponent<MenuDraggerInfo>().Type = ChapterButtonsType.rebuild;
-                WonderSingletonLazy<PuzzleElementFactory>.Instance.SetSolidMaterial(dragObject_04, PuzzleElementSetup.ElementColor.red);
+                PuzzleElementFactory.Instance.SetSolidMaterial(dragObject_04, PuzzleElementSetup.ElementColor.red);
                 break;
         }
     }
@@ -1368,34 +1368,34 @@ public class MenuManager : WonderSingleton<MenuManager>
         {
             case ChapterButtonsType.forms:
                 dragObject_01 = _dragObject;
-                WonderSingletonLazy<PuzzleElementFactory>.Instance.SetChapterSprites(_dragObject, ChapterButtonsType.forms, spriteScale, spriteParentNewYPos);
+                PuzzleElementFactory.Instance.SetChapterSprites(_dragObject, ChapterButtonsType.forms, spriteScale, spriteParentNewYPos);
 
                 dragObject_01.GetComponent<MenuDraggerInfo>().Type = ChapterButtonsType.forms;
-                WonderSingletonLazy<PuzzleElementFactory>.Instance.SetSolidMaterial(dragObject_01, PuzzleElementSetup.ElementColor.blue);
+                PuzzleElementFactory.Instance.SetSolidMaterial(dragObject_01, PuzzleElementSetup.ElementColor.blue);
                 break;
 
             case ChapterButtonsType.colors:
                 dragObject_02 = _dragObject;
-                WonderSingletonLazy<PuzzleElementFactory>.Instance.SetChapterSprites(_dragObject, ChapterButtonsType.colors, spriteScale, spriteParentNewYPos);
+                PuzzleElementFactory.Instance.SetChapterSprites(_dragObject, ChapterButtonsType.colors, spriteScale, spriteParentNewYPos);
 
                 dragObject_02.GetComponent<MenuDraggerInfo>().Type = ChapterButtonsType.colors;
-                WonderSingletonLazy<PuzzleElementFactory>.Instance.SetSolidMaterial(dragObject_02, PuzzleElementSetup.ElementColor.orange);
+                PuzzleElementFactory.Instance.SetSolidMaterial(dragObject_02, PuzzleElementSetup.ElementColor.orange);
                 break;
 
             case ChapterButtonsType.numbers:
                 dragObject_03 = _dragObject;
-                WonderSingletonLazy<PuzzleElementFactory>.Instance.SetChapterSprites(_dragObject, ChapterButtonsType.numbers, spriteScale, spriteParentNewYPos);
+                PuzzleElementFactory.Instance.SetChapterSprites(_dragObject, ChapterButtonsType.numbers, spriteScale, spriteParentNewYPos);
 
                 dragObject_03.GetComponent<MenuDraggerInfo>().Type = ChapterButtonsType.numbers;
-                WonderSingletonLazy<PuzzleElementFactory>.Instance.SetSolidMaterial(dragObject_03, PuzzleElementSetup.ElementColor.green);
+                PuzzleElementFactory.Instance.SetSolidMaterial(dragObject_03, PuzzleElementSetup.ElementColor.green);
                 break;
 
             case ChapterButtonsType.rebuild:
                 dragObject_04 = _dragObject;
-                WonderSingletonLazy<PuzzleElementFactory>.Instance.SetChapterSprites(_dragObject, ChapterButtonsType.rebuild, spriteScale, spriteParentNewYPos);
+                PuzzleElementFactory.Instance.SetChapterSprites(_dragObject, ChapterButtonsType.rebuild, spriteScale, spriteParentNewYPos);
 
                 dragObject_04.GetComponent<MenuDraggerInfo>().Type = ChapterButtonsType.rebuild;
-                WonderSingletonLazy<PuzzleElementFactory>.Instance.SetSolidMaterial(dragObject_04, PuzzleElementSetup.ElementColor.red);
+                PuzzleElementFactory.Instance.SetSolidMaterial(dragObject_04, PuzzleElementSetup.ElementColor.red);
                 break;
         }
     }
@@ -1411,22 +1411,22 @@ public class MenuManager : WonderSingleton<MenuManager>
             case ChapterButtonsType.forms:
                 // += adds to whatever is already subscribed. A second call in the same scene would
                 // load two chapters when StartGame fires.
-                StartGame += WonderSingletonLazy<LevelManager>.Instance.AutoLoadLastFormsChapter;
+                StartGame += LevelManager.Instance.AutoLoadLastFormsChapter;
                 playButton.GetComponent<RebuildElementStartPlaying>().SetSprites(doSprite_01, PuzzleElementSetup.ElementColor.blue);
                 break;
 
             case ChapterButtonsType.colors:
-                StartGame += WonderSingletonLazy<LevelManager>.Instance.AutoLoadLastColorsChapter;
+                StartGame += LevelManager.Instance.AutoLoadLastColorsChapter;
                 playButton.GetComponent<RebuildElementStartPlaying>().SetSprites(doSprite_02, PuzzleElementSetup.ElementColor.orange);
                 break;
 
             case ChapterButtonsType.numbers:
-                StartGame += WonderSingletonLazy<LevelManager>.Instance.AutoLoadLastNumbersChapter;
+                StartGame += LevelManager.Instance.AutoLoadLastNumbersChapter;
                 playButton.GetComponent<RebuildElementStartPlaying>().SetSprites(doSprite_03, PuzzleElementSetup.ElementColor.green);
                 break;
 
             case ChapterButtonsType.rebuild:
-                StartGame += WonderSingletonLazy<LevelManager>.Instance.AutoLoadLastRebuildChapter;
+                StartGame += LevelManager.Instance.AutoLoadLastRebuildChapter;
                 playButton.GetComponent<RebuildElementStartPlaying>().SetSprites(doSprite_04, PuzzleElementSetup.ElementColor.red);
                 break;
         }
@@ -1444,7 +1444,7 @@ public class MenuManager : WonderSingleton<MenuManager>
     {
         if (stageParent == null)
         {
-            stageParent = WonderSingleton<PuzzleSceneManager>.Instance.PuzzleTemplateParent.gameObject;
+            stageParent = PuzzleSceneManager.Instance.PuzzleTemplateParent.gameObject;
             // InitialObjectVals is added before deactivation, so ResetTransforms can later restore
             // this object's starting transform.
             stageParent.AddComponent<InitialObjectVals>();
@@ -1453,7 +1453,7 @@ public class MenuManager : WonderSingleton<MenuManager>
 
         if (dragParent == null)
         {
-            dragParent = WonderSingleton<PuzzleSceneManager>.Instance.DragElementDrawer.gameObject;
+            dragParent = PuzzleSceneManager.Instance.DragElementDrawer.gameObject;
             dragParent.AddComponent<InitialObjectVals>();
             dragParent.SetActive(false);
 

@@ -39,7 +39,7 @@ public class PaywallManager : WonderSingleton<PaywallManager>
         canvasGroup.alpha = 0;
         canvasGroup.blocksRaycasts = false;
         canvasGroup.interactable = false;
-        WonderSingletonLazy<IAPController>.Instance.OnPurchaseOrRestoreSucceeded += Hide;
+        IAPController.Instance.OnPurchaseOrRestoreSucceeded += Hide;
     }
 
     protected override void OnDestroy()
@@ -49,7 +49,7 @@ public class PaywallManager : WonderSingleton<PaywallManager>
         if (applicationQuitting)
             return;
 
-        WonderSingletonLazy<IAPController>.Instance.OnPurchaseOrRestoreSucceeded -= Hide;
+        IAPController.Instance.OnPurchaseOrRestoreSucceeded -= Hide;
     }
 
     void OnApplicationQuit()
@@ -70,11 +70,11 @@ public class PaywallManager : WonderSingleton<PaywallManager>
         if (Visible)
             return false;
 
-        if (!skipIsPurchasedCheck && WonderSingletonLazy<IAPController>.Instance.IsSalePurchased(sale))
+        if (!skipIsPurchasedCheck && IAPController.Instance.IsSalePurchased(sale))
             return false;
 
-        if (WonderSingleton<WK_Sounds_Menu>.Instance != null)
-            WonderSingleton<WK_Sounds_Menu>.Instance.Play(WK_Sounds_Menu.Menu.PopupOpen);
+        if (WK_Sounds_Menu.Instance != null)
+            WK_Sounds_Menu.Instance.Play(WK_Sounds_Menu.Menu.PopupOpen);
 
         SelectedSale = sale;
 
@@ -156,7 +156,7 @@ public class PaywallManager : WonderSingleton<PaywallManager>
             OfferTracker.TrackBuyButtonClick();
         }
 
-        WonderSingletonLazy<IAPController>.Instance.BuySale(SelectedSale);
+        IAPController.Instance.BuySale(SelectedSale);
     }
 
     public void OnClickRestore()
@@ -166,7 +166,7 @@ public class PaywallManager : WonderSingleton<PaywallManager>
             OfferTracker.TrackPurchaseRestoreClick();
         }
 
-        WonderSingletonLazy<IAPController>.Instance.RestorePurchases();
+        IAPController.Instance.RestorePurchases();
     }
 
     public void OnClickPlayPreviewVideo()
@@ -208,10 +208,10 @@ public class PaywallManager : WonderSingleton<PaywallManager>
             BundlePurchaseResult = "not_bought";
             SalePurchaseResult = "not_bought";
 
-            WonderSingletonLazy<IAPController>.Instance.Manager.OnInitialisationFailed += InitializeFailedHandler;
-            WonderSingletonLazy<IAPController>.Instance.Manager.OnPurchaseHasFailed += PurchaseFailedHandler;
-            WonderSingletonLazy<IAPController>.Instance.Manager.OnPurchaseSucceeded += PurchaseSucceededHandler;
-            WonderSingletonLazy<IAPController>.Instance.Manager.OnPurchasesRestored += PurchasesRestoredHandler;
+            IAPController.Instance.Manager.OnInitialisationFailed += InitializeFailedHandler;
+            IAPController.Instance.Manager.OnPurchaseHasFailed += PurchaseFailedHandler;
+            IAPController.Instance.Manager.OnPurchaseSucceeded += PurchaseSucceededHandler;
+            IAPController.Instance.Manager.OnPurchasesRestored += PurchasesRestoredHandler;
         }
 
         public void TrackBuyButtonClick()
@@ -296,10 +296,10 @@ public class PaywallManager : WonderSingleton<PaywallManager>
             {
                 if (disposing)
                 {
-                    WonderSingletonLazy<IAPController>.Instance.Manager.OnInitialisationFailed -= InitializeFailedHandler;
-                    WonderSingletonLazy<IAPController>.Instance.Manager.OnPurchaseHasFailed -= PurchaseFailedHandler;
-                    WonderSingletonLazy<IAPController>.Instance.Manager.OnPurchaseSucceeded -= PurchaseSucceededHandler;
-                    WonderSingletonLazy<IAPController>.Instance.Manager.OnPurchasesRestored -= PurchasesRestoredHandler;
+                    IAPController.Instance.Manager.OnInitialisationFailed -= InitializeFailedHandler;
+                    IAPController.Instance.Manager.OnPurchaseHasFailed -= PurchaseFailedHandler;
+                    IAPController.Instance.Manager.OnPurchaseSucceeded -= PurchaseSucceededHandler;
+                    IAPController.Instance.Manager.OnPurchasesRestored -= PurchasesRestoredHandler;
                 }
                 disposedFlag = true;
             }

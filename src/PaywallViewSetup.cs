@@ -76,7 +76,7 @@ public class PaywallViewSetup : MonoBehaviour
         }
 
         titleText.text = TextLocalization.GetText(PaywallManager.Instance.SelectedSale.fallbackProductName);
-        if (WonderSingletonLazy<IAPController>.Instance.IsInitialized())
+        if (IAPController.Instance.IsInitialized())
         {
             UpdatePurchaseButton();
             UpdateSaleTitle();
@@ -85,24 +85,24 @@ public class PaywallViewSetup : MonoBehaviour
         else
         {
             // Removed first, so a view set up again before the store is ready subscribes once.
-            WonderSingletonLazy<IAPController>.Instance.OnPurchaseReady -= UpdatePurchaseButton;
-            WonderSingletonLazy<IAPController>.Instance.OnPurchaseReady -= UpdateSaleTitle;
-            WonderSingletonLazy<IAPController>.Instance.OnPurchaseReady -= UpdateSaleDescription;
-            WonderSingletonLazy<IAPController>.Instance.OnPurchaseReady += UpdatePurchaseButton;
-            WonderSingletonLazy<IAPController>.Instance.OnPurchaseReady += UpdateSaleTitle;
-            WonderSingletonLazy<IAPController>.Instance.OnPurchaseReady += UpdateSaleDescription;
+            IAPController.Instance.OnPurchaseReady -= UpdatePurchaseButton;
+            IAPController.Instance.OnPurchaseReady -= UpdateSaleTitle;
+            IAPController.Instance.OnPurchaseReady -= UpdateSaleDescription;
+            IAPController.Instance.OnPurchaseReady += UpdatePurchaseButton;
+            IAPController.Instance.OnPurchaseReady += UpdateSaleTitle;
+            IAPController.Instance.OnPurchaseReady += UpdateSaleDescription;
         }
     }
 
     private void UpdatePurchaseButton()
     {
-        string price = WonderSingletonLazy<IAPController>.Instance.GetSalePrice(PaywallManager.Instance.SelectedSale);
+        string price = IAPController.Instance.GetSalePrice(PaywallManager.Instance.SelectedSale);
         btnPurchaseText.text = btnPurchaseText.text + " " + price;
     }
 
     private void UpdateSaleTitle()
     {
-        string title = WonderSingletonLazy<IAPController>.Instance.GetSaleTitle(PaywallManager.Instance.SelectedSale);
+        string title = IAPController.Instance.GetSaleTitle(PaywallManager.Instance.SelectedSale);
 
         int lastParantheses = title.LastIndexOf("(");
         if (lastParantheses != -1)
@@ -115,7 +115,7 @@ public class PaywallViewSetup : MonoBehaviour
 
     private void UpdateSaleDescription()
     {
-        string description = WonderSingletonLazy<IAPController>.Instance.GetSaleDescription(PaywallManager.Instance.SelectedSale);
+        string description = IAPController.Instance.GetSaleDescription(PaywallManager.Instance.SelectedSale);
         descriptionText.text = description;
         paywallDescription.SetActive(true);
     }

@@ -105,11 +105,11 @@ public class RebuildElementStartPlaying : OnTap_Anim
     {
         if (inPlayScreen)
         {
-            if (WonderSingleton<WK_Sounds_Scene>.Instance != null)
+            if (WK_Sounds_Scene.Instance != null)
             {
-                WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing05);
+                WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.Bing05);
             }
-            WonderSingleton<MenuManager>.Instance.CreateAndStartNewHintObject();
+            MenuManager.Instance.CreateAndStartNewHintObject();
         }
     }
 
@@ -186,7 +186,7 @@ public class RebuildElementStartPlaying : OnTap_Anim
             s.gameObject.transform.localScale = new Vector3(0.3f, 0.3f, 1f);
         }
 
-        GetComponentInChildren<MeshRenderer>().material = WonderSingletonLazy<PuzzleElementFactory>.Instance.BaseMaterial3D;
-        WonderSingletonLazy<PuzzleElementFactory>.Instance.SetSolidMaterial(gameObject, color);
+        GetComponentInChildren<MeshRenderer>().material = PuzzleElementFactory.Instance.BaseMaterial3D;
+        PuzzleElementFactory.Instance.SetSolidMaterial(gameObject, color);
     }
 }

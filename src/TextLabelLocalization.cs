@@ -43,7 +43,7 @@ public class TextLabelLocalization : MonoBehaviour
     }
 
     // These scripts get the built-in Arial font at two points smaller instead of a bundled font.
-    if (WonderSingletonLazy<WK_Helper>.Instance.GetLanguage() == "Arabic" || WonderSingletonLazy<WK_Helper>.Instance.GetLanguage() == "Chinese-Traditional" || WonderSingletonLazy<WK_Helper>.Instance.GetLanguage() == "Chinese-Simplified" || WonderSingletonLazy<WK_Helper>.Instance.GetLanguage() == "Japanese" || WonderSingletonLazy<WK_Helper>.Instance.GetLanguage() == "Korean")
+    if (WK_Helper.Instance.GetLanguage() == "Arabic" || WK_Helper.Instance.GetLanguage() == "Chinese-Traditional" || WK_Helper.Instance.GetLanguage() == "Chinese-Simplified" || WK_Helper.Instance.GetLanguage() == "Japanese" || WK_Helper.Instance.GetLanguage() == "Korean")
     {
       Font newFont = Resources.GetBuiltinResource(typeof(Font), "Arial.ttf") as Font;
 
@@ -72,7 +72,7 @@ public class TextLabelLocalization : MonoBehaviour
         _label.fontSize -= 2;
       }
     }
-    else if (WonderSingletonLazy<WK_Helper>.Instance.GetLanguage() == "Russian")
+    else if (WK_Helper.Instance.GetLanguage() == "Russian")
     {
       Font newFont = Resources.Load<Font>(FONT_PATH + SECONDARY_FONT);
 
@@ -124,7 +124,7 @@ public class TextLabelLocalization : MonoBehaviour
     // the authored one.
     initialFontSize = _label == null ? _labelUI.fontSize : _label.fontSize;
 
-    TextLocalization.LoadLanguage(WonderSingletonLazy<WK_Helper>.Instance.GetLanguage());
+    TextLocalization.LoadLanguage(WK_Helper.Instance.GetLanguage());
 
     if (_label == null)
     {

@@ -87,15 +87,15 @@ public class UIButtonPressDelay : MonoBehaviour, IPointerDownHandler, IPointerUp
             // When a MenuManager exists and allows it, this button is registered with it before
             // the action fires. Without a MenuManager the action fires without registering; when
             // one exists and refuses, it does not fire.
-            if (WonderSingleton<MenuManager>.Instance != null && WonderSingleton<MenuManager>.Instance.AllowedToTrigger() == true)
+            if (MenuManager.Instance != null && MenuManager.Instance.AllowedToTrigger() == true)
             {
-                WonderSingleton<MenuManager>.Instance.SetLastDelayButton(gameObject);
+                MenuManager.Instance.SetLastDelayButton(gameObject);
                 StopCoroutine(soundinterval);
                 TMinusZero();
             }
             else
             {
-                if (WonderSingleton<MenuManager>.Instance == null) TMinusZero();
+                if (MenuManager.Instance == null) TMinusZero();
                 StopCoroutine(soundinterval);
             }
 
@@ -316,9 +316,9 @@ public class UIButtonPressDelay : MonoBehaviour, IPointerDownHandler, IPointerUp
         float min = 0.1f;
         while (true)
         {
-            if (WonderSingleton<WK_Sounds_Scene>.Instance != null)
+            if (WK_Sounds_Scene.Instance != null)
             {
-                WonderSingleton<WK_Sounds_Scene>.Instance.Play(WK_Sounds_Scene.PuzzleElement.Click);
+                WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.Click);
             }
 
             yield return new WaitForSeconds(d);

@@ -204,8 +204,8 @@ public class WKParentalGate : MonoBehaviour
 
     public void OnButtonClickCallback(Button sender) {
 
-        if (WonderSingleton<WK_Sounds_Menu>.Instance != null) {
-            WonderSingleton<WK_Sounds_Menu>.Instance.Play(WK_Sounds_Menu.Menu.ButtonTabSmall);
+        if (WK_Sounds_Menu.Instance != null) {
+            WK_Sounds_Menu.Instance.Play(WK_Sounds_Menu.Menu.ButtonTabSmall);
         }
         parentalGateBehaviour.ButtonClick(sender);
         
@@ -253,8 +253,8 @@ public class WKParentalGate : MonoBehaviour
 
         
         if (success) {
-            if (WonderSingleton<WK_Sounds_Menu>.Instance != null) {
-                WonderSingleton<WK_Sounds_Menu>.Instance.Play(WK_Sounds_Menu.Notifications.Success);
+            if (WK_Sounds_Menu.Instance != null) {
+                WK_Sounds_Menu.Instance.Play(WK_Sounds_Menu.Notifications.Success);
             }
             container.transform.DOPunchScale(new Vector3(1f, 1f, 1f) * 0.1f, 0.4f, 2).OnComplete(() => {
                 // The success action runs after the punch and before the slide-out, while this
@@ -268,8 +268,8 @@ public class WKParentalGate : MonoBehaviour
             });
         } else {
 
-            if (WonderSingleton<WK_Sounds_Menu>.Instance != null) {
-                WonderSingleton<WK_Sounds_Menu>.Instance.Play(WK_Sounds_Menu.Notifications.Error);
+            if (WK_Sounds_Menu.Instance != null) {
+                WK_Sounds_Menu.Instance.Play(WK_Sounds_Menu.Notifications.Error);
             }
             
             container.transform.DOShakeRotation(0.3f, 30f, 8, 25, true).OnComplete(() => {

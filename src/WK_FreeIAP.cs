@@ -109,7 +109,7 @@ public class WK_FreeIAP : MonoBehaviour
 
     void UnlockIAPs()
     {
-        WonderSingletonLazy<IAPController>.Instance.PurchaseTemporaly();
-        WonderSingleton<WK_Sounds_Menu>.Instance.Play(WK_Sounds_Menu.Notifications.Success);
+        IAPController.Instance.PurchaseTemporaly();
+        WK_Sounds_Menu.Instance.Play(WK_Sounds_Menu.Notifications.Success);
     }
 }

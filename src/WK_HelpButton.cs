@@ -30,7 +30,7 @@ public class WK_HelpButton : MonoBehaviour {
     // Starts 1000 units off-screen, opposite the move-in direction, until MoveIn brings it back.
     activeVisuals.localPosition += moveInDirection * -1000f;
     
-    if(WonderSingletonLazy<WK_Helper>.Instance.IsiPhoneX())
+    if(WK_Helper.Instance.IsiPhoneX())
     {
     }
 
@@ -69,7 +69,7 @@ public class WK_HelpButton : MonoBehaviour {
     // The button stays blocked until the press animation ends, which stops repeated gate prompts.
     activeVisuals.DOPunchScale(new Vector3(-0.1f, -0.1f, -0.1f), 0.2f, 2, 4).SetDelay(0.05F).SetUpdate(UpdateType.Fixed).OnComplete(() =>
     {
-      if (WonderSingletonLazy<WK_Helper>.Instance.IsInternetConnectionAvailable())
+      if (WK_Helper.Instance.IsInternetConnectionAvailable())
       {
         WKParentalGate.Show
         (
@@ -81,7 +81,7 @@ public class WK_HelpButton : MonoBehaviour {
 
             string _url = string.Empty;
 
-            if (WonderSingletonLazy<WK_Helper>.Instance.GetLanguageCode() == "de")
+            if (WK_Helper.Instance.GetLanguageCode() == "de")
             {
               _url = "https://kids-games.example/mobile/gameguide/for-parents/index_de.html";
             }
@@ -92,8 +92,8 @@ public class WK_HelpButton : MonoBehaviour {
 
             // The remote parameters are expected to begin the query string, because the fixed
             // parameters are appended with '&'.
-            _url = _url + WonderSingletonLazy<WK_Helper>.Instance.GetRemoteWebcallParameters() + "&showtoolbar=true&uniwebviewcallback=true";
-            WonderSingletonLazy<WK_WebView>.Instance.ShowWebview(_url);
+            _url = _url + WK_Helper.Instance.GetRemoteWebcallParameters() + "&showtoolbar=true&uniwebviewcallback=true";
+            WK_WebView.Instance.ShowWebview(_url);
           },
           InvokeOnHide
         );
@@ -112,7 +112,7 @@ public class WK_HelpButton : MonoBehaviour {
 
   public void MoveIn()
   {
-    if(!WonderSingletonLazy<WK_Helper>.Instance.IsInternetConnectionAvailable())
+    if(!WK_Helper.Instance.IsInternetConnectionAvailable())
     {
       return;
     }

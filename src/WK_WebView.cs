@@ -80,7 +80,7 @@ public class WK_WebView : WonderSingletonLazy<WK_WebView>
         }
         else if (string.Equals(_message.Path, "datacollection_off"))
         {
-            WonderSingletonLazy<WK_DataPrivacyManager>.Instance.ShowDataPrivacyPage(false);
+            WK_DataPrivacyManager.Instance.ShowDataPrivacyPage(false);
         }
         else if (_message.Path.StartsWith("storelink"))
         {
@@ -223,7 +223,7 @@ public class WK_WebView : WonderSingletonLazy<WK_WebView>
 
     private bool IsUniWebviewSupportedOnCurrentDevice()
     {
-        return WonderSingletonLazy<WK_Helper>.Instance.GetAndroidAPILevel() >= 21;
+        return WK_Helper.Instance.GetAndroidAPILevel() >= 21;
     }
 
     public class WK_WebViewSetupVO

@@ -107,7 +107,7 @@ public class ParentalGateTests : GameTest
     public void DataPrivacyPageOpensWithAndWithoutTheGate()
     {
         StartMenu();
-        WK_DataPrivacyManager privacy = WonderSingletonLazy<WK_DataPrivacyManager>.Instance;
+        WK_DataPrivacyManager privacy = WK_DataPrivacyManager.Instance;
         privacy.ShowDataPrivacyPage(true);
         Type("wait 1");
         Assert.False(Logged(PrivacyOpened));
