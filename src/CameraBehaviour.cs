@@ -140,7 +140,6 @@ public class CameraBehaviour : WonderSingleton<CameraBehaviour>
         }
             
 
-        var profile = postProcessing.profile;
-        profile.motionBlur.enabled = enable;
+        postProcessing.profile.motionBlur.enabled = enable;
     }
 }

@@ -156,7 +156,7 @@ public class PuzzleElement : MonoBehaviour
     const float shrinkDuration = 0.3f;
     const float growDuration = 0.5f;
 
-    public void DoNothing(GameObject _dragObject)
+    public void DestroyDragObjectAfterShrink(GameObject _dragObject)
     {
         DOVirtual.DelayedCall(shrinkDuration, () =>
         {
@@ -575,7 +575,7 @@ public class PuzzleElement : MonoBehaviour
 
         UnityEngine.Color.RGBToHSV(c, out h, out s, out v);
 
-        return UnityEngine.Color.HSVToRGB(h, s * mult, v); ;
+        return UnityEngine.Color.HSVToRGB(h, s * mult, v);
 
     }
 

@@ -293,13 +293,13 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
             {
                 set.puzzleTemplatePrefab.SetActive(false);
             }
-            GameObject activeStage1 = Instantiate(puzzleSets[currentStage].puzzleTemplatePrefab, puzzleTemplateParent.position, Quaternion.identity, puzzleTemplateParent);
-            activeStage1.SetActive(true);
+            GameObject activeStage = Instantiate(puzzleSets[currentStage].puzzleTemplatePrefab, puzzleTemplateParent.position, Quaternion.identity, puzzleTemplateParent);
+            activeStage.SetActive(true);
             ResetShadowCaster();
             // Colors are overridden before SetVisuals so the visuals use the overridden colors.
             puzzleTemplateParent.GetComponentInChildren<RebuildStage>().OverrideElementColors();
             // Set visuals on all stage elements
-            foreach (PuzzleElement element in activeStage1.GetComponentsInChildren<PuzzleElement>(true))
+            foreach (PuzzleElement element in activeStage.GetComponentsInChildren<PuzzleElement>(true))
             {
                 element.SetVisuals();
             }
@@ -417,7 +417,7 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
                 // coherentStageElements must stay index-aligned, so every branch dequeues both.
                 if (coherentStageElements[0].GetComponent<PuzzleElement>().MatchCount <= 0)
                 {
-                    coherentStageElements[0].GetComponent<PuzzleElement>().DoNothing(elementsToMatch[0].gameObject);
+                    coherentStageElements[0].GetComponent<PuzzleElement>().DestroyDragObjectAfterShrink(elementsToMatch[0].gameObject);
                     elementsToMatch.Dequeue();
                     coherentStageElements.Dequeue();
                     Debug.Log("Sorting out");
@@ -814,23 +814,23 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
     {
         overrideElementsLeft = 0;
 
-        bool hasCompleteIsRebuilds = false;
+        bool hasRebuildElements = false;
         foreach (PuzzleElement element in stage.GetComponentsInChildren<PuzzleElement>())
         {
             if (element.IsRebuild)
             {
-                hasCompleteIsRebuilds = true;
+                hasRebuildElements = true;
                 break;
             }
         }
 
         foreach (PuzzleElement element in stage.GetComponentsInChildren<PuzzleElement>())
         {
-            if (element.IsRebuild && hasCompleteIsRebuilds)
+            if (element.IsRebuild && hasRebuildElements)
             {
                 overrideElementsLeft++;
             }
-            else if (element.IsTemplate && !hasCompleteIsRebuilds)
+            else if (element.IsTemplate && !hasRebuildElements)
             {
                 overrideElementsLeft += 2;
             }
@@ -1084,7 +1084,7 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
 
     #region Achievements
 
-    private bool lastAchievementType;
+    private bool lastAchievementBeforeStage;
 
     /// <summary>
     /// Returns true when the stage's achievement has not fired yet and its type equals the
@@ -1128,7 +1128,7 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
         HideElementDrawer();
 
         // Remembers which transition to resume in AchievementDone.
-        lastAchievementType = before;
+        lastAchievementBeforeStage = before;
         achievementCanvas.GetComponent<AchievementCanvas>().ShowCrate(before, content, doneAction);
     }
 
@@ -1136,7 +1136,7 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
     {
         puzzleTemplateParent.GetComponentInChildren<StageAchievement>().SaveAchievementDone();
 
-        if (lastAchievementType)
+        if (lastAchievementBeforeStage)
             MoveStageIn_Seq();
         else
             NextStage_Seq();
@@ -1190,19 +1190,19 @@ public class PuzzleSceneManager : WonderSingleton<PuzzleSceneManager>
         float timeMult = 1;
         float delay = 0;
 
-        int answer = 0;
-        // answer is the 1-based position of the touched attacher; positions above 4, or a helper
+        int attacherPosition = 0;
+        // The 1-based position of the touched attacher; positions above 4, or a helper
         // not found, play no sound.
         foreach (PuzzleElementAttachmentHelper attachHelper in elementDrawer.ElementAttachers)
         {
-            answer++;
+            attacherPosition++;
             if (helper.gameObject.GetInstanceID() == attachHelper.gameObject.GetInstanceID())
             {
                 break;
             }
         }
 
-        switch (answer)
+        switch (attacherPosition)
         {
             case 1:
                 if (WK_Sounds_Scene.Instance != null)

@@ -88,7 +88,7 @@ public class TouchBehaviour : MonoBehaviour {
 	/// <summary>
 	/// Returns the index into touchInfos for that finger, or -1.
 	/// </summary>
-	int CustomContains(int _fingerID)
+	int IndexOfTouchInfo(int _fingerID)
 	{
 		int counter = -1;
 
@@ -112,29 +112,29 @@ public class TouchBehaviour : MonoBehaviour {
         {
             foreach (Touch touch in Input.touches)
 			{
-				int iD = CustomContains(touch.fingerId);
+				int infoIndex = IndexOfTouchInfo(touch.fingerId);
 
-				if (iD >= 0) {
+				if (infoIndex >= 0) {
 
 					if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) {
 
 						// Ended and canceled touches are removed, so a reused finger id starts anew.
-						touchInfos.RemoveAt(iD);
+						touchInfos.RemoveAt(infoIndex);
 					} else {
 						if (touch.phase == TouchPhase.Moved && !RayCheck (touch)) {
-							if (touchInfos [iD]._swipeTouching) {
-								TouchInfo temp = touchInfos [iD];
+							if (touchInfos [infoIndex]._swipeTouching) {
+								TouchInfo temp = touchInfos [infoIndex];
 								temp._swipeTouching = false;
-								touchInfos [iD] = temp;
+								touchInfos [infoIndex] = temp;
 							}
 						}
 
 						if (touch.phase == TouchPhase.Moved && RayCheck (touch)) {
-							if (!touchInfos[iD]._swipeTouching) {
+							if (!touchInfos[infoIndex]._swipeTouching) {
 								ActionOnTouchSwipe();
-								TouchInfo temp = touchInfos [iD];
+								TouchInfo temp = touchInfos [infoIndex];
 								temp._swipeTouching = true;
-								touchInfos [iD] = temp;
+								touchInfos [infoIndex] = temp;
 							}
 						}
 					}
