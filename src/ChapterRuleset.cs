@@ -245,7 +245,7 @@ public class ChapterRuleset : MonoBehaviour {
         // One roll from 0 to 10 drives two decisions: walls if it is below wallsChance, and an
         // upside-down request if it is below upsideDownChance. A roll of 3 with wallsChance 4 asks
         // for both.
-        var allowWall = Random.Range(0,11);
+        var roll = Random.Range(0,11);
         if(allFormsEqual) {
             solidShape = GetRandomShape();
         }
@@ -312,7 +312,7 @@ public class ChapterRuleset : MonoBehaviour {
         UnbalanceStageColors();
         GenerateWrongElements();
         UnBalanceAllElements();
-        bool allowWalls = allowWall<wallsChance;
+        bool allowWalls = roll<wallsChance;
         bool wallsForced = false;
         //Checks if a force or achievement is met. Force = forcing a Shape in certain stages, Achievement: to unlock a new puzzle the player has to collect a certain shape as dragging element
         if(ForceShape()) {
@@ -331,17 +331,17 @@ public class ChapterRuleset : MonoBehaviour {
             upsideDownPossible = true;
         }
 
-        bool requestUpsideDown = allowWall < upsideDownChance;
+        bool requestUpsideDown = roll < upsideDownChance;
         // Drag count expected by the generator is one set per stage element, e.g. 2 matches times
         // 3 elements gives 6.
-        int rcount = matchCount * stageElements.Count;
+        int elementsLeft = matchCount * stageElements.Count;
         // About 1 roll in 11 on Hard or Unfair, never with forced walls and never on the final
         // stage. It turns the stage into a single match that is shown upside down.
         if(!wallsForced && Random.Range(0,11)==1 && numericDifficultyValue> 2 && PuzzleSceneManager.Instance.CurrentStage < (PuzzleSceneManager.Instance.StageCount-1)) {
             PickOneMatch();
             requestUpsideDown = true;
             upsideDownPossible = true;
-           rcount = 1;
+           elementsLeft = 1;
         }
         
 
@@ -352,9 +352,9 @@ public class ChapterRuleset : MonoBehaviour {
             // For upside-down stages the drag and stage lists are passed to the generator in
             // swapped order.
             if(upsideDown) {
-                stageGenerator.GetComponent<StageGenerator>().DeployObjects(ConvertListToArray(dragElements),ConvertListToArray(stageElements),allowWalls,wallsForced,rcount,matchCount, upsideDown, gameType);
+                stageGenerator.GetComponent<StageGenerator>().DeployObjects(ConvertListToArray(dragElements),ConvertListToArray(stageElements),allowWalls,wallsForced,elementsLeft,matchCount, upsideDown, gameType);
             } else {
-                stageGenerator.GetComponent<StageGenerator>().DeployObjects(ConvertListToArray(stageElements),ConvertListToArray(dragElements),allowWalls,wallsForced,rcount,matchCount, upsideDown, gameType);
+                stageGenerator.GetComponent<StageGenerator>().DeployObjects(ConvertListToArray(stageElements),ConvertListToArray(dragElements),allowWalls,wallsForced,elementsLeft,matchCount, upsideDown, gameType);
             }
         }
     }
@@ -381,22 +381,22 @@ public class ChapterRuleset : MonoBehaviour {
         //Prevents stage Elements to appear of same size if size is unblanced, adjusts it globally for all draggingelements bc of matchCount
         if(differentSizesPossible && stageElements.Count > 1) {
             //Create dirty flag and acces all stageElements because a match on max size can minimize the level difficulty
-            bool tempBigAll = true;
-            bool tempSmall = true;
+            bool noBig = true;
+            bool noSmall = true;
             foreach(Element e in stageElements) {
                 if(e.size == PuzzleElementSetup.ElementSize.casual) {
                     //if even one element is different from enother, set flag to false, cause it is unballanced
-                    tempBigAll = false;
+                    noBig = false;
                 }
                 if(e.size == PuzzleElementSetup.ElementSize.small) {
-                    tempSmall = false;
+                    noSmall = false;
                 }
             }
             
-            // tempBigAll stays true when no big element exists and tempSmall when no small one
+            // noBig stays true when no big element exists and noSmall when no small one
             // exists. In either case the first element's size is flipped, along with all its drag
             // copies.
-            if(tempBigAll || tempSmall) {
+            if(noBig || noSmall) {
                 Element oldElem = new Element(stageElements[0]);
                 Element newElem = new Element(stageElements[0]);
                 newElem.size = GetOtherSize(newElem.size);
@@ -706,7 +706,7 @@ public class ChapterRuleset : MonoBehaviour {
         Element customElem = new Element(shape,GetRandomColor(),PuzzleElementSetup.ElementSize.casual,0);
         stageElements.Add(customElem);
         //Adding mores shapes to match cause previously, it can match up to 2 items depending on chapterruleset generating
-        for(int matchCount=0;matchCount < this.matchCount;matchCount++) {
+        for(int match=0;match < matchCount;match++) {
             dragElements.Add(customElem);
         }
         //Generate wrong elements.

@@ -442,7 +442,6 @@ public class LevelManager : WonderSingletonLazy<LevelManager> {
 	public void LoadChapterPerParentButton(string _chapterToLoad, int _stageToLoad)
 	{
 		int chapterInd = Array.IndexOf(allChaptersInOrder, _chapterToLoad);
-		_stageToLoad = _stageToLoad;
 
 		LoadChapterAtStage(allChaptersInOrder[chapterInd], _stageToLoad);
 	}
@@ -567,11 +566,11 @@ public class LevelManager : WonderSingletonLazy<LevelManager> {
 			string elements = PlayerPrefs.GetString(ppAchievement);
 			string[] arrayElements = elements.Split(lineBreak.ToCharArray());
 
-			foreach (string pathOById in arrayElements)
+			foreach (string shapeName in arrayElements)
 			{
-				if(pathOById.Length > 2)
+				if(shapeName.Length > 2)
 				{	
-					PuzzleElementSetup.ElementShape shape = (PuzzleElementSetup.ElementShape) Enum.Parse(typeof(PuzzleElementSetup.ElementShape), pathOById);
+					PuzzleElementSetup.ElementShape shape = (PuzzleElementSetup.ElementShape) Enum.Parse(typeof(PuzzleElementSetup.ElementShape), shapeName);
 					
 					// A shape moves only if it is still locked, so duplicate saved names or shapes
 					// unlocked by default do nothing.

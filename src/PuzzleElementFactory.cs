@@ -279,23 +279,23 @@ public class PuzzleElementFactory : WonderSingletonLazy<PuzzleElementFactory> {
 		#region setup model
 
 		if (stageElement) {
-			go = (GameObject)UnityEngine.Object.Instantiate(this.GetStageElement(setup.shape));
+			go = UnityEngine.Object.Instantiate(this.GetStageElement(setup.shape));
 		} else {
 
 			// A non-stage element needs one of the three dragging modes. With any other mode go
 			// stays null and the material assignment below throws.
 			if (PuzzleSceneManager.Instance.DraggingType == PuzzleSceneManager.DraggingMode.stack) {
-				go = (GameObject)UnityEngine.Object.Instantiate(this.GetDragElement(setup.shape));
+				go = UnityEngine.Object.Instantiate(this.GetDragElement(setup.shape));
 				go.AddComponent<PuzzleElementDraggerStack>();
 			}
 
 			if (PuzzleSceneManager.Instance.DraggingType == PuzzleSceneManager.DraggingMode.menu) {
-				go = (GameObject)UnityEngine.Object.Instantiate(this.GetDragElement(setup.shape));
+				go = UnityEngine.Object.Instantiate(this.GetDragElement(setup.shape));
 				go.AddComponent<PuzzleElementDraggerMenu>();
 			}
 
 			if (PuzzleSceneManager.Instance.DraggingType == PuzzleSceneManager.DraggingMode.rebuild) {
-				go = (GameObject)UnityEngine.Object.Instantiate(this.GetDragElement(setup.shape));
+				go = UnityEngine.Object.Instantiate(this.GetDragElement(setup.shape));
 				go.AddComponent<PuzzleElementDraggerRebuild>();
 			}
 		}

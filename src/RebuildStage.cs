@@ -28,7 +28,6 @@ public class RebuildStage : ChapterRuleset
         {
             if (item.rebuildObject != null && item.color != PuzzleElementSetup.ElementColor.random)
             {
-                PuzzleElementSetup ps = new PuzzleElementSetup(item.rebuildObject.GetComponent<PuzzleElement>().ElementSetup);
                 item.rebuildObject.GetComponent<PuzzleElement>().ElementSetup.color = item.color;
             }
         }

@@ -41,7 +41,7 @@ namespace Ralrenix
                         own.SetOwnPool(this);
                     }
                 }
-                PoolObject = (t);
+                PoolObject = t;
             }
         }
 
@@ -73,7 +73,7 @@ namespace Ralrenix
                     return pooledObj;
                 }
                 // Once every object is out, a capped pool returns null instead of growing.
-                return (capped) ? null : AddActive();
+                return capped ? null : AddActive();
             }
             set
             {

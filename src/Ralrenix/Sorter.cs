@@ -25,7 +25,7 @@ namespace Ralrenix
 
       for (int i = 1; i < list.Count; i++)
       {
-        GameObject T = list[i];
+        GameObject obj = list[i];
         float objKey = distArr[i];
         int j;
 
@@ -36,7 +36,7 @@ namespace Ralrenix
           distArr[j] = distArr[j - 1];
         }
 
-        list[j] = T;
+        list[j] = obj;
         distArr[j] = objKey;
       }
     }
@@ -47,7 +47,7 @@ namespace Ralrenix
     /// </summary>
     public static void Sort<T>(this T[] array, Func<T, T, bool> comparer) where T : IComparable<T>
     {
-      Func<T,T,bool> comparison = comparer ?? DefaultComparer<T, T>;
+      Func<T,T,bool> comparison = comparer ?? DefaultComparer<T>;
       for (int i = 1; i < array.Length; ++i)
       {
         var nextValue = array[i];
@@ -64,7 +64,7 @@ namespace Ralrenix
 
     public static void Sort<T>(this List<T> list, Func<T, T, bool> comparer) where T : IComparable<T>
     {
-      Func<T, T, bool> comparison = comparer ?? DefaultComparer<T, T>;
+      Func<T, T, bool> comparison = comparer ?? DefaultComparer<T>;
       for (int i = 1; i < list.Count; ++i)
       {
         var nextValue = list[i];
@@ -78,7 +78,7 @@ namespace Ralrenix
       }
     }
 
-    private static bool DefaultComparer<T, T1>(T x, T y) where T : IComparable<T>
+    private static bool DefaultComparer<T>(T x, T y) where T : IComparable<T>
     {
       return x.CompareTo(y) > 0;
     }
