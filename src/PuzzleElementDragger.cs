@@ -55,10 +55,7 @@ public class PuzzleElementDragger : TouchBehaviour
     private const float X_STRETCH_STRENGTH = 0.1f;
     private const float Y_STRETCH_STRENGTH = 0.2f;
     private const float Z_STRETCH_STRENGTH = 0.2f;
-    /// <summary>
-    /// Used as the raycast and box-cast distance, not as a DPI value.
-    /// </summary>
-    private const float REFERENCE_DPI = 100f;
+    private const float RAYCAST_DISTANCE = 100f;
 
     private PuzzleElement[] otherPuzzleElements;
 
@@ -192,7 +189,7 @@ public class PuzzleElementDragger : TouchBehaviour
 
 
         RaycastHit raycastHit;
-        if (Physics.Raycast (this.orthoCam.ScreenPointToRay(GetMyTouch ().position), out raycastHit, REFERENCE_DPI , 1 << LayerMask.NameToLayer ("RaycastOrthographic")))
+        if (Physics.Raycast (this.orthoCam.ScreenPointToRay(GetMyTouch ().position), out raycastHit, RAYCAST_DISTANCE , 1 << LayerMask.NameToLayer ("RaycastOrthographic")))
         {
             if (this.isDraggingOnChain)
             {
@@ -202,11 +199,11 @@ public class PuzzleElementDragger : TouchBehaviour
             }
             // Spring force toward the touch point: DRAG_FORCE times 0.01 gives 20 per unit of
             // distance; high rigidbody drag set on tap damps it.
-            this.rb.AddForce ((raycastHit.point - (this.transform.position + this.touchOffset)) * 2000f * 0.01f);
+            this.rb.AddForce ((raycastHit.point - (this.transform.position + this.touchOffset)) * DRAG_FORCE * 0.01f);
         }
         else
         {
-            this.rb.AddForce ((point - (this.transform.position + this.touchOffset)) * 2000f * 0.0001f);
+            this.rb.AddForce ((point - (this.transform.position + this.touchOffset)) * DRAG_FORCE * 0.0001f);
         }
     }
 
@@ -231,8 +228,8 @@ public class PuzzleElementDragger : TouchBehaviour
             // The box cast uses 18% of the collider's width and height, so only targets well under
             // the piece count.
             float factor = .18f;
-            RaycastHit[] hits = Physics.BoxCastAll(ray1.origin, new Vector3(GetComponentInChildren<BoxCollider>().size.x * factor * 0.5f, GetComponentInChildren<BoxCollider>().size.y * factor * 0.5f, REFERENCE_DPI),
-                                                   ray1.direction, Quaternion.LookRotation(ray1.direction), REFERENCE_DPI, 1 << LayerMask.NameToLayer("RaycastPerspective"), QueryTriggerInteraction.Collide);
+            RaycastHit[] hits = Physics.BoxCastAll(ray1.origin, new Vector3(GetComponentInChildren<BoxCollider>().size.x * factor * 0.5f, GetComponentInChildren<BoxCollider>().size.y * factor * 0.5f, RAYCAST_DISTANCE),
+                                                   ray1.direction, Quaternion.LookRotation(ray1.direction), RAYCAST_DISTANCE, 1 << LayerMask.NameToLayer("RaycastPerspective"), QueryTriggerInteraction.Collide);
 
             List<PuzzleElement> foundElements = new List<PuzzleElement>();
             Array.Sort(hits, (h1, h2) => h1.distance.CompareTo(h2.distance));
@@ -533,7 +530,7 @@ public class PuzzleElementDragger : TouchBehaviour
     protected virtual void StopAndResetDotweenAnimations()
     {
         transform.DOKill();
-        transform.transform.localScale = initialLocalScale;
+        transform.localScale = initialLocalScale;
     }
 
     private void SetUVOffset(float value)

@@ -62,7 +62,7 @@ public class PuzzleElementDraggerRebuild : PuzzleElementDragger {
     }
 
     public void RebuildMatchElement (Transform _other) {
-        MatchElement(_other.transform);
+        MatchElement(_other);
     }
 
     protected override void MatchElement(Transform matchedElement)

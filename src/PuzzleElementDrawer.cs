@@ -320,7 +320,7 @@ public class PuzzleElementDrawer : MonoBehaviour
     /// rotation are each picked at random on their own, so they need not belong together, while
     /// rebuild mode takes all three in order so they stay paired.
     /// </summary>
-    void SpawnElement(PuzzleElementAttachmentHelper attacher, bool thisOne)
+    void SpawnElement(PuzzleElementAttachmentHelper attacher, bool withScalingAndRotation)
     {
         if (PuzzleSceneManager.Instance.draggingMode != PuzzleSceneManager.DraggingMode.rebuild) {
             attacher.AttachElement(storedElements.Random(true), scalings.Random(true), rotations.Random(true));
