@@ -229,7 +229,7 @@ public class MenuManager : WonderSingleton<MenuManager>
 
     void StartHintsRoutine()
     {
-        if ((hintsCountdown ?? null) != null)
+        if (hintsCountdown != null)
             StopCoroutine(hintsCountdown);
 
         hintsActive = true;
@@ -239,7 +239,7 @@ public class MenuManager : WonderSingleton<MenuManager>
 
     void StopHintsRoutine()
     {
-        if ((hintsCountdown ?? null) != null)
+        if (hintsCountdown != null)
             StopCoroutine(hintsCountdown);
 
         hintsActive = false;
@@ -909,7 +909,7 @@ public class MenuManager : WonderSingleton<MenuManager>
 
     void StopPlayButtonIdle()
     {
-        if ((playButtonIdle ?? null) != null)
+        if (playButtonIdle != null)
             StopCoroutine(playButtonIdle);
     }
 
@@ -971,7 +971,7 @@ public class MenuManager : WonderSingleton<MenuManager>
 
     void StopTitleIdle()
     {
-        if ((titleIdle ?? null) != null)
+        if (titleIdle != null)
             StopCoroutine(titleIdle);
     }
 
@@ -1502,7 +1502,7 @@ public class MenuManager : WonderSingleton<MenuManager>
     {
         // A new press restarts the 1 s window, so rapid presses keep triggering blocked until one
         // second after the last.
-        if ((clearLast ?? null) != null)
+        if (clearLast != null)
             StopCoroutine(clearLast);
 
         lastDelayButton = button;
@@ -1527,7 +1527,7 @@ public class MenuManager : WonderSingleton<MenuManager>
     {
         // Only one spacing coroutine may run; two running at once would pull spacing toward
         // spacingMin and spacingMax in turn and never settle.
-        if ((spacingValsParent ?? null) != null)
+        if (spacingValsParent != null)
             StopCoroutine(spacingValsParent);
 
         spacingValsParent = StartCoroutine(ToFloatValue(spacingMax, foldOutSpeed));
@@ -1538,7 +1538,7 @@ public class MenuManager : WonderSingleton<MenuManager>
     /// </summary>
     void FoldInParentGateFlags()
     {
-        if ((spacingValsParent ?? null) != null)
+        if (spacingValsParent != null)
             StopCoroutine(spacingValsParent);
 
         spacingValsParent = StartCoroutine(ToFloatValue(spacingMin, foldInSpeed));
@@ -1549,7 +1549,7 @@ public class MenuManager : WonderSingleton<MenuManager>
     /// </summary>
     void StopFolding()
     {
-        if ((spacingValsParent ?? null) != null)
+        if (spacingValsParent != null)
             StopCoroutine(spacingValsParent);
     }
 

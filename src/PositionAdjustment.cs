@@ -56,7 +56,7 @@ public class PositionAdjustment : MonoBehaviour
 
         // Apply matice format so Width and Height won't be factored into the value.
         // As author well is not fully aware if orientation is impacting anything or not, taking safe approach.
-        float aspect = ((float) Mathf.Max(res.width, res.height) / (float) Mathf.Min(res.width, res.height));
+        float aspect = (float) Mathf.Max(res.width, res.height) / (float) Mathf.Min(res.width, res.height);
 
         // Algorithm below might not be as accurate as we wanted, need for manual setup in prefab maybe.
         // Floats could be also used as divider

@@ -24,22 +24,22 @@ public class TitleAppearance : MonoBehaviour
         // The array also includes this object's own RectTransform, so this object is deactivated
         // too.
         letters = GetComponentsInChildren<RectTransform>(true);
-        foreach (var T in letters)
-        { T.gameObject.SetActive(false); }
+        foreach (var letter in letters)
+        { letter.gameObject.SetActive(false); }
     }
 
     public void StartAppear(float startDelay)
     {
-        float tempDelay = startDelay;
+        float delay = startDelay;
 
         // Turn on clouds object and fade in.
         CloudsAppear();
 
-        foreach (RectTransform T in letters)
+        foreach (RectTransform letter in letters)
         {
-            T.gameObject.SetActive(true);
-            tempDelay += delayUntilNextAppear;
-            MoveIn(T, tempDelay);
+            letter.gameObject.SetActive(true);
+            delay += delayUntilNextAppear;
+            MoveIn(letter, delay);
         }
     }
 
@@ -58,12 +58,12 @@ public class TitleAppearance : MonoBehaviour
         // leaving does not wait for the entry to finish.
         if (enterTweens > 0)
         {
-            float temp = 0;
-            foreach (var T in letters)
+            float delay = 0;
+            foreach (var letter in letters)
             {
-                T.DOKill();
-                MoveOut(T, temp);
-                temp += 0.007f;
+                letter.DOKill();
+                MoveOut(letter, delay);
+                delay += 0.007f;
             }
             CloudsDisappear();
             // Reset because killed tweens never run their OnComplete, which would leave the
@@ -73,12 +73,12 @@ public class TitleAppearance : MonoBehaviour
         else
         {
             CloudsDisappear();
-            foreach (RectTransform T in letters)
+            foreach (RectTransform letter in letters)
             {
                 // An entry tween still waiting for its start delay is killed too.
-                T.DOKill();
+                letter.DOKill();
                 _startDelay += delayUntilNextDisappear;
-                MoveOut(T, _startDelay);
+                MoveOut(letter, _startDelay);
             }
         }
     }
@@ -109,11 +109,11 @@ public class TitleAppearance : MonoBehaviour
     public GameObject[] Letters()
     {
         List<GameObject> children = new List<GameObject>();
-        foreach (RectTransform T in GetComponentsInChildren<RectTransform>(true))
+        foreach (RectTransform rect in GetComponentsInChildren<RectTransform>(true))
         {
             // Returns only children, unlike the letters array, which includes this object.
-            if (T.gameObject.GetInstanceID() != gameObject.GetInstanceID())
-            { children.Add(T.gameObject); }
+            if (rect.gameObject.GetInstanceID() != gameObject.GetInstanceID())
+            { children.Add(rect.gameObject); }
         }
         return children.ToArray();
     }

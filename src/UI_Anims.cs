@@ -11,7 +11,7 @@ public class UI_Anims : MonoBehaviour
 	{
 		transform.DOComplete();
 		// Z is zero so only width and height punch.
-		transform.DOPunchScale(new Vector3(1, 1, 0) * (addSizeMult), 1, 3, 0.001f);
+		transform.DOPunchScale(new Vector3(1, 1, 0) * addSizeMult, 1, 3, 0.001f);
 
 		if(WK_Sounds_Scene.Instance != null)
 			WK_Sounds_Scene.Instance.Play(WK_Sounds_Scene.PuzzleElement.StarPlopp);
