@@ -64,13 +64,13 @@ public class ParentalGateBehaviourBirthdate : IParentalGateBehaviour
     /// <param name="sender">Sender.</param>
     public void ButtonClick(Button sender)
     {
-        int tmp;
+        int digit;
         // Any label that is not a number, such as "X", removes the last digit instead of adding
         // one.
-        if (int.TryParse(sender.GetComponentInChildren<Text>().text, out tmp))
+        if (int.TryParse(sender.GetComponentInChildren<Text>().text, out digit))
         {
             // Keeps at most four digits.
-            inputDate.Push(tmp, 4);
+            inputDate.Push(digit, 4);
         }
         else
         {

@@ -102,11 +102,11 @@ public class PaywallManager : WonderSingleton<PaywallManager>
         canvasGroup.blocksRaycasts = true;
         if (!instant)
         {
-            DOVirtual.DelayedCall(0.1f, (() =>
+            DOVirtual.DelayedCall(0.1f, () =>
             {
                 canvasGroup.interactable = true;
                 SelectFirstButton();
-            }), true);
+            }, true);
         }
         else
         {

@@ -83,12 +83,12 @@ public class PaywallViewSetup_Addon : MonoBehaviour
         validPrice.text = SaleFullPrice();
 
         // Calculate sale value for the bundle.
-        float p1 = IAPController.Instance.GetCleanSalePrice(PuzzlePurchases.logicversionSale);
-        float p2 = IAPController.Instance.GetCleanSalePrice(PuzzlePurchases.recreationversionSale);
-        float p3 = IAPController.Instance.GetCleanSalePrice(PuzzlePurchases.fullversionSale);
-        // The bundle is compared against buying both sub-packages separately; p3 is the bundle's
+        float logicPrice = IAPController.Instance.GetCleanSalePrice(PuzzlePurchases.logicversionSale);
+        float rebuildPrice = IAPController.Instance.GetCleanSalePrice(PuzzlePurchases.recreationversionSale);
+        float bundlePrice = IAPController.Instance.GetCleanSalePrice(PuzzlePurchases.fullversionSale);
+        // The bundle is compared against buying both sub-packages separately; bundlePrice is the bundle's
         // own sale price.
-        float originalPrice = p1 + p2;
+        float originalPrice = logicPrice + rebuildPrice;
 
         // Setup original price view.
         invalidPrice.text = originalPrice.ToString("C", WK_Helper.Instance.
@@ -96,10 +96,10 @@ public class PaywallViewSetup_Addon : MonoBehaviour
             GetPriceCurrencyCode(PuzzlePurchases.fullversionSale)));
 
         // Calculate number for telling user how much he saves.
-        int saleValue = Mathf.CeilToInt(Mathf.Abs((1f - p3 / originalPrice) * 100f));
+        int savedPercent = Mathf.CeilToInt(Mathf.Abs((1f - bundlePrice / originalPrice) * 100f));
         recoverSales.text = TextLocalization.GetText("scene.inapp.button.restore");
-        saleDescription.text = (TextLocalization.GetText("scene.inapp.promo.desc")).
-            Replace("%@", (saleValue + "%").Bold());
+        saleDescription.text = TextLocalization.GetText("scene.inapp.promo.desc").
+            Replace("%@", (savedPercent + "%").Bold());
 
         // Setup sub-packages as needed.
         if (!IAPController.Instance.IsLogicVersionPurchased())
@@ -241,29 +241,29 @@ public class PaywallViewSetup_Addon : MonoBehaviour
     private string SaleTitle()
     {
         // Fetching the main pack title, removing GPAS value.
-        string temp = IAPController.Instance.GetSaleTitle(PuzzlePurchases.fullversionSale);
-        int lastChar = temp.LastIndexOf("(");
-        if (lastChar != -1) { temp = temp.Substring(0, lastChar).Trim(); }
+        string title = IAPController.Instance.GetSaleTitle(PuzzlePurchases.fullversionSale);
+        int lastParenthesis = title.LastIndexOf("(");
+        if (lastParenthesis != -1) { title = title.Substring(0, lastParenthesis).Trim(); }
 
-        return temp;
+        return title;
     }
 
     private string SaleTitle_Logic()
     {
         // Fetching additional pkg's title, removing GPAS value.
-        string temp = IAPController.Instance.GetSaleTitle(PuzzlePurchases.logicversionSale);
-        int lastChar = temp.LastIndexOf("(");
-        if (lastChar != -1) { temp = temp.Substring(0, lastChar).Trim(); }
-        return temp;
+        string title = IAPController.Instance.GetSaleTitle(PuzzlePurchases.logicversionSale);
+        int lastParenthesis = title.LastIndexOf("(");
+        if (lastParenthesis != -1) { title = title.Substring(0, lastParenthesis).Trim(); }
+        return title;
     }
 
     private string SaleTitle_Rebuild()
     {
         // Fetching additional pkg's title, removing GPAS value.
-        string temp = IAPController.Instance.GetSaleTitle(PuzzlePurchases.recreationversionSale);
-        int lastChar = temp.LastIndexOf("(");
-        if (lastChar != -1) { temp = temp.Substring(0, lastChar).Trim(); }
-        return temp;
+        string title = IAPController.Instance.GetSaleTitle(PuzzlePurchases.recreationversionSale);
+        int lastParenthesis = title.LastIndexOf("(");
+        if (lastParenthesis != -1) { title = title.Substring(0, lastParenthesis).Trim(); }
+        return title;
     }
 
     private string SubtitleMain()

@@ -63,7 +63,7 @@ public class TextLocalization : MonoBehaviour
       textTable = null;
     }
 
-    string filepath = "Localization/" + filename + "";
+    string filepath = "Localization/" + filename;
     TextAsset textAsset = (TextAsset)Resources.Load(filepath);
 
     // When the resource is missing, the previously loaded table is kept and true is still

@@ -23,9 +23,9 @@ public class WKParentalGate : MonoBehaviour
             {
                 // Lookup is by name, so Show must keep renaming the clone to "WKParentalGate" or
                 // this returns null and more gates can stack.
-                GameObject monitor = GameObject.Find("WKParentalGate");
-                if (monitor != null) {
-                    instance = monitor.GetComponent<WKParentalGate>();
+                GameObject gateObject = GameObject.Find("WKParentalGate");
+                if (gateObject != null) {
+                    instance = gateObject.GetComponent<WKParentalGate>();
                 }
             }
             return instance;
@@ -154,7 +154,7 @@ public class WKParentalGate : MonoBehaviour
         }
 
         // Otherwise show the parental gate
-        GameObject parental = (GameObject)Instantiate(Resources.Load<GameObject>("ralrenix/ParentalGate/WKParentalGate"));
+        GameObject parental = Instantiate(Resources.Load<GameObject>("ralrenix/ParentalGate/WKParentalGate"));
         parental.name = "WKParentalGate";
         var pg = parental.GetComponent<WKParentalGate>();
         parental.transform.localScale = Vector3.one;
@@ -256,7 +256,7 @@ public class WKParentalGate : MonoBehaviour
             if (WK_Sounds_Menu.Instance != null) {
                 WK_Sounds_Menu.Instance.Play(WK_Sounds_Menu.Notifications.Success);
             }
-            container.transform.DOPunchScale(new Vector3(1f, 1f, 1f) * 0.1f, 0.4f, 2).OnComplete(() => {
+            container.transform.DOPunchScale(Vector3.one * 0.1f, 0.4f, 2).OnComplete(() => {
                 // The success action runs after the punch and before the slide-out, while this
                 // object still exists.
                 if (_blockAction != null) {
