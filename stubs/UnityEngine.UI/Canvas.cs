@@ -17,9 +17,9 @@ namespace UnityEngine
 
     public sealed class CanvasGroup : Behaviour
     {
-        private float a = 1f;
+        private float m_Alpha = 1f;
 
-        public float alpha { get { return a; } set { a = Mathf.Clamp01(value); } }
+        public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
         public bool interactable = true;
         public bool blocksRaycasts = true;
 

@@ -149,12 +149,12 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         // Anchors and pivot stay at the centre (nothing here sets them), so the rect is sizeDelta around the pivot.
-        private Vector2 ap, sd = new Vector2(100f, 100f);
+        private Vector2 m_AnchoredPosition, m_SizeDelta = new Vector2(100f, 100f);
 
         private RectTransform() { }
 
-        public Vector2 anchoredPosition { get { return ap; } set { ap = value; } }
-        public Vector2 sizeDelta { get { return sd; } }
+        public Vector2 anchoredPosition { get { return m_AnchoredPosition; } set { m_AnchoredPosition = value; } }
+        public Vector2 sizeDelta { get { return m_SizeDelta; } }
 
         // The point of the parent's rect that the anchors refer to, in the parent's local space.
         private Vector2 AnchorReference
@@ -169,30 +169,30 @@ namespace UnityEngine
 
         public override Vector3 localPosition
         {
-            get { Vector2 r = AnchorReference; return new Vector3(r.x + ap.x, r.y + ap.y, lpos.z); }
-            set { ap = (Vector2)value - AnchorReference; lpos.z = value.z; }
+            get { Vector2 r = AnchorReference; return new Vector3(r.x + m_AnchoredPosition.x, r.y + m_AnchoredPosition.y, lpos.z); }
+            set { m_AnchoredPosition = (Vector2)value - AnchorReference; lpos.z = value.z; }
         }
 
-        public Rect rect { get { return new Rect(-0.5f * sd.x, -0.5f * sd.y, sd.x, sd.y); } }
+        public Rect rect { get { return new Rect(-0.5f * m_SizeDelta.x, -0.5f * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y); } }
 
         public Vector2 offsetMin
         {
-            get { return ap - sd * 0.5f; }
+            get { return m_AnchoredPosition - m_SizeDelta * 0.5f; }
             set
             {
                 Vector2 d = value - offsetMin;
-                sd -= d;
-                ap += d * 0.5f;
+                m_SizeDelta -= d;
+                m_AnchoredPosition += d * 0.5f;
             }
         }
         public Vector2 offsetMax
         {
-            get { return ap + sd * 0.5f; }
+            get { return m_AnchoredPosition + m_SizeDelta * 0.5f; }
             set
             {
                 Vector2 d = value - offsetMax;
-                sd += d;
-                ap += d * 0.5f;
+                m_SizeDelta += d;
+                m_AnchoredPosition += d * 0.5f;
             }
         }
 
@@ -201,8 +201,8 @@ namespace UnityEngine
             base.CopyFrom(src);
             if (src is RectTransform r)
             {
-                ap = r.ap;
-                sd = r.sd;
+                m_AnchoredPosition = r.m_AnchoredPosition;
+                m_SizeDelta = r.m_SizeDelta;
             }
         }
     }
